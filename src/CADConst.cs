@@ -606,7 +606,7 @@ namespace CADImport
 		/// only if the segment strictly crosses at least one edge within the box. A segment wholly
 		/// inside or wholly outside gives false.
 		/// </summary>
-		public static bool GetLineInViewPort(SFPoint APt1, SFPoint APt2, FRect ARect, CADMatrix AMatrix)
+		public static bool GetLineInViewPort(ref SFPoint APt1, ref SFPoint APt2, FRect ARect, CADMatrix AMatrix)
 		{
 			float teil;
 			bool result = false;

@@ -9,8 +9,6 @@ using System.Drawing.Imaging;
 namespace CADImport
 {
 
-	public enum Axes {axisX, axisY, axisZ};
-	public enum CADDrawMode {dmAsIs, dmBlack, dmGray};
 
 	
 	public partial class CADImage
@@ -361,7 +359,7 @@ namespace CADImport
 			if (canvBrush == Brushes.White)
 				switch (drawMode)
 				{
-					case CADDrawMode.dmAsIs:
+					case CADDrawMode.dmNormal:
 						break;
 					case CADDrawMode.dmBlack:
 						canvBrush = new SolidBrush(defaultColor);
@@ -673,7 +671,7 @@ namespace CADImport
 		{
 			switch (drawMode)
 			{
-				case CADDrawMode.dmAsIs:
+				case CADDrawMode.dmNormal:
 					return defaultColor;
 
 				case CADDrawMode.dmBlack:
@@ -1654,7 +1652,7 @@ namespace CADImport
 			{
 				switch (drawMode)
 				{
-					case CADDrawMode.dmAsIs:
+					case CADDrawMode.dmNormal:
 						break;
 
 					case CADDrawMode.dmBlack:

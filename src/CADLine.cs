@@ -81,7 +81,7 @@ namespace CADImport{
 				CADConst.IntersectRects(this.Box, AConverter.viewPortRect, AConverter.fParams.matrix) == 0){
 				this.prevPoint = this.point;
 				this.prevPoint1 = this.point1;
-				if (! CADConst.GetLineInViewPort(this.point, this.point1, AConverter.viewPortRect, AConverter.fParams.matrix)){
+				if (! CADConst.GetLineInViewPort(ref this.point, ref this.point1, AConverter.viewPortRect, AConverter.fParams.matrix)){
 					// No part lies in the viewport, so the endpoints are put back and the line
 					// stays skipped.
 					this.point = this.prevPoint;

@@ -455,7 +455,7 @@ namespace CADImport
 			vDone = false;
 			vIsChangeLevel = false;
 			vLengthS = S.Length;
-			for (; I < vLengthS && (textObj.textParse.textPos == CADTextPos.csText) && !vDone; I++)
+			for (; I < vLengthS && (textObj.textParse.textPos == CADTextPos.csNone) && !vDone; I++)
 			{
 				#region
 				switch (S[I])
