@@ -224,9 +224,9 @@ namespace CADImport
 				double S = (I % 2 == 0) ? 1 : 0.5;
 				int Sector = (int)H;
 				double F = H - Sector;
-				int P = (int)Math.Round(V * (1 - S));
-				int Q = (int)Math.Round(V * (1 - S * F));
-				int T = (int)Math.Round(V * (1 - S * (1 - F)));
+				int P = (int)(V * (1 - S));
+				int Q = (int)(V * (1 - S * F));
+				int T = (int)(V * (1 - S * (1 - F)));
 				int B = (int)V;
 				switch (Sector)
 				{

@@ -192,6 +192,7 @@ namespace CADImport
 			FRect R = new FRect(0, 0, 0, 0);
 
 			if (d == null) return;
+			OnProgress(Stage);
 		}
 
 		private void Progress(object Sender, ProgressStage Stage, byte PercentDone,
