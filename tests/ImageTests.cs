@@ -1,0 +1,127 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using CADImport;
+using Xunit;
+
+public class ImageTests
+{
+	// A red line at y = 0, a green one at y = 10 and a line in paper space.
+	const string Drawing = @"0 SECTION 2 TABLES 0 TABLE 2 LAYER 0 LAYER 2 RED 70 0 62 1 0 ENDTAB 0 ENDSEC
+		0 SECTION 2 ENTITIES
+		0 LINE 8 RED 10 0 20 0 11 10 21 0
+		0 LINE 8 0 62 3 10 0 20 10 11 10 21 10
+		0 LINE 8 0 67 1 10 0 20 0 11 4 21 0
+		0 ENDSEC 0 EOF";
+
+	static readonly Color Red = Color.FromArgb(255, 0, 0), Green = Color.FromArgb(0, 255, 0);
+
+	static CADImage Load()
+	{
+		CADImage Img = new CADImage();
+		Img.Load(Dxf.File(Drawing));
+		return Img;
+	}
+
+	static Bitmap Draw(CADImage AImg)
+	{
+		Bitmap Bmp = new Bitmap(200, 200);
+		using (Graphics G = Graphics.FromImage(Bmp))
+			AImg.Draw(G, new Rectangle(0, 0, 200, 200));
+		return Bmp;
+	}
+
+	/// <summary>
+	/// The rows of the picture that hold a pixel of the colour.
+	/// </summary>
+	static List<int> Rows(Bitmap ABmp, Color AColor)
+	{
+		List<int> Result = new List<int>();
+		for (int Y = 0; Y < ABmp.Height; Y++)
+			for (int X = 0; X < ABmp.Width; X++)
+				if (ABmp.GetPixel(X, Y).ToArgb() == AColor.ToArgb())
+				{
+					Result.Add(Y);
+					break;
+				}
+		return Result;
+	}
+
+	[Fact]
+	public void DrawsEachEntityInItsPlaceAndColourWithYUp()
+	{
+		Bitmap Bmp = Draw(Load());
+		Assert.All(Rows(Bmp, Red), Y => Assert.True(Y > 190));
+		Assert.All(Rows(Bmp, Green), Y => Assert.True(Y < 10));
+		Assert.NotEmpty(Rows(Bmp, Red));
+		Assert.NotEmpty(Rows(Bmp, Green));
+	}
+
+	[Fact]
+	public void BlackAndGrayModesRecolourTheEntities()
+	{
+		CADImage Img = Load();
+		Img.DrawMode = CADDrawMode.dmBlack;
+		Bitmap Bmp = Draw(Img);
+		Assert.Empty(Rows(Bmp, Red));
+		Assert.Equal(2, Rows(Bmp, Img.DefaultColor).Count);
+		Img.DrawMode = CADDrawMode.dmGray;
+		Assert.Equal(2, Rows(Draw(Img), Color.Gray).Count);
+	}
+
+	[Fact]
+	public void LayoutSwitchDrawsPaperSpace()
+	{
+		CADImage Img = Load();
+		Img.CurrentLayout = Img.GetLayout(1);
+		Bitmap Bmp = Draw(Img);
+		Assert.Empty(Rows(Bmp, Red));
+		Assert.Single(Rows(Bmp, Img.DefaultColor));
+		Assert.Equal(2f, Img.GetCADCoords(0.5f, 0.5f).X);
+	}
+
+	[Fact]
+	public void RotationShowsTheDrawingEdgeOnAndRotDefaultBringsThePlanBack()
+	{
+		CADImage Img = Load();
+		SFPoint Centre = Img.GetCADCoords(0.5f, 0.5f);
+		Assert.Equal(new[] { 5f, 5f }, new[] { Centre.X, Centre.Y });
+		Img.Rotate(Axes.axisX, 90);
+		Bitmap Bmp = Draw(Img);
+		Assert.Single(Rows(Bmp, Red).Union(Rows(Bmp, Green)));
+		Img.RotDefault();
+		Bmp = Draw(Img);
+		Assert.True(Rows(Bmp, Red)[0] > Rows(Bmp, Green)[0]);
+	}
+
+	[Fact]
+	public void SaveToFileAndSaveToStreamGiveTheSamePicture()
+	{
+		CADImage Img = Load();
+		Img.clientRect = new FRect(0, 0, 120, 80);
+		string Path = System.IO.Path.GetTempFileName();
+		Img.SaveToFile(Path, ImageFormat.Png);
+		MemoryStream S = new MemoryStream();
+		Img.SaveToStream(S, ImageFormat.Png);
+		Bitmap FromFile = new Bitmap(Path), FromStream = new Bitmap(S);
+		Assert.Equal(new Size(120, 80), FromFile.Size);
+		Assert.NotEmpty(Rows(FromFile, Red));
+		for (int Y = 0; Y < 80; Y++)
+			for (int X = 0; X < 120; X++)
+				Assert.Equal(FromFile.GetPixel(X, Y), FromStream.GetPixel(X, Y));
+	}
+
+	[Fact]
+	public void ProgressSubscriberIsCalledWhileLoading()
+	{
+		CADImage Img = new CADImage();
+		List<object> Stages = new List<object>();
+		Img.ProgressEvent += delegate (object Stage) { Stages.Add(Stage); };
+		Img.Load(Dxf.File(Drawing));
+		Assert.Equal(ProgressStage.psStarting, Stages[0]);
+		Assert.Contains((object)ProgressStage.psRunning, Stages);
+		Assert.Equal(ProgressStage.psEnding, Stages[Stages.Count - 1]);
+	}
+}
