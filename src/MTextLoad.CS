@@ -198,13 +198,13 @@ namespace CADImport
         cADText2.Loaded(AConverter);
         num = strOrg.Length - 1;
         text = text2;
-        while ( text[num + 1] == ' ' ) {
+        while ( num + 1 < text.Length && text[num + 1] == ' ' ) {
             num++;
             if ( text.Length == num + 1 ) {
                 break;
             }
         }
-        text.Remove(1, num);
+        text = text.Remove(0, num + 1);
         if ( text.Length > 0 ) {
             CADText cADText3 = new CADText();
             CopyTextOptions(cADText2, cADText3);
@@ -463,22 +463,22 @@ namespace CADImport
         {
             vIsFraction = true;
             vPosSlash = vText.text.IndexOf('/');
-            if ( vPosSlash == 0 ) {
+            if ( vPosSlash == -1 ) {
                 vIsFraction = false;
                 vPosSlash = vText.text.IndexOf('^');
             }
             if ( vPosSlash != -1 ) {
                 vStrOrg = vText.text;
-                if ( vPosSlash > 1 ) {
-                    vText.text = vStrOrg.Substring(0, vPosSlash - 2);
+                if ( vPosSlash > 0 ) {
+                    vText.text = vStrOrg.Substring(0, vPosSlash);
                     vText.textParse.textPos = CADTextPos.csHiWord;
                     vText.Loaded(AConverter);
-                    vStrOrg = vStrOrg.Remove(1, vPosSlash);
+                    vStrOrg = vStrOrg.Remove(0, vPosSlash + 1);
                     vPosSlash = 0;
                     I = 0;
                     while ( I < vStrOrg.Length ) {
                         if ( vStrOrg[I] != ' ' ) {
-                            vPosSlash = I;
+                            vPosSlash = I + 1;
                             break;
                         }
                         I++;
@@ -487,10 +487,10 @@ namespace CADImport
                 else {
                     vPosSlash = 0;
                     vText.textParse.textPos = CADTextPos.csLowWord;
-                    I = 1;
+                    I = 0;
                     if ( I < vText.text.Length ) {
-                        while ( (vText.text[I] == ' ' || vText.text[I] == '^') && I < vText.text.Length ) {
-                            vText.text = vText.text.Remove(1, 1);
+                        while ( I < vText.text.Length && (vText.text[I] == ' ' || vText.text[I] == '^') ) {
+                            vText.text = vText.text.Remove(0, 1);
                         }
                     }
                 }
@@ -501,7 +501,7 @@ namespace CADImport
                     CopyTextOptions(vText, vDenominator);
                     vDenominator.point = vText.point;
                     vDenominator.point1 = vText.point1;
-                    vDenominator.text = vStrOrg.Substring(vPosSlash, vStrOrg.Length - vPosSlash + 1);
+                    vDenominator.text = vStrOrg.Substring(vPosSlash - 1);
                     AConverter.OnCreate(vDenominator);
                     mText.block.AddEntity(vDenominator);
                 }
@@ -538,6 +538,7 @@ namespace CADImport
 
     public void Loaded(CADConverter AConverter)
         {
+            this.AConverter = AConverter;
             S = CADConst.SetTextStr(mText.text);
             vLevelText = new ArrayList();
             if ( mText.style == null ) {
@@ -570,6 +571,7 @@ namespace CADImport
                     mText.block.AddEntity(vText);
                     vText.Loaded(AConverter);
                     if ( vText.textParse.textPos == CADTextPos.csNone ) {
+                        if ( mText.rectWidth > 0f ) DivisionString();
                         ((CADText)mText.block.entities[mText.block.Count - 1]).Loaded(AConverter);
                         X = ((CADEntity)mText.block.entities[mText.block.Count - 1]).Box.right;
                     }

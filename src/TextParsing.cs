@@ -26,7 +26,7 @@ namespace CADImport
 		private bool vIsChangeLevel;
 		private int vIndexTextModel;
 		private bool vDone;
-		private int Result;
+		private int Res;
 		private int I;
 		private string S;
 		private CADBlock ABlock;
@@ -68,7 +68,7 @@ namespace CADImport
 				return;
 			textObj.textParse.offsetY = textObj.textParse.offsetY - 
 				CADConst.winTextHeightFactor * textObj.height;
-			Result++;
+			Res++;
 		}
 		private bool IsSplitter(int AIndex)
 		{
@@ -450,7 +450,7 @@ namespace CADImport
 			ABlock = aBlock;
 			ALevelText = aLevelText;
 			vSetupLastOptinos = false;
-			int Res = 0;
+			Res = 0;
 			textObj.text = "";
 			vDone = false;
 			vIsChangeLevel = false;
