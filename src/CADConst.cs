@@ -269,17 +269,16 @@ namespace CADImport
 		}
 
 		/// <summary>
-		/// BeginContainer maps (0,0) to (x,y) at scale 1, because both rectangles are x by y in
-		/// size. The rotation in degrees therefore turns the text about its anchor point, and the
-		/// text is drawn into a box sized by MeasureString.
+		/// The container moves (0,0) to (x,y) by a translation, which also holds for x or y <= 0
+		/// and under Mono, where mapping an x by y rectangle onto another did neither. The
+		/// rotation in degrees therefore turns the text about its anchor point, and the text is
+		/// drawn into a box sized by MeasureString.
 		/// </summary>
 		public static void Draw_String(System.Drawing.Graphics g, string val, float x, float  y, float rotate,Font f1,Color cl)
 		{
 			SizeF s = g.MeasureString(val,f1);
-			float x1=x,y1=y;
-			RectangleF rct1 = new RectangleF(0,0,x1,y1);
-			RectangleF rct2 = new RectangleF(x,y,x1,y1);
-			GraphicsContainer gc = g.BeginContainer(rct2, rct1, GraphicsUnit.Pixel);
+			GraphicsContainer gc = g.BeginContainer();
+			g.TranslateTransform(x, y);
 			g.RotateTransform(rotate);
 			g.DrawString(val,f1, new SolidBrush(cl), new RectangleF(0,0,s.Width,s.Height));
 			g.EndContainer(gc);
