@@ -152,7 +152,7 @@ namespace CADImport
 		/// Moves the block's base point to the origin, scales, rotates about the normal, moves to
 		/// the insertion point and turns the insert's plane (OCS) into world coordinates.
 		/// </summary>
-		private void SetMatrix()
+		protected virtual void SetMatrix()
 		{
 			SFPoint Base = new SFPoint(0, 0, 0);
 			if (block != null)
@@ -194,9 +194,9 @@ namespace CADImport
 
 		/// <summary>
 		/// Proc gets the insert first; when that sets enters, the block is walked with fParams
-		/// holding the product of the matrices, the insert, and the scale and angle taken from
-		/// the product (DrawText turns the texts by that angle). The outer fParams come back
-		/// afterwards, and the attributes, in world coordinates, are walked with them.
+		/// holding the product of the matrices and the insert, its scale and angle left at zero
+		/// for the drawing to take from the product (CADConst.DoScale2D). The outer fParams come
+		/// back afterwards, and the attributes, in world coordinates, are walked with them.
 		/// </summary>
 		public override void Invoke(CADConverter AConverter, CADEntityProc Proc)
 		{
@@ -212,7 +212,6 @@ namespace CADImport
 				return;
 			Inner.matrix = CADMatrix.MatXMat(matrix, Outer.matrix);
 			Inner.insert = this;
-			CADConst.DoScale2D(ref Inner);
 			AConverter.fParams = Inner;
 			try
 			{
@@ -372,10 +371,17 @@ namespace CADImport
 
 	/// <summary>
 	/// A dimension: an insert of its anonymous block (*D...). The block is in world coordinates,
-	/// so codes 10/20/30 (the definition point), 41-43 and 50 do not place it.
+	/// so it is drawn through the identity, and codes 10/20/30 (the definition point), 41-43 and
+	/// 50 do not place it.
 	/// </summary>
 	public class CADDimension : CADInsert
 	{
+		protected override void SetMatrix()
+		{
+			matrix = new CADMatrix();
+			matrix.IdentityMat();
+		}
+
 		public override void ReadProperty(CADConverter AConverter)
 		{
 			switch (AConverter.code)

@@ -27,6 +27,7 @@ namespace CADImport
 		/// to measure the string with.
 		/// </summary>
 		private const float charWidthFactor = 0.64f;
+		private const float measureHeight = 100;
 		public string text;
 		public TextParse textParse;
 		/// <summary>
@@ -234,12 +235,29 @@ namespace CADImport
 
 		/// <summary>
 		/// Width and height of the string: measured with the font DrawText uses when a Graphics
-		/// is there, else guessed from the height and the number of characters.
+		/// is there, else guessed from the height and the number of characters. GDI+ measures in
+		/// whole pixels, which for a font of a few points is far off, so the string is measured
+		/// at measureHeight and the size scaled down. CADImage.gr is the Graphics of the last
+		/// Draw, which its owner may have disposed since; GDI+ then refuses to measure.
 		/// </summary>
 		private SizeF TextSize()
 		{
 			if (CADImage.gr != null && height > 0 && text != "")
-				return CADImage.TextSize(this);
+			{
+				CADText Sample = new CADText();
+				Sample.text = text;
+				Sample.fontName = fontName;
+				Sample.winFont = winFont;
+				Sample.height = measureHeight;
+				try
+				{
+					SizeF Result = CADImage.TextSize(Sample);
+					return new SizeF(Result.Width * height / measureHeight, Result.Height * height / measureHeight);
+				}
+				catch (ArgumentException)
+				{
+				}
+			}
 			float H = Math.Abs(height);
 			return new SizeF(charWidthFactor * H * text.Length, CADConst.winTextHeightFactor * H);
 		}
