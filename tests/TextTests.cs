@@ -154,7 +154,7 @@ public class TextTests
 	{
 		CADImage Img = new CADImage();
 		Img.Load(Sample);
-		Bitmap Bmp = Draw(Img, 300);
+		Bitmap Bmp = Draw(Img, 600);
 		// TXT green, BLK magenta (the frame on layer 0), the nested by-block cross and "Red" red,
 		// DIM blue, the ATTRIB on layer 0 white.
 		foreach (Color K in new[] { Color.FromArgb(0, 255, 0), Magenta, Red, Color.FromArgb(0, 0, 255), Color.White })
