@@ -22,6 +22,10 @@ public class CADHatch : CADPenLine {
   private int pttNumLines;
   private bool solid;
   private bool valid;
+  public CADHatch() {
+    polylines = new ArrayList();
+    hatchPatternData = new ArrayList();
+  }
   public override FRect Box {
     get { return box; }
   }
@@ -40,6 +44,7 @@ public class CADHatch : CADPenLine {
         break;
       case 91:
         boundaryPathsNumber = AConverter.IntValue;
+        valid = boundaryPathsNumber > 0;
         break;
       case 92:
         boundType = AConverter.IntValue;
@@ -94,8 +99,8 @@ public class CADHatch : CADPenLine {
           };
           num = CADConst.Last(polylines);
           if (polylines.Count > 0) {
-            num2 = CADConst.Last((ArrayList)polylines[num]);
             ((ArrayList)polylines[num]).Add(h);
+            num2 = CADConst.Last((ArrayList)polylines[num]);
             if (num2 >= 0)
               ((sgHElem)((ArrayList)polylines[num])[num2]).X = AConverter.FloatValue;
           }
@@ -264,8 +269,8 @@ public class CADHatch : CADPenLine {
               outerMost = outerMost
             };
             num = CADConst.Last(polylines);
-            num2 = CADConst.Last((ArrayList)polylines[num]);
             ((ArrayList)polylines[num]).Add(h);
+            num2 = CADConst.Last((ArrayList)polylines[num]);
             if (num2 >= 0)
               ((sgHElem)((ArrayList)polylines[num])[num2]).X = AConverter.FloatValue;
           }
@@ -342,7 +347,8 @@ public class CADHatch : CADPenLine {
     for (var i = 0; i < polylines.Count; i++) {
       array = (ArrayList)polylines[i];
       for (var j = 0; j < array.Count; j++) {
-        CADConst.ExpandFRect(ref box, new SFPoint(((sgHElem)array[j]).X, ((sgHElem)array[j]).Y, 0));
+        var p = new SFPoint(((sgHElem)array[j]).X, ((sgHElem)array[j]).Y, 0);
+        CADConst.ExpandFRect(ref box, matrix == null ? p : matrix.PtXMat(p));
       }
     }
     if (box.bottom == CADConst.BadRect().bottom)

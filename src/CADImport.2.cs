@@ -128,11 +128,32 @@ namespace CADImport
           break;
         //#41 spline weight
         //#42 tolerance applied to the spline
+        case 41:
         case 42: AConverter.code = 47;
           break;
       }
       //#47 entity tolerance
       base.ReadProperty(AConverter);
+    }
+
+    ///<summary>
+    ///Makes the curve: through the fit points when there are more of them than control points,
+    ///else from the control points and knots. The box is then that of the curve.
+    ///</summary>
+    public override void Loaded(CADConverter AConverter)
+    {
+      // The points of a spline or leader are world points; 210-230 only give its plane's normal.
+      pen.extrusion = new SFPoint(0, 0, 1);
+      if (FitCount > ControlCount)
+        BuildSplineByAngles();
+      base.Loaded(AConverter);
+      if (FitCount > ControlCount || knots.Count == 0 || controls.Count == 0)
+        return;
+      GetSpline();
+      box = CADConst.BadRect();
+      for (int I = 0; I < polyPoints.Count; I++)
+        CADConst.ExpandFRect(ref box, (SFPoint)polyPoints[I]);
+      pen.AddThick(ref box);
     }
 
     protected void BuildSplineByAngles()
@@ -193,7 +214,7 @@ namespace CADImport
               {
                 case 1:
                   IEnumerator ie0 = fit.GetEnumerator();
-                  ie0.Reset();
+                  ie0.MoveNext();
                   X0 = ((CADVertex)ie0.Current).point.X;
                   ie0.MoveNext();
                   X = ((CADVertex)ie0.Current).point.X;
@@ -202,7 +223,7 @@ namespace CADImport
                   break;
                 case 2:
                   IEnumerator ie1 = fit.GetEnumerator();
-                  ie1.Reset();
+                  ie1.MoveNext();
                   X0 = ((CADVertex)ie1.Current).point.Y;
                   ie1.MoveNext();
                   X = ((CADVertex)ie1.Current).point.Y;
@@ -211,7 +232,7 @@ namespace CADImport
                   break;
                 default:
                   IEnumerator ie2 = fit.GetEnumerator();
-                  ie2.Reset();
+                  ie2.MoveNext();
                   X0 = ((CADVertex)ie2.Current).point.Z;
                   ie2.MoveNext();
                   X = ((CADVertex)ie2.Current).point.Z;
@@ -269,7 +290,7 @@ namespace CADImport
             {
               case 1:
                 IEnumerator ie6 = fit.GetEnumerator(I - 1, 3);
-                ie6.Reset();
+                ie6.MoveNext();
                 X0 = ((CADVertex)ie6.Current).point.X;
                 ie6.MoveNext();
                 X = ((CADVertex)ie6.Current).point.X;
@@ -278,7 +299,7 @@ namespace CADImport
                 break;
               case 2:
                 IEnumerator ie7 = fit.GetEnumerator(I - 1, 3);
-                ie7.Reset();
+                ie7.MoveNext();
                 X0 = ((CADVertex)ie7.Current).point.Y;
                 ie7.MoveNext();
                 X = ((CADVertex)ie7.Current).point.Y;
@@ -287,7 +308,7 @@ namespace CADImport
                 break;
               default:
                 IEnumerator ie8 = fit.GetEnumerator(I - 1, 3);
-                ie8.Reset();
+                ie8.MoveNext();
                 X0 = ((CADVertex)ie8.Current).point.Z;
                 ie8.MoveNext();
                 X = ((CADVertex)ie8.Current).point.Z;
@@ -357,6 +378,7 @@ namespace CADImport
           for (I = fit.Count - 1 - NN.Count; I >= 0; I--)
           {
             System.Collections.IEnumerator insertsEnum = a11.GetEnumerator(I, 1);
+            insertsEnum.MoveNext();
             A00 = System.Convert.ToDouble(insertsEnum.Current);
             A01 = System.Convert.ToDouble(a12.ToArray()[I]);
             A11 = 0;
@@ -369,6 +391,9 @@ namespace CADImport
         {
           return;
         }
+        // The curve is evaluated once the second derivatives of X, Y and Z are all known.
+        if (J < 3)
+          continue;
         CP9 = new SFPoint(0, 0, 0);
         try
         {
@@ -386,11 +411,11 @@ namespace CADImport
             for (Z = 0; Z <= numberOfParts; Z++)
             {
               V1 = new CADVertex();
-              DynVar0 = Z / numberOfParts + I;
+              DynVar0 = (double)Z / numberOfParts + I;
               BX = I;
               KX = I + 1;
               CP9.X = System.Convert.ToSingle((A10 * System.Math.Pow((KX - DynVar0), 3) + A11 * System.Math.Pow((DynVar0 - BX), 3)) / 6 * HeightOfBar + ((A10 - A11) * HeightOfBar / 6 + (CP1.X - CP0.X) / HeightOfBar) * (DynVar0 - BX) + CP0.X - A10 * HeightOfBar * HeightOfBar / 6);
-              CP9.Y = System.Convert.ToSingle((A20 * System.Math.Pow((KX - DynVar0), 2) + A21 * System.Math.Pow((DynVar0 - BX), 2)) / 6 * HeightOfBar + ((A20 - A21) * HeightOfBar / 6 + (CP1.Y - CP0.Y) / HeightOfBar) * (DynVar0 - BX) + CP0.Y - A20 * HeightOfBar * HeightOfBar / 6);
+              CP9.Y = System.Convert.ToSingle((A20 * System.Math.Pow((KX - DynVar0), 3) + A21 * System.Math.Pow((DynVar0 - BX), 3)) / 6 * HeightOfBar + ((A20 - A21) * HeightOfBar / 6 + (CP1.Y - CP0.Y) / HeightOfBar) * (DynVar0 - BX) + CP0.Y - A20 * HeightOfBar * HeightOfBar / 6);
               CP9.Z = System.Convert.ToSingle((A30 * System.Math.Pow((KX - DynVar0), 3) + A31 * System.Math.Pow((DynVar0 - BX), 3)) / 6 * HeightOfBar + ((A30 - A31) * HeightOfBar / 6 + (CP1.Z - CP0.Z) / HeightOfBar) * (DynVar0 - BX) + CP0.Z - A30 * HeightOfBar * HeightOfBar / 6);
               V1.point = CP9;
               entities.Add(V1);
@@ -512,7 +537,7 @@ namespace CADImport
     private string dimStyleName;
     private float lineAngle;
     private string iDPointer;
-    public CADInsert insert;
+    public CADInsert insert = new CADInsert();
     public bool isSpline;
 
     public SFPoint textPoint;
@@ -530,7 +555,56 @@ namespace CADImport
       }
     }
 
-    private void LoadInsert(CADConverter AConverter) {}
+    ///<summary>
+    ///Gives the insert the leader's layer and colour and, when the arrowhead flag is set, a block
+    ///holding a filled arrow one unit long with its tip at the origin, placed at the first point
+    ///and turned along the first segment. Its size is arrowSize (else that of the dimension style
+    ///named by code 3, else of STANDARD) times arrowScale when set.
+    ///</summary>
+    private void LoadInsert(CADConverter AConverter)
+    {
+      CADBlock B;
+      CADSolid S;
+      CADDimensionStyle DS = null;
+      float Size = arrowSize;
+      insert.layer = layer;
+      insert.paperSpace = paperSpace;
+      insert.Color = Color;
+      if (arrowhead)
+      {
+        if (Size == 0)
+        {
+          for (int I = 0; I < AConverter.dimStyles.Count; I++)
+          {
+            DS = AConverter.dimStyles.entities[I] as CADDimensionStyle;
+            if (DS != null && string.Compare(DS.name, dimStyleName == null ? CADConst.sTextStyleStandardName : dimStyleName, true) == 0)
+              break;
+            DS = null;
+          }
+          Size = (DS == null ? new CADDimensionStyle() : DS).arrowSize;
+        }
+        if (arrowScale != 0)
+          Size = Size * arrowScale;
+        S = new CADSolid();
+        AConverter.OnCreate(S);
+        S.layer = AConverter.LayerByName("0");
+        S.Color = CADConst.clByBlock;
+        S.point1 = new SFPoint(-1, 1f / 6, 0);
+        S.point2 = new SFPoint(-1, -1f / 6, 0);
+        S.point3 = S.point2;
+        S.Loaded(AConverter);
+        B = new CADBlock();
+        B.AddEntity(S);
+        B.Loaded(AConverter);
+        insert.block = B;
+        insert.point = arrowPoint;
+        insert.scale = new SFPoint(Size, Size, Size);
+        insert.angle = lineAngle;
+      }
+      AConverter.OnCreate(insert);
+      insert.Loaded(AConverter);
+      CADConst.UnionFRect(ref box, insert.Box);
+    }
 
     public override void Invoke(CADConverter AConverter, CADEntityProc Proc)
     {
@@ -560,7 +634,7 @@ namespace CADImport
       textPoint = SFP1;
       SFP1 = (SFPoint)controls[1];
       Length = System.Math.Sqrt(System.Math.Pow(arrowPoint.X - SFP1.X, 2) + System.Math.Pow(arrowPoint.Y - SFP1.Y, 2) + System.Math.Pow(arrowPoint.Z - SFP1.Z, 2));
-      lineAngle = System.Convert.ToSingle(180 * System.Math.Sign(arrowPoint.Y - SFP1.Y) * System.Math.Acos((arrowPoint.X - SFP1.X) / Length) / System.Math.PI);
+      lineAngle = System.Convert.ToSingle(180 * (arrowPoint.Y < SFP1.Y ? -1 : 1) * System.Math.Acos((arrowPoint.X - SFP1.X) / Length) / System.Math.PI);
       if(isSpline)
       {
         knotPerameter = 0;

@@ -7,7 +7,8 @@
 namespace CADImport{
 /************************* TCADPenLine **************************/
 	public class CADPenLine : CADPenEntity {
-		public SFPoint extrusion;
+		// A missing 210/220/230 means the world Z axis.
+		public SFPoint extrusion = new SFPoint(0, 0, 1);
 		public sgLines lines;
 		public SFPoint point;
 		public float thickness;

@@ -148,6 +148,15 @@ namespace CADImport{
 				if (E.visibility && (((CADVertex)(this.entities[i])).flags != 128))
 					CADConst.UnionFRect(ref this.box, E.Box);
 			}
+			// The outline points of varying widths are made in the entity's plane too, and they
+			// widen the box.
+			for (i = 0; this.arrows != null && i < this.arrows.Count; i++){
+				p = (SFPoint)(this.arrows[i]);
+				if (CADConst.Extruded(this.pen.extrusion))
+					CADExtrusion.DoExtrusion(ref p, this.pen.extrusion);
+				this.arrows[i] = p;
+				CADConst.ExpandFRect(ref this.box, p);
+			}
 			this.pen.AddThick(ref this.box);
 			// Global width adds half on each side, e.g. width 4 grows the box by 2 in every
 			// direction.

@@ -620,7 +620,7 @@ namespace CADImport
                             {
                                 if ((float)ticks[0] == 0.0F)
                                 {
-                                    AddPt3(0.0F, num2, true, ref PSingPt, ref counterPatterns, DottedSingPts,
+                                    AddPt3(num14, num2, true, ref PSingPt, ref counterPatterns, DottedSingPts,
                                         num5, num7, num9, num11, num12, num13);
                                     if (counterPatterns == num3 || num3 == 1)
                                     {
@@ -648,7 +648,7 @@ namespace CADImport
                         }
                         if (num14 < num2)
                         {
-                            AddPt3(0.0F, num2, true, ref PSingPt, ref counterPatterns, DottedSingPts,
+                            AddPt3(num14, num2, true, ref PSingPt, ref counterPatterns, DottedSingPts,
                                 num5, num7, num9, num11, num12, num13);
                             flag3 = true;
                         }
@@ -656,10 +656,10 @@ namespace CADImport
                         {
                             if (flag2 || index % 2 == 0)
                             {
-                                AddPt3(0.0F, num2, false, ref PSingPt, ref counterPatterns,
+                                AddPt3(num2, num2, false, ref PSingPt, ref counterPatterns,
                                     DottedSingPts, num5, num7,
                                     num9, num11, num12, num13);
-                                AddPt3(0.0F, num2, false, ref PSingPt,
+                                AddPt3(num2, num2, false, ref PSingPt,
                                     ref counterPatterns, DottedSingPts, num5, num7,
                                     num9, num11, num12, num13);
                             }
