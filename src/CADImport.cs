@@ -450,6 +450,9 @@ namespace CADImport
 				// рисует непрерывную линию
 				APt = GetPoint(((CADLine)sender).point);
 				APt2 = GetPoint(((CADLine)sender).point1);
+				// Both ends on one pixel (a point among them) still draw a pixel.
+				if (APt.X == APt2.X && APt.Y == APt2.Y)
+					APt2.X = APt2.X + 1;
 				gr.DrawLine(pen, APt.X, APt.Y, APt2.X, APt2.Y);
 			}
 			else
@@ -544,7 +547,8 @@ namespace CADImport
 
 			if (((CADEllipse)sender).angle == 0)
 			{
-				gr.DrawArc(pen, APt.X, APt.Y, R * 2, R2 * 2, sa, end_a);
+				// Y points up in the picture, as in DrawArc, so the angles turn the other way.
+				gr.DrawArc(pen, APt.X, APt.Y, R * 2, R2 * 2, -sa, -end_a);
 			}
 			else
 			{
@@ -944,6 +948,7 @@ namespace CADImport
 			}
 
 			PolyPolyline(poly, lens, lens.Count);
+			poly.Clear();
 		}
 
 		public void DrawPolygonMesh(object sender)
