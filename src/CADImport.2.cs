@@ -559,7 +559,8 @@ namespace CADImport
     ///Gives the insert the leader's layer and colour and, when the arrowhead flag is set, a block
     ///holding a filled arrow one unit long with its tip at the origin, placed at the first point
     ///and turned along the first segment. Its size is arrowSize (else that of the dimension style
-    ///named by code 3, else of STANDARD) times arrowScale when set.
+    ///named by code 3, else of STANDARD) times arrowScale when set. Only an insert with that block
+    ///is loaded, and its box widens the leader's.
     ///</summary>
     private void LoadInsert(CADConverter AConverter)
     {
@@ -570,6 +571,7 @@ namespace CADImport
       insert.layer = layer;
       insert.paperSpace = paperSpace;
       insert.Color = Color;
+      AConverter.OnCreate(insert);
       if (arrowhead)
       {
         if (Size == 0)
@@ -600,10 +602,9 @@ namespace CADImport
         insert.point = arrowPoint;
         insert.scale = new SFPoint(Size, Size, Size);
         insert.angle = lineAngle;
+        insert.Loaded(AConverter);
+        CADConst.UnionFRect(ref box, insert.Box);
       }
-      AConverter.OnCreate(insert);
-      insert.Loaded(AConverter);
-      CADConst.UnionFRect(ref box, insert.Box);
     }
 
     public override void Invoke(CADConverter AConverter, CADEntityProc Proc)
