@@ -6,9 +6,6 @@ using System.Linq;
 using CADImport;
 using Xunit;
 
-// CADImage.gr is static, so test classes that draw must not run at the same time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class GeometryTests
 {
 	const string LTypes = "0 SECTION 2 TABLES 0 TABLE 2 LTYPE 0 LTYPE 2 DASHED 70 0 73 2 40 1.5 49 1 49 -0.5 0 ENDTAB ";
