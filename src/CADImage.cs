@@ -66,8 +66,6 @@ namespace CADImport
 		{
 			CADConst.DoScale2D(ref converter.fParams);
 			draw = converter.fParams;
-			if (Ent is CADInsert)
-				((CADInsert)Ent).enters = false;
 			DrawEntity(Ent);
 			if (Ent is CADInsert)
 				EnterInsert(Ent);

@@ -26,17 +26,10 @@ public class CoreTests
 		0 ENDSEC
 		0 SECTION 2 OBJECTS 0 DICTIONARY 5 C 0 LINE 10 50 20 50 11 60 21 60 0 ENDSEC 0 EOF";
 
-	static CADConverter Load(string APairs)
-	{
-		CADConverter C = new CADConverter("");
-		C.LoadFromString(Dxf.Text(APairs));
-		return C;
-	}
-
 	[Fact]
 	public void LoadGivesTablesBlocksEntitiesLayoutsAndExtents()
 	{
-		CADConverter C = Load(Drawing);
+		CADConverter C = Dxf.Load(Drawing);
 		Assert.Equal(3, C.layers.Count);
 		Assert.False(C.LayerByName("frozen").visible);
 		Assert.Equal(Color.FromArgb(255, 0, 0), C.LayerByName("RED").Pen.Color);
@@ -80,7 +73,7 @@ public class CoreTests
 	[Fact]
 	public void GroupsCloseOnSeqendAndOnARefusedEntity()
 	{
-		CADConverter C = Load(@"0 SECTION 2 ENTITIES
+		CADConverter C = Dxf.Load(@"0 SECTION 2 ENTITIES
 			0 POLYLINE 8 0 0 VERTEX 10 1 20 1 0 VERTEX 10 2 20 1 0 LINE 10 0 20 0 11 1 21 1
 			0 POLYLINE 8 0 0 VERTEX 10 1 20 1 0 VERTEX 10 3 20 1 0 SEQEND 0 LINE 10 0 20 0 11 1 21 1
 			0 ENDSEC 0 EOF");
@@ -93,7 +86,7 @@ public class CoreTests
 	[Fact]
 	public void MissingTablesGiveLayerZeroAndStandardStyle()
 	{
-		CADConverter C = Load("0 SECTION 2 ENTITIES 0 LINE 10 0 20 0 11 1 21 1 0 ENDSEC 0 EOF");
+		CADConverter C = Dxf.Load("0 SECTION 2 ENTITIES 0 LINE 10 0 20 0 11 1 21 1 0 ENDSEC 0 EOF");
 		CADEntity E = (CADEntity)C.entities.entities[0];
 		Assert.Equal("0", E.layer.name);
 		Assert.Same(E.layer, C.LayerByName("0"));

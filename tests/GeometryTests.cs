@@ -12,9 +12,7 @@ public class GeometryTests
 
 	static CADConverter Load(string AEntities, string ATables = "")
 	{
-		CADConverter C = new CADConverter("");
-		C.LoadFromString(Dxf.Text((ATables == "" ? "" : ATables + " 0 ENDSEC ") + "0 SECTION 2 ENTITIES " + AEntities + " 0 ENDSEC 0 EOF"));
-		return C;
+		return Dxf.Load((ATables == "" ? "" : ATables + " 0 ENDSEC ") + "0 SECTION 2 ENTITIES " + AEntities + " 0 ENDSEC 0 EOF");
 	}
 
 	static T Ent<T>(CADConverter C, int I) where T : CADEntity
@@ -238,16 +236,6 @@ public class GeometryTests
 		0 3DFACE 62 2 10 70 20 70 11 90 21 70 12 90 22 90 13 70 23 90 70 2
 		0 LEADER 62 30 71 1 10 10 20 10 10 30 20 10";
 
-	static List<Point> Pixels(Bitmap ABmp, Color AColor)
-	{
-		List<Point> Result = new List<Point>();
-		for (int Y = 0; Y < ABmp.Height; Y++)
-			for (int X = 0; X < ABmp.Width; X++)
-				if (ABmp.GetPixel(X, Y).ToArgb() == AColor.ToArgb())
-					Result.Add(new Point(X, Y));
-		return Result;
-	}
-
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
@@ -256,22 +244,20 @@ public class GeometryTests
 		CADImage Img = new CADImage();
 		Img.Load(Dxf.File("0 SECTION 2 TABLES 0 TABLE 2 DIMSTYLE 0 DIMSTYLE 2 STANDARD 70 0 41 6 0 ENDTAB 0 ENDSEC 0 SECTION 2 ENTITIES " + Picture + " 0 ENDSEC 0 EOF"));
 		Img.useWinEllipse = AWinEllipse;
-		Bitmap Bmp = new Bitmap(300, 300);
-		using (Graphics G = Graphics.FromImage(Bmp))
-			Img.Draw(G, new Rectangle(0, 0, 300, 300));
-		List<Point> White = Pixels(Bmp, Color.White);
+		Bitmap Bmp = Dxf.Draw(Img, 300, 300);
+		List<Point> White = Dxf.Pixels(Bmp, Color.White);
 		int X0 = White.Min(P => P.X), X1 = White.Where(P => P.X > 150).Min(P => P.X), Y0 = White.Max(P => P.Y), Y1 = White.Min(P => P.Y);
 		Func<float, int> PX = X => X0 + (int)Math.Round(X * (X1 - X0) / 100), PY = Y => Y0 + (int)Math.Round(Y * (Y1 - Y0) / 100);
-		Func<int, Func<Point, bool>, Color, bool> Only = (N, F, Col) => { List<Point> L = Pixels(Bmp, Col); return L.Count >= N && L.All(F); };
+		Func<int, Func<Point, bool>, Color, bool> Only = (N, F, Col) => { List<Point> L = Dxf.Pixels(Bmp, Col); return L.Count >= N && L.All(F); };
 		Assert.True(Only(1, P => Math.Abs(P.X - PX(10)) <= 1 && Math.Abs(P.Y - PY(50)) <= 1, Color.FromArgb(255, 0, 0)), "point");
 		Assert.True(Only(20, P => P.Y <= PY(50) + 1 && P.X >= PX(30) - 1 && P.X <= PX(70) + 1, Color.FromArgb(0, 255, 255)), "elliptic arc above its centre");
 		Assert.True(Only(10, P => P.X <= PX(50) + 1 && P.Y <= PY(20) + 1 && P.X >= PX(40) - 1, Color.FromArgb(255, 0, 255)), "extruded arc: upper left quarter");
 		Assert.True(Only(20, P => P.X >= PX(80) - 1 && P.Y >= PY(20) - 1, Color.FromArgb(0, 0, 255)), "mesh in its place");
-		List<Point> Face = Pixels(Bmp, Color.FromArgb(255, 255, 0));
+		List<Point> Face = Dxf.Pixels(Bmp, Color.FromArgb(255, 255, 0));
 		Assert.Contains(Face, P => P.X == PX(70) && P.Y == PY(80));
 		Assert.DoesNotContain(Face, P => Math.Abs(P.X - PX(90)) <= 1 && Math.Abs(P.Y - PY(80)) <= 5);
 		// The arrow's filled head lies right of its tip at (10,10), and is several pixels high.
-		List<Point> Leader = Pixels(Bmp, CADConverter.IntToColor(30));
+		List<Point> Leader = Dxf.Pixels(Bmp, CADConverter.IntToColor(30));
 		Assert.DoesNotContain(Leader, P => P.X < PX(10) - 1);
 		Assert.True(Leader.Count(P => P.X == PX(15)) >= 3, "arrow head");
 		Assert.Equal(1, Leader.Count(P => P.X == PX(25)));

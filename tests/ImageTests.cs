@@ -25,28 +25,17 @@ public class ImageTests
 		return Img;
 	}
 
-	static Bitmap Draw(CADImage AImg)
-	{
-		Bitmap Bmp = new Bitmap(200, 200);
-		using (Graphics G = Graphics.FromImage(Bmp))
-			AImg.Draw(G, new Rectangle(0, 0, 200, 200));
-		return Bmp;
-	}
-
 	/// <summary>
 	/// The rows of the picture that hold a pixel of the colour.
 	/// </summary>
 	static List<int> Rows(Bitmap ABmp, Color AColor)
 	{
-		List<int> Result = new List<int>();
-		for (int Y = 0; Y < ABmp.Height; Y++)
-			for (int X = 0; X < ABmp.Width; X++)
-				if (ABmp.GetPixel(X, Y).ToArgb() == AColor.ToArgb())
-				{
-					Result.Add(Y);
-					break;
-				}
-		return Result;
+		return Dxf.Pixels(ABmp, AColor).Select(P => P.Y).Distinct().ToList();
+	}
+
+	static Bitmap Draw(CADImage AImg)
+	{
+		return Dxf.Draw(AImg, 200, 200);
 	}
 
 	[Fact]

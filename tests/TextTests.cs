@@ -28,9 +28,7 @@ public class TextTests
 	static CADConverter Load(string APairs)
 	{
 		CADImage.gr = null;
-		CADConverter C = new CADConverter("");
-		C.LoadFromString(Dxf.Text(APairs).Replace('~', ' '));
-		return C;
+		return Dxf.Load(APairs);
 	}
 
 	static CADConverter LoadSample()
@@ -54,27 +52,6 @@ public class TextTests
 	static void Near(double AExpected, double AActual)
 	{
 		Assert.Equal(AExpected, AActual, 0.005);
-	}
-
-	static Bitmap Draw(CADImage AImg, int ASize)
-	{
-		Bitmap Bmp = new Bitmap(ASize, ASize);
-		using (Graphics G = Graphics.FromImage(Bmp))
-		{
-			G.Clear(Color.Black);
-			AImg.Draw(G, new Rectangle(0, 0, ASize, ASize));
-		}
-		return Bmp;
-	}
-
-	static List<Point> Pixels(Bitmap ABmp, Color AColor)
-	{
-		List<Point> Result = new List<Point>();
-		for (int Y = 0; Y < ABmp.Height; Y++)
-			for (int X = 0; X < ABmp.Width; X++)
-				if (ABmp.GetPixel(X, Y).ToArgb() == AColor.ToArgb())
-					Result.Add(new Point(X, Y));
-		return Result;
 	}
 
 	[Fact]
@@ -154,11 +131,11 @@ public class TextTests
 	{
 		CADImage Img = new CADImage();
 		Img.Load(Sample);
-		Bitmap Bmp = Draw(Img, 600);
+		Bitmap Bmp = Dxf.Draw(Img, 600, 600);
 		// TXT green, BLK magenta (the frame on layer 0), the nested by-block cross and "Red" red,
 		// DIM blue, the ATTRIB on layer 0 white.
 		foreach (Color K in new[] { Color.FromArgb(0, 255, 0), Magenta, Red, Color.FromArgb(0, 0, 255), Color.White })
-			Assert.NotEmpty(Pixels(Bmp, K));
+			Assert.NotEmpty(Dxf.Pixels(Bmp, K));
 	}
 
 	[Fact]
@@ -166,7 +143,7 @@ public class TextTests
 	{
 		CADImage Img = new CADImage();
 		Img.Load(Dxf.File("0 SECTION 2 ENTITIES 0 TEXT 8 0 62 1 10 100 20 50 40 5 1 Turned 50 30 0 ENDSEC 0 EOF"));
-		List<Point> P = Pixels(Draw(Img, 200), Red);
+		List<Point> P = Dxf.Pixels(Dxf.Draw(Img, 200, 200), Red);
 		// The text's box fills the picture, so the text lies about its middle.
 		Assert.InRange(P.Average(Q => Q.X), 60, 140);
 		Assert.InRange(P.Average(Q => Q.Y), 60, 140);
@@ -183,14 +160,14 @@ public class TextTests
 			0 BLOCK 8 0 2 OUTER 70 0 10 0 20 0 30 0 0 LINE 8 0 10 0 20 0 11 10 21 0
 			0 INSERT 8 0 62 0 2 INNER 10 5 20 0 0 ENDBLK 0 ENDSEC
 			0 SECTION 2 ENTITIES 0 INSERT 8 BLK 62 1 2 OUTER 10 0 20 0 0 INSERT 8 BLK 2 OUTER 10 20 20 0 0 ENDSEC 0 EOF"));
-		Bitmap Bmp = Draw(Img, 300);
-		List<Point> R = Pixels(Bmp, Red), M = Pixels(Bmp, Magenta);
+		Bitmap Bmp = Dxf.Draw(Img, 300, 300);
+		List<Point> R = Dxf.Pixels(Bmp, Red), M = Dxf.Pixels(Bmp, Magenta);
 		Assert.NotEmpty(R);
 		Assert.All(R, Q => Assert.True(Q.X < 150));
 		Assert.Contains(M, Q => Q.X < 150);
 		// The right INNER's line (x = 25) takes BLK's magenta through its by-layer owner.
 		Assert.Contains(M, Q => Q.X > 240 && Q.X < 260 && Q.Y < 190);
-		Assert.Empty(Pixels(Bmp, Color.White));
+		Assert.Empty(Dxf.Pixels(Bmp, Color.White));
 	}
 
 	[Fact]
