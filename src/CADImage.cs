@@ -11,6 +11,14 @@ namespace CADImport
 {
 	public partial class CADImage
 	{
+		/// <summary>
+		/// TextSize measures on a Graphics of its own, so that texts are measured while a drawing
+		/// loads, before any Draw and after a Draw's Graphics is gone, and with the spaces they
+		/// end with.
+		/// </summary>
+		private static readonly Graphics measureGraphics = Graphics.FromImage(new Bitmap(1, 1));
+		private static readonly StringFormat measureFormat = new StringFormat(StringFormatFlags.MeasureTrailingSpaces);
+
 		public CADImage()
 		{
 			converter = CreateConverter();

@@ -605,7 +605,7 @@ namespace CADImport
 			{
 				font = new Font(Text.fontName, Text.height);
 			}
-			Result = gr.MeasureString(Text.text, font);
+			Result = measureGraphics.MeasureString(Text.text, font, PointF.Empty, measureFormat);
 			return Result;
 		}
 

@@ -22,11 +22,6 @@ namespace CADImport
 
 	public class CADText : CADEntity
 	{
-		/// <summary>
-		/// Width of one character as a part of the height, for the box when there is no Graphics
-		/// to measure the string with.
-		/// </summary>
-		private const float charWidthFactor = 0.64f;
 		private const float measureHeight = 100;
 		public string text;
 		public TextParse textParse;
@@ -234,32 +229,22 @@ namespace CADImport
 		}
 
 		/// <summary>
-		/// Width and height of the string: measured with the font DrawText uses when a Graphics
-		/// is there, else guessed from the height and the number of characters. GDI+ measures in
+		/// Width and height of the string, measured with the font DrawText uses. GDI+ measures in
 		/// whole pixels, which for a font of a few points is far off, so the string is measured
-		/// at measureHeight and the size scaled down. CADImage.gr is the Graphics of the last
-		/// Draw, which its owner may have disposed since; GDI+ then refuses to measure.
+		/// at measureHeight and the size scaled down.
 		/// </summary>
 		private SizeF TextSize()
 		{
-			if (CADImage.gr != null && height > 0 && text != "")
-			{
-				CADText Sample = new CADText();
-				Sample.text = text;
-				Sample.fontName = fontName;
-				Sample.winFont = winFont;
-				Sample.height = measureHeight;
-				try
-				{
-					SizeF Result = CADImage.TextSize(Sample);
-					return new SizeF(Result.Width * height / measureHeight, Result.Height * height / measureHeight);
-				}
-				catch (ArgumentException)
-				{
-				}
-			}
 			float H = Math.Abs(height);
-			return new SizeF(charWidthFactor * H * text.Length, CADConst.winTextHeightFactor * H);
+			if (text == "")
+				return new SizeF(0, CADConst.winTextHeightFactor * H);
+			CADText Sample = new CADText();
+			Sample.text = text;
+			Sample.fontName = fontName;
+			Sample.winFont = winFont;
+			Sample.height = measureHeight;
+			SizeF Result = CADImage.TextSize(Sample);
+			return new SizeF(Result.Width * H / measureHeight, Result.Height * H / measureHeight);
 		}
 
 		/// <summary>

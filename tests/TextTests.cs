@@ -6,8 +6,8 @@ using System.Linq;
 using CADImport;
 using Xunit;
 
-// CADImage.gr, the Graphics texts are measured with, is static and set by every Draw: tests that
-// lay texts out must not run while another test draws.
+// CADImage.gr, the Graphics that is drawn into, is static and set by every Draw: tests that draw
+// must not run while another test draws.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class TextTests
@@ -21,19 +21,8 @@ public class TextTests
 
 	static readonly Color Red = Color.FromArgb(255, 0, 0), Magenta = Color.FromArgb(255, 0, 255);
 
-	/// <summary>
-	/// Loads with no Graphics, so that texts are sized from their height and length. Values
-	/// hold no blanks; "~" stands for a blank.
-	/// </summary>
-	static CADConverter Load(string APairs)
-	{
-		CADImage.gr = null;
-		return Dxf.Load(APairs);
-	}
-
 	static CADConverter LoadSample()
 	{
-		CADImage.gr = null;
 		CADConverter C = new CADConverter("");
 		C.LoadFromFile(Sample);
 		return C;
@@ -173,7 +162,7 @@ public class TextTests
 	[Fact]
 	public void AttributesReadTheirFlagsAndDefinitionsStayOutOfInserts()
 	{
-		CADConverter C = Load(@"0 SECTION 2 BLOCKS 0 BLOCK 8 0 2 B 70 2 10 0 20 0 30 0
+		CADConverter C = Dxf.Load(@"0 SECTION 2 BLOCKS 0 BLOCK 8 0 2 B 70 2 10 0 20 0 30 0
 			0 ATTDEF 8 0 10 0 20 0 40 1 1 Default 3 Prompt 2 TAG 70 0 73 2 74 3 0 ENDBLK 0 ENDSEC
 			0 SECTION 2 ENTITIES 0 INSERT 8 0 66 1 2 B 10 0 20 0
 			0 ATTRIB 8 0 10 0 20 0 40 1 1 Hidden 2 TAG 70 1 0 ATTRIB 8 0 10 0 20 0 40 1 1 Shown 2 T2 70 0
@@ -200,7 +189,7 @@ public class TextTests
 	[Fact]
 	public void TextCodesAreParsedButPlainBackslashesKept()
 	{
-		CADConverter C = Load(@"0 SECTION 2 ENTITIES 0 TEXT 8 0 10 0 20 0 40 1 1 %%uValve%%d
+		CADConverter C = Dxf.Load(@"0 SECTION 2 ENTITIES 0 TEXT 8 0 10 0 20 0 40 1 1 %%uValve%%d
 			0 TEXT 8 0 10 0 20 0 40 1 1 C:\temp 0 ENDSEC 0 EOF");
 		CADText Codes = (CADText)Ent(C, 0), Plain = (CADText)Ent(C, 1);
 		Assert.Equal("Valve°", Codes.text);
@@ -212,7 +201,7 @@ public class TextTests
 	[Fact]
 	public void FractionsSplitAtTheSlashAndCaretsMakeSuperAndSubscripts()
 	{
-		CADConverter C = Load(@"0 SECTION 2 ENTITIES 0 MTEXT 8 0 10 0 20 0 40 1 71 1
+		CADConverter C = Dxf.Load(@"0 SECTION 2 ENTITIES 0 MTEXT 8 0 10 0 20 0 40 1 71 1
 			1 x~\S12/345;\S2^;\S^2; 0 ENDSEC 0 EOF");
 		List<CADText> P = Pieces(Ent(C, 0));
 		Assert.Equal(new[] { "x ", "12", "345", "2", "2" }, P.Select(T => T.text));
@@ -227,14 +216,14 @@ public class TextTests
 	[Fact]
 	public void WrappingKeepsEveryWordOnce()
 	{
-		// Width 6 at 0.64 a character: "bb" does not fit after "aaaaaaa ", so "bb cc" moves to a
+		// Width 7: "bb" (1.7 units) does not fit after "aaaaaaa " (6.2), so "bb cc" moves to a
 		// line of its own, where it fits whole. The paragraph after wraps word by word.
-		CADConverter C = Load(@"0 SECTION 2 ENTITIES 0 MTEXT 8 0 10 0 20 0 40 1 41 6 71 1
+		CADConverter C = Dxf.Load(@"0 SECTION 2 ENTITIES 0 MTEXT 8 0 10 0 20 0 40 1 41 7 71 1
 			1 {\C1;aaaaaaa~}bb~cc\Pone~two~three~four~five~six~seven 0 ENDSEC 0 EOF");
 		List<CADText> P = Pieces(Ent(C, 0));
 		Assert.Equal("aaaaaaa bb cc one two three four five six seven", string.Join(" ", P.Select(T => T.text.Trim())));
 		Assert.Equal("bb cc", P[1].text);
-		Assert.All(P, T => Assert.True(T.point1.X == 0 && T.Box.right <= 6));
+		Assert.All(P, T => Assert.True(T.point1.X == 0 && T.Box.right <= 7));
 		for (int I = 1; I < P.Count; I++)
 			Assert.True(P[I].point1.Y < P[I - 1].point1.Y);
 	}
@@ -242,7 +231,7 @@ public class TextTests
 	[Fact]
 	public void InsertFindsBlocksDefinedLaterAndKeepsABlockGivenInCode()
 	{
-		CADConverter C = Load(@"0 SECTION 2 BLOCKS 0 BLOCK 8 0 2 A 70 0 10 0 20 0 30 0 0 INSERT 8 0 2 B 10 10 20 0 0 ENDBLK
+		CADConverter C = Dxf.Load(@"0 SECTION 2 BLOCKS 0 BLOCK 8 0 2 A 70 0 10 0 20 0 30 0 0 INSERT 8 0 2 B 10 10 20 0 0 ENDBLK
 			0 BLOCK 8 0 2 B 70 0 10 1 20 1 30 0 0 LINE 8 0 10 1 20 1 11 2 21 1 0 ENDBLK 0 ENDSEC
 			0 SECTION 2 ENTITIES 0 INSERT 8 0 2 A 10 0 20 0 0 MTEXT 8 0 10 0 20 0 40 1 41 5 42 9 43 9 11 1 21 1 31 0 1 M
 			0 ENDSEC 0 EOF");
@@ -266,18 +255,26 @@ public class TextTests
 	}
 
 	[Fact]
-	public void TextIsMeasuredWithTheLastGraphicsEvenWhenSmallOrWhenItIsGone()
+	public void MTextPiecesStartWhereTheStringBeforeThemEndsWithItsSpaces()
 	{
-		const string Texts = "0 SECTION 2 ENTITIES 0 TEXT 8 0 10 0 20 0 40 0.5 1 Measured 0 TEXT 8 0 10 0 20 0 40 50 1 Measured 0 ENDSEC 0 EOF";
-		Bitmap Bmp = new Bitmap(10, 10);
-		CADConverter C = new CADConverter("");
-		CADImage.gr = Graphics.FromImage(Bmp);
-		C.LoadFromString(Dxf.Text(Texts));
+		// Loaded as a caller does, with nothing drawn before: "red" is a piece of its own.
+		CADImage.gr = null;
+		CADImage Img = new CADImage();
+		Img.Load(Dxf.File(@"0 SECTION 2 ENTITIES 0 MTEXT 8 0 10 0 20 0 40 1.5 41 18 71 1
+			1 First~line\PSecond~{\C1;red}~line 0 ENDSEC 0 EOF"));
+		Bitmap Bmp = Dxf.Draw(Img, 800, 600);
+		List<Point> R = Dxf.Pixels(Bmp, Red);
+		int Left = R.Min(Q => Q.X), Right = R.Max(Q => Q.X), Top = R.Min(Q => Q.Y), Bottom = R.Max(Q => Q.Y);
+		// A blank (a third of the height of "red" and more) on either side of "red" in its line.
+		int Blank = (Bottom - Top) / 3;
+		Assert.DoesNotContain(Dxf.Pixels(Bmp, Color.White), Q => Q.Y >= Top && Q.Y <= Bottom && Q.X > Left - Blank && Q.X < Right + Blank);
+	}
+
+	[Fact]
+	public void SmallTextIsMeasuredInProportionToLargeText()
+	{
+		CADConverter C = Dxf.Load("0 SECTION 2 ENTITIES 0 TEXT 8 0 10 0 20 0 40 0.5 1 Measured 0 TEXT 8 0 10 0 20 0 40 50 1 Measured 0 ENDSEC 0 EOF");
 		FRect Small = Ent(C, 0).Box, Large = Ent(C, 1).Box;
 		Assert.InRange((Large.right - Large.left) / (Small.right - Small.left), 98, 102);
-		CADImage.gr.Dispose();
-		C.LoadFromString(Dxf.Text(Texts));
-		CADImage.gr = null;
-		Near(0.64 * 0.5 * 8, Ent(C, 0).Box.right);
 	}
 }
