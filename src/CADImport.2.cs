@@ -126,6 +126,19 @@ namespace CADImport
           AddKnot(AConverter.FloatValue);
           AConverter.code = 47;
           break;
+        //#12, #22, #32 start tangent; #13, #23, #33 end tangent
+        case 12: beginningTangent.X = AConverter.FloatValue;
+          break;
+        case 22: beginningTangent.Y = AConverter.FloatValue;
+          break;
+        case 32: beginningTangent.Z = AConverter.FloatValue;
+          break;
+        case 13: endingTangent.X = AConverter.FloatValue;
+          break;
+        case 23: endingTangent.Y = AConverter.FloatValue;
+          break;
+        case 33: endingTangent.Z = AConverter.FloatValue;
+          break;
         //#41 spline weight
         //#42 tolerance applied to the spline
         case 41:
@@ -253,7 +266,7 @@ namespace CADImport
             {
               case 1:
                 IEnumerator ie3 = fit.GetEnumerator();
-                ie3.Reset();
+                ie3.MoveNext();
                 X = ((CADVertex)ie3.Current).point.X;
                 ie3.MoveNext();
                 X1 = ((CADVertex)ie3.Current).point.X;
@@ -261,7 +274,7 @@ namespace CADImport
                 break;
               case 2:
                 IEnumerator ie4 = fit.GetEnumerator();
-                ie4.Reset();
+                ie4.MoveNext();
                 X = ((CADVertex)ie4.Current).point.Y;
                 ie4.MoveNext();
                 X1 = ((CADVertex)ie4.Current).point.Y;
@@ -269,7 +282,7 @@ namespace CADImport
                 break;
               default:
                 IEnumerator ie5 = fit.GetEnumerator();
-                ie5.Reset();
+                ie5.MoveNext();
                 X = ((CADVertex)ie5.Current).point.Z;
                 ie5.MoveNext();
                 X1 = ((CADVertex)ie5.Current).point.Z;
@@ -351,6 +364,7 @@ namespace CADImport
             {
               case 1:
                 IEnumerator ie9 = fit.GetEnumerator(fit.Count - 2, 2);
+                ie9.MoveNext();
                 X = ((CADVertex)ie9.Current).point.X;
                 ie9.MoveNext();
                 X1 = ((CADVertex)ie9.Current).point.X;
@@ -358,17 +372,19 @@ namespace CADImport
                 break;
               case 2:
                 IEnumerator ie10 = fit.GetEnumerator(fit.Count - 2, 2);
+                ie10.MoveNext();
                 X = ((CADVertex)ie10.Current).point.Y;
                 ie10.MoveNext();
                 X1 = ((CADVertex)ie10.Current).point.Y;
-                A20 = endingTangent.X * DeltaLast;
+                A20 = endingTangent.Y * DeltaLast;
                 break;
               default:
                 IEnumerator ie11 = fit.GetEnumerator(fit.Count - 2, 2);
+                ie11.MoveNext();
                 X = ((CADVertex)ie11.Current).point.Z;
                 ie11.MoveNext();
                 X1 = ((CADVertex)ie11.Current).point.Z;
-                A20 = endingTangent.X * DeltaLast;
+                A20 = endingTangent.Z * DeltaLast;
                 break;
             }
             Delta = 1;
@@ -609,12 +625,12 @@ namespace CADImport
 
     public override void Invoke(CADConverter AConverter, CADEntityProc Proc)
     {
-      bool b;
+      int b;
       base.Invoke(AConverter, Proc);
-      b = (AConverter.inserts == 0);
+      b = AConverter.inserts;
       AConverter.inserts = 1;
       insert.Invoke(AConverter, Proc);
-      if(b) AConverter.inserts = 1; else AConverter.inserts = 0;
+      AConverter.inserts = b;
     }
 
     public override void Loaded(CADConverter AConverter)
@@ -1033,7 +1049,7 @@ namespace CADImport
     ///<param name="AConverter">The CADConverter from which to read.</param>
     public override void ReadProperty(CADConverter AConverter)
     {
-      base.Loaded(AConverter);
+      base.ReadProperty(AConverter);
       switch (AConverter.code)
       {
         //@linetype

@@ -40,9 +40,9 @@ namespace CADImport{
 			base.AssignEntity(Source);
 			if (Source is CADPenEntity){
 				V = (CADPenEntity)Source;
-				// The Pen object itself is shared, so a later colour change through either entity
-				// shows in both.
-				this.pen = V.pen;
+				// The copy gets a Pen of its own, so a later colour change through either entity
+				// leaves the other as it is.
+				this.pen = (Pen)V.pen.Clone();
 			}
 		}
 	}

@@ -23,7 +23,7 @@ namespace CADImport{
 				return this.lines;
 			}
 			set{
-				this.SetLines();
+				this.SetFLines(value);
 			}
 		}
 		public void SetLines(){

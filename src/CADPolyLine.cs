@@ -141,7 +141,7 @@ namespace CADImport{
 				if (this.nonZero) break;
 			}
 			this.box = CADConst.BadRect();
-			for (i = 0; i < this.Count; i++){
+			for (i = 0; i < this.entities.Count; i++){
 				E = (CADEntity)(this.entities[i]);
 				// Vertices with flag 128 carry face indexes rather than a position, so they are
 				// left out of the box along with invisible ones.
@@ -282,10 +282,10 @@ namespace CADImport{
 			// If the first vertex has a width and every segment keeps one equal start and end
 			// width, that width becomes globalW and no outline points are made, e.g. widths 2, 2,
 			// 2 give globalW 2.
-			if (this.Count > 0 && ((CADVertex)(this.Vertexes[0])).startWidth > 0){
+			if (this.entities.Count > 0 && ((CADVertex)(this.Vertexes[0])).startWidth > 0){
 				flag = true;
 				aLen = ((CADVertex)(this.Vertexes[0])).startWidth;
-				for (i = 0; i < this.Count - 1; i++){
+				for (i = 0; i < this.entities.Count - 1; i++){
 					V = (CADVertex)(this.Vertexes[i]);
 				flag = (V.startWidth == V.endWidth) && (V.startWidth == aLen) && flag;
 					aLen = V.startWidth;
@@ -296,7 +296,7 @@ namespace CADImport{
 					return;
 				}
 			}
-			for (i = 0; i < this.Count - 1; i++){
+			for (i = 0; i < this.entities.Count - 1; i++){
 				V = (CADVertex)(this.Vertexes[i]);
 				if (V.startWidth == 0 && V.endWidth == 0)
 					continue;
@@ -362,8 +362,8 @@ namespace CADImport{
 					// radius 1.
 					x0 = (V1.point.X + V2.point.X) / 2;
 					y0 = (V1.point.Y + V2.point.Y) / 2;
-					z = V1.point.Z;
-					dz = (V2.point.Z - z) / 15;
+					z = V2.point.Z;
+					dz = (V1.point.Z - z) / CADConst.iDefaultNumberOfCircleParts;
 					xp = V1.bulge;
 					dxp = V1.point.X - (float)x0;
 					dyp = V1.point.Y - (float)y0;
@@ -408,10 +408,11 @@ namespace CADImport{
 						V1 = new CADVertex();
 						V1.point.X = (float)(x0 + xp * a);
 						V1.point.Y = (float)(y0 + xp * b0);
-						V1.point.Z = z;				
+						V1.point.Z = z + dz;
 						z = z + dz / 1;
 						// Each new vertex goes right after V1, so the last one made comes first:
-						// the inserted run starts at V1's angle and ends one step before V2.
+						// the inserted run starts at V1's angle and height and ends one step
+						// before V2, the heights made from V2's towards V1's.
 						this.entities.Insert(i + 1, V1);
 					}
 				}
@@ -518,6 +519,7 @@ namespace CADImport{
 				for (int i = 0; i < this.polyLineEntities.Count; i++)
 					((CADEntity)(this.polyLineEntities[i])).Invoke(AConverter, Proc);
 			}
+			else base.Iterate(AConverter, Proc);
 		}
 		public void SetLWeight(int Value){
 			this.pen.SetLWeight(Value);

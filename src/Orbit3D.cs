@@ -34,6 +34,11 @@ namespace CADImport
         private s3DStates currentState;
 
         /// <summary>
+        /// The cursor last made for a state, freed when the next one replaces it.
+        /// </summary>
+        private Cursor stateCursor;
+
+        /// <summary>
         /// Задаёт центр виджета.
         /// </summary>
         private void SetPtCenter(SFPoint Value)
@@ -87,24 +92,28 @@ namespace CADImport
 			this.currentState = s;
 
 			Assembly assembly = Assembly.GetExecutingAssembly();
+			Cursor old = stateCursor;
 			switch (s)
 			{
 				case s3DStates.stateX:
-					this.Parent.Cursor = new Cursor(assembly.GetManifestResourceStream(assembly.GetName().Name + ".x.cur"));
+					this.Parent.Cursor = stateCursor = new Cursor(assembly.GetManifestResourceStream(assembly.GetName().Name + ".x.cur"));
 					break;
 				case s3DStates.stateY:
-					this.Parent.Cursor = new Cursor(assembly.GetManifestResourceStream(assembly.GetName().Name + ".y.cur"));
+					this.Parent.Cursor = stateCursor = new Cursor(assembly.GetManifestResourceStream(assembly.GetName().Name + ".y.cur"));
 					break;
 				case s3DStates.stateZ:
-					this.Parent.Cursor = new Cursor(assembly.GetManifestResourceStream(assembly.GetName().Name + ".z.cur"));
+					this.Parent.Cursor = stateCursor = new Cursor(assembly.GetManifestResourceStream(assembly.GetName().Name + ".z.cur"));
 					break;
 				case s3DStates.stateXY:
-					this.Parent.Cursor = new Cursor(assembly.GetManifestResourceStream(assembly.GetName().Name + ".xy.cur"));
+					this.Parent.Cursor = stateCursor = new Cursor(assembly.GetManifestResourceStream(assembly.GetName().Name + ".xy.cur"));
 					break;
 				default:
 					this.Parent.Cursor = Cursors.Default;
 					break;
 			}
+			// The cursor made for the state before is freed once the new one is shown.
+			if (old != null && old != stateCursor)
+				old.Dispose();
 		}
 
 		public virtual void OnMouseUp(object sender, MouseEventArgs e)

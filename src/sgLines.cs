@@ -37,7 +37,7 @@ namespace CADImport
             scale = ASource.scale;
             index = ASource.index;
             patternLength = ASource.patternLength;
-            ticks = ASource.ticks;
+            ticks = (ArrayList)ASource.ticks.Clone();
         }
 
         //
@@ -68,9 +68,9 @@ namespace CADImport
         //     Array of points.
         public void Line(SFPoint Pt1, SFPoint Pt2, ArrayList DottedSingPts)
         {
-            if (IsSolid()) { new Exception(string.Format("TsgLines.Line: FTicks.Count <= 1")); }
+            if (IsSolid()) { throw new Exception(string.Format("TsgLines.Line: FTicks.Count <= 1")); }
             Reset();
-            if (DottedSingPts.Count > 0) { new Exception(string.Format("TsgLines.Line: DottedSingPts.Count > 0")); }
+            if (DottedSingPts.Count > 0) { throw new Exception(string.Format("TsgLines.Line: DottedSingPts.Count > 0")); }
             AddLine(Pt1, Pt2, DottedSingPts);
         }
 
@@ -93,9 +93,9 @@ namespace CADImport
         public void HatchLine(SFPoint Pt1, SFPoint Pt2, SFPoint BasePt, ArrayList DottedSingPts
             )
         {
-            if (IsSolid()) { new Exception(string.Format("TsgLines.Line: FTicks.Count <= 1")); }
+            if (IsSolid()) { throw new Exception(string.Format("TsgLines.Line: FTicks.Count <= 1")); }
             Reset();
-            if (DottedSingPts.Count > 0) { new Exception(string.Format("TsgLines.Line: DottedSingPts.Count > 0")); }
+            if (DottedSingPts.Count > 0) { throw new Exception(string.Format("TsgLines.Line: DottedSingPts.Count > 0")); }
             AddHatchLine(Pt1, Pt2, BasePt, DottedSingPts);
         }
 
@@ -114,9 +114,9 @@ namespace CADImport
         //     If true add a poligon point.
         public void Poly(ArrayList SingPts, ArrayList DottedSingPts, bool Close)
         {
-            if (IsSolid()) { new Exception(string.Format("TsgLines.Line: FTicks.Count <= 1")); }
+            if (IsSolid()) { throw new Exception(string.Format("TsgLines.Line: FTicks.Count <= 1")); }
             Reset();
-            if (DottedSingPts.Count > 0) { new Exception(string.Format("TsgLines.Line: DottedSingPts.Count > 0")); }
+            if (DottedSingPts.Count > 0) { throw new Exception(string.Format("TsgLines.Line: DottedSingPts.Count > 0")); }
             AddPoly(SingPts, DottedSingPts, Close);
         }
 
@@ -135,9 +135,9 @@ namespace CADImport
         //     If true add a curve point.
         public void Curve(ArrayList SingPts, ArrayList DottedSingPts, bool Close)
         {
-            if (IsSolid()) { new Exception(string.Format("TsgLines.Line: FTicks.Count <= 1")); }
+            if (IsSolid()) { throw new Exception(string.Format("TsgLines.Line: FTicks.Count <= 1")); }
             Reset();
-            if (DottedSingPts.Count > 0) { new Exception(string.Format("TsgLines.Line: DottedSingPts.Count > 0")); }
+            if (DottedSingPts.Count > 0) { throw new Exception(string.Format("TsgLines.Line: DottedSingPts.Count > 0")); }
             AddCurve(SingPts, DottedSingPts, Close);
         }
 
@@ -324,7 +324,7 @@ namespace CADImport
                 {
                     num4 = (float)(Math.Sqrt(Math.Pow((double)(Pt2.X - BasePt.X), 2.0) + Math.Pow((double)(Pt2.Y - BasePt.Y), 2.0)) / scale);
                 }
-                if (BasePt.X > Pt1.X || BasePt.Y > Pt2.Y)
+                if (BasePt.X > Pt1.X || BasePt.X > Pt2.X)
                 {
                     num6 = SGFloor(num4 / patternLength) + 1;
                     BasePt.X -= patternLength * (float)num6;
@@ -576,7 +576,7 @@ namespace CADImport
                 }
                 else if (flag)
                 {
-                    for (int i = 0; i < SingPts.Count - 1; i++)
+                    for (int i = 0; i < SingPts.Count; i++)
                     {
                         if (i > 1)
                         {

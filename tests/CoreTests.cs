@@ -12,7 +12,7 @@ public class CoreTests
 		0 TABLE 2 VPORT 0 VPORT 2 *ACTIVE 16 0 26 0 36 1 51 30 0 ENDTAB
 		0 TABLE 2 LTYPE 0 LTYPE 2 DASHED 70 0 73 2 40 1 49 0.6 49 -0.4 0 ENDTAB
 		0 TABLE 2 LAYER 0 LAYER 2 0 70 0 62 7 6 CONTINUOUS
-		0 LAYER 2 RED 70 0 62 1 6 DASHED 0 LAYER 2 FROZEN 70 1 62 3 0 ENDTAB
+		0 LAYER 2 RED 5 2A 70 0 62 1 6 DASHED 0 LAYER 2 FROZEN 70 1 62 3 0 ENDTAB
 		0 ENDSEC";
 
 	const string Drawing = Tables + @"
@@ -33,6 +33,7 @@ public class CoreTests
 		Assert.Equal(3, C.layers.Count);
 		Assert.False(C.LayerByName("frozen").visible);
 		Assert.Equal(Color.FromArgb(255, 0, 0), C.LayerByName("RED").Pen.Color);
+		Assert.Equal("2A", C.LayerByName("RED").handle);
 		Assert.Equal(new ArrayList { 0.6f, -0.4f }, C.LayerByName("RED").lines.ticks);
 		CADBlock B = (CADBlock)C.blocks.entities[0];
 		Assert.Equal("B", B.name);
@@ -66,6 +67,8 @@ public class CoreTests
 		});
 		Assert.Equal(new ArrayList { "0,0-10,0", "0,0-10,5", "10,5-4,2", "4,2-10,2" }, Got);
 		Assert.Equal(2f, C.fParams.matrix.data[0, 0]);
+		// The box of the polyline takes in its last vertex too.
+		Assert.Equal(4f, ((CADPolyLine)C.entities.entities[3]).Box.top);
 		CADLine First = (CADLine)C.entities.entities[0];
 		Assert.Equal(10f, First.point1.X);
 	}

@@ -8,7 +8,7 @@ using Xunit;
 
 public class GeometryTests
 {
-	const string LTypes = "0 SECTION 2 TABLES 0 TABLE 2 LTYPE 0 LTYPE 2 DASHED 70 0 73 2 40 1.5 49 1 49 -0.5 0 ENDTAB ";
+	const string LTypes = "0 SECTION 2 TABLES 0 TABLE 2 LTYPE 0 LTYPE 2 DASHED 70 0 73 2 40 1.5 49 1 49 -0.5 0 LTYPE 2 FINE 70 0 73 2 40 0.0002 49 0.0001 49 -0.0001 0 ENDTAB ";
 
 	static CADConverter Load(string AEntities, string ATables = "")
 	{
@@ -113,6 +113,12 @@ public class GeometryTests
 		Assert.Equal(3f, Bulged.Box.z1);
 		Assert.Equal(3f, Bulged.Box.z2);
 		Box(Ent<CADLWPolyLine>(C, 1).Box, 19, -1, 31, 1);
+		// Without all arcs as curves the box and the width outline still take every vertex.
+		C = new CADConverter("");
+		C.allArcsAsCurves = false;
+		C.LoadFromString(Dxf.Text("0 SECTION 2 ENTITIES 0 LWPOLYLINE 90 2 70 0 10 0 20 0 40 2 41 0 10 10 20 0 0 ENDSEC 0 EOF"));
+		Assert.Equal(4, Ent<CADLWPolyLine>(C, 0).arrows.Count);
+		Box(Ent<CADLWPolyLine>(C, 0).Box, 0, -1, 10, 1);
 	}
 
 	[Fact]
@@ -121,7 +127,8 @@ public class GeometryTests
 		// A cubic Bezier with weights, and a spline through four fit points.
 		CADConverter C = Load(@"0 SPLINE 70 8 71 3 72 8 73 4 74 0 43 0.0000001 40 0 40 0 40 0 40 0 40 1 40 1 40 1 40 1
 			10 0 20 20 30 0 41 1 10 3 20 30 30 0 41 1 10 7 20 10 30 0 41 1 10 10 20 20 30 0 41 1
-			0 SPLINE 70 8 71 3 72 0 73 0 74 4 11 20 21 20 31 0 11 25 21 28 31 0 11 30 21 20 31 0 11 35 21 28 31 0");
+			0 SPLINE 70 8 71 3 72 0 73 0 74 4 11 20 21 20 31 0 11 25 21 28 31 0 11 30 21 20 31 0 11 35 21 28 31 0
+			0 SPLINE 70 8 71 3 72 0 73 0 74 3 12 0 22 1 32 0 13 1 23 -1 33 0 11 0 21 0 31 0 11 10 21 0 31 0 11 20 21 0 31 0");
 		CADSpline Bezier = Ent<CADSpline>(C, 0);
 		Assert.Null(Bezier.arrows);
 		Assert.Contains(Bezier.dottedSingPts.Cast<SFPoint>(), P => Math.Abs(P.X - 5) < 0.01 && Math.Abs(P.Y - 20) < 0.01);
@@ -134,6 +141,11 @@ public class GeometryTests
 		Near(26, Mid.Y, 0.001f);
 		Assert.Equal(new SFPoint(35, 28, 0), V(Fit, -1));
 		Box(Fit.Box, 20, 19.885f, 35, 28.115f, 0.005f);
+		// Through three points on a level line, leaving upwards and coming down from the left.
+		CADSpline Tangents = Ent<CADSpline>(C, 2);
+		Assert.Equal((CADConst.iDefaultNumberOfSplineParts + 1) * 2, Tangents.entities.Count);
+		Assert.True(V(Tangents, 1).Y > 2 * Math.Abs(V(Tangents, 1).X), "leaves upwards");
+		Assert.True(V(Tangents, -2).Y > 0 && V(Tangents, -2).X < 20, "comes down from the left");
 	}
 
 	[Fact]
@@ -141,7 +153,8 @@ public class GeometryTests
 	{
 		CADConverter C = Load(@"0 CIRCLE 6 DASHED 10 0 20 0 30 0 40 5
 			0 SPLINE 6 DASHED 70 8 71 3 72 8 73 4 74 0 40 0 40 0 40 0 40 0 40 1 40 1 40 1 40 1
-			10 0 20 20 30 0 10 3 20 30 30 0 10 7 20 10 30 0 10 10 20 20 30 0", LTypes);
+			10 0 20 20 30 0 10 3 20 30 30 0 10 7 20 10 30 0 10 10 20 20 30 0
+			0 ARC 6 FINE 10 0 20 0 40 5 50 0 51 180", LTypes);
 		CADCircle Circle = Ent<CADCircle>(C, 0);
 		float Drawn = 0;
 		for (int I = 0; I + 1 < Circle.dottedSingPts.Count; I += 2)
@@ -155,6 +168,15 @@ public class GeometryTests
 		CADSpline Spline = Ent<CADSpline>(C, 1);
 		Assert.True(Spline.dottedSingPts.Count > Spline.polyPoints.Count);
 		Assert.All(Spline.dottedSingPts.Cast<SFPoint>(), P => Assert.InRange(P.Y, 17.1f, 22.9f));
+		// Pieces too long for the dashes are drawn whole, the last one too.
+		CADArc Fine = Ent<CADArc>(C, 2);
+		Assert.Equal(V(Fine, -1), Fine.dottedSingPts[Fine.dottedSingPts.Count - 1]);
+		// A line type given through Lines is the one the line is cut by.
+		CADLine L = new CADLine();
+		L.point1 = new SFPoint(10, 0, 0);
+		L.Lines = C.LinesByName("DASHED");
+		L.Loaded(C);
+		Assert.True(L.dottedSingPts.Count > 2);
 	}
 
 	const string DimStyles = "0 SECTION 2 TABLES 0 TABLE 2 DIMSTYLE 0 DIMSTYLE 2 STANDARD 70 0 41 1.5 0 DIMSTYLE 2 BIG 70 0 41 4 0 ENDTAB";
@@ -184,6 +206,9 @@ public class GeometryTests
 		Assert.Equal(6f, Own.insert.scale.X);
 		Near(-90, Own.insert.angle);
 		Assert.Null(Ent<CADLeader>(C, 3).insert.block);
+		// Walking the arrow leaves the converter's count of inserts as it was.
+		Level.Invoke(C, E => { });
+		Assert.Equal(0, C.inserts);
 	}
 
 	[Fact]
