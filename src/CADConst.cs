@@ -280,7 +280,8 @@ namespace CADImport
 			GraphicsContainer gc = g.BeginContainer();
 			g.TranslateTransform(x, y);
 			g.RotateTransform(rotate);
-			g.DrawString(val,f1, new SolidBrush(cl), new RectangleF(0,0,s.Width,s.Height));
+			using (SolidBrush b = new SolidBrush(cl))
+				g.DrawString(val,f1, b, new RectangleF(0,0,s.Width,s.Height));
 			g.EndContainer(gc);
 		}
 

@@ -538,8 +538,8 @@ namespace CADImport
 				return;
 			}
 
-			sa = sa + (float)(((CADEllipse)sender).angle * 180 / Math.PI) + 12;
-			end_a = end_a + (float)(((CADEllipse)sender).angle * 180 / Math.PI) - 12;
+			sa = sa + (float)(((CADEllipse)sender).angle * 180 / Math.PI);
+			end_a = end_a + (float)(((CADEllipse)sender).angle * 180 / Math.PI);
 
 
 			end_a = end_a - sa;
@@ -606,6 +606,7 @@ namespace CADImport
 				font = new Font(Text.fontName, Text.height);
 			}
 			Result = measureGraphics.MeasureString(Text.text, font, PointF.Empty, measureFormat);
+			font.Dispose();
 			return Result;
 		}
 
@@ -645,11 +646,11 @@ namespace CADImport
 
 				FontStyle fStyle = 0;
 				if (aText.bold)
-					fStyle = FontStyle.Bold;
+					fStyle |= FontStyle.Bold;
 				if (aText.italic)
-					fStyle = FontStyle.Italic;
+					fStyle |= FontStyle.Italic;
 				if (aText.underline)
-					fStyle = FontStyle.Underline;
+					fStyle |= FontStyle.Underline;
 
 				if (aText.winFont)
 				{
@@ -657,13 +658,15 @@ namespace CADImport
 				}
 				else
 				{
-					font = new Font("Arial", HW);
+					font = new Font("Arial", HW, fStyle);
 				}
 
 				if (angle == 0)
-					gr.DrawString(S, font, new SolidBrush(this.pen.Color), APt.X, APt.Y);
+					using (SolidBrush B = new SolidBrush(this.pen.Color))
+						gr.DrawString(S, font, B, APt.X, APt.Y);
 				else
 					CADConst.Draw_String(gr, S, APt.X, APt.Y, -angle, font, this.pen.Color);
+				font.Dispose();
 				draw = d;
 			}
 			catch
@@ -1134,7 +1137,7 @@ namespace CADImport
 				PolyPolyline(poly, lens, lens.Count);
 				poly.Clear();
 			}
-			catch { }
+			catch { poly.Clear(); }
 		}
 
 		private void PolyPolyline(ArrayList a1, ArrayList a2, int cn)
@@ -1533,8 +1536,10 @@ namespace CADImport
 			else
 				g.FillRectangle(Brushes.White, 0, 0, Bmp.Width, Bmp.Height);
 
-			Draw(g, new Rectangle((int)clientRect.left, (int)clientRect.top, (int)clientRect.right, (int)clientRect.bottom));
+			Draw(g, new Rectangle(0, 0, Bmp.Width, Bmp.Height));
 			Bmp.Save(FileName, ImgFormat);
+			g.Dispose();
+			Bmp.Dispose();
 		}
 
 		public void SaveToStream(Stream aSt, ImageFormat ImgFormat)
@@ -1550,8 +1555,10 @@ namespace CADImport
 			else
 				g.FillRectangle(Brushes.White, 0, 0, Bmp.Width, Bmp.Height);
 
-			Draw(g, new Rectangle((int)clientRect.left, (int)clientRect.top, (int)clientRect.right, (int)clientRect.bottom));
+			Draw(g, new Rectangle(0, 0, Bmp.Width, Bmp.Height));
 			Bmp.Save(aSt, ImgFormat);
+			g.Dispose();
+			Bmp.Dispose();
 		}
 		public SFPoint GetCADCoords(float AXScaled, float AYScaled)
 		{
@@ -1636,13 +1643,13 @@ namespace CADImport
 						try
 						{
 							if (pen.Color == color || (pen.Color == CADConst.clNone && color == Color.Black) || (color == CADConst.clNone && pen.Color == defaultColor))
-
+							{
 								vLineWeight = (int)Math.Round(Convert.ToSingle((((string)colorToLineWeight[I]).Substring(vPos + 1)).Trim()) / gr.DpiX);
-
+								vLineWeight = (int)Math.Round(lineWeightScale * vLineWeight);
+							}
 
 						}
 						catch { }
-						vLineWeight = (int)Math.Round(lineWeightScale * vLineWeight);
 
 					}
 				}

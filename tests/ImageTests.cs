@@ -103,6 +103,30 @@ public class ImageTests
 	}
 
 	[Fact]
+	public void ColourLineWeightsWidenOnlyTheirColourOnceAndNativeArcsRunToTheirEnds()
+	{
+		CADImage Img = Load();
+		Img.lineScaled = true;
+		Img.lineWeightScale = 2;
+		// 288 at 96 dpi is 3 pixels, twice that for the scale; green's entry leaves red's alone.
+		Img.ColorToLineWeight.Add("1=288");
+		Img.ColorToLineWeight.Add("3=96");
+		Bitmap Bmp = Draw(Img);
+		Assert.InRange(Rows(Bmp, Red).Count, 5, 7);
+		Assert.InRange(Rows(Bmp, Green).Count, 1, 3);
+		// The upper half of an ellipse about (50,50), drawn natively, reaches the red line at y = 50.
+		Img = new CADImage();
+		Img.Load(Dxf.File(@"0 SECTION 2 ENTITIES 0 ELLIPSE 8 0 62 4 10 50 20 50 30 0 11 20 21 0 31 0 40 0.5 41 0 42 3.14159265
+			0 LINE 8 0 62 1 10 30 20 50 11 70 21 50 0 ENDSEC 0 EOF"));
+		Img.useWinEllipse = true;
+		Bmp = Draw(Img);
+		int Line = Rows(Bmp, Red)[0];
+		List<Point> Arc = Dxf.Pixels(Bmp, Color.FromArgb(0, 255, 255));
+		Assert.Contains(Arc, Q => Q.X < 100 && Q.Y >= Line - 2);
+		Assert.Contains(Arc, Q => Q.X > 100 && Q.Y >= Line - 2);
+	}
+
+	[Fact]
 	public void ProgressSubscriberIsCalledWhileLoading()
 	{
 		CADImage Img = new CADImage();

@@ -277,4 +277,18 @@ public class TextTests
 		FRect Small = Ent(C, 0).Box, Large = Ent(C, 1).Box;
 		Assert.InRange((Large.right - Large.left) / (Small.right - Small.left), 98, 102);
 	}
+
+	[Fact]
+	public void BoldUnderlinedTextIsDrawnWithBothStylesInAnyFont()
+	{
+		// Red bold and underlined, green underlined, blue underlined in the style's shape font.
+		CADImage Img = new CADImage();
+		Img.Load(Dxf.File(@"0 SECTION 2 TABLES 0 TABLE 2 STYLE 0 STYLE 2 STANDARD 70 0 3 txt.shx 0 ENDTAB 0 ENDSEC
+			0 SECTION 2 ENTITIES 0 MTEXT 8 0 62 1 10 0 20 0 40 1 71 1 1 \fArial|b1;\LWide
+			0 MTEXT 8 0 62 3 10 0 20 -3 40 1 71 1 1 \fArial;\LWide 0 MTEXT 8 0 62 5 10 0 20 -6 40 1 71 1 1 \LWide 0 ENDSEC 0 EOF"));
+		Bitmap Bmp = Dxf.Draw(Img, 400, 400);
+		int R = Dxf.Pixels(Bmp, Red).Count, G = Dxf.Pixels(Bmp, Color.FromArgb(0, 255, 0)).Count, B = Dxf.Pixels(Bmp, Color.FromArgb(0, 0, 255)).Count;
+		Assert.True(R > G * 1.2, R + " " + G);
+		Assert.InRange(B, G * 0.9, G * 1.1);
+	}
 }
