@@ -86,7 +86,7 @@ namespace CADImport
 		{
 			string vFont = "";
 			I++;
-			while (I <= vLengthS && !IsSplitter(I))
+			while (I < vLengthS && !IsSplitter(I))
 			{
 				vFont = vFont + S[I];
 				I++;
@@ -114,7 +114,7 @@ namespace CADImport
 			string vColor = "";
 			bool vB = !(S[I - 1] == cnstVertSlash);
 			I++;
-			while (I <= vLengthS && (S[I] != ';'))
+			while (I < vLengthS && (S[I] != ';'))
 			{
 				vColor = vColor + S[I];
 				I++;
@@ -132,12 +132,12 @@ namespace CADImport
 		{
 			I++;
 			textObj.text = "";
-			bool isEnd = S[I] == ';';
-			while (I <= vLengthS && !isEnd)
+			bool isEnd = I < vLengthS && S[I] == ';';
+			while (I < vLengthS && !isEnd)
 			{
 				textObj.text = textObj.text + S[I];
 				I++;
-				isEnd = S[I] == ';';
+				isEnd = I < vLengthS && S[I] == ';';
 			}
 			if (isEnd)
 				textObj.textParse.textPos = CADTextPos.csFraction;
@@ -226,14 +226,14 @@ namespace CADImport
 		{//форматирование букв и символов  Tpi
             string s = "", t = "";
             I += 2;
-            while (I <= vLengthS && (S[I] != ';'))
+            while (I < vLengthS && (S[I] != ';'))
             {
                 s = s + S[I];
                 I++;
             }
-            int I1 = 1;
+            int I1 = 0;
             t = "";
-            while (I1 <= s.Length && (s[I1] != ','))
+            while (I1 < s.Length && (s[I1] != ','))
             {
                 t = t + s[I1];
                 I1++;
@@ -241,7 +241,7 @@ namespace CADImport
             I1 += 2;
 			textObj.textParse.paramPI = 0.99996316f * StringToFloat(t);
 			t = "";
-			while (I1 <= s.Length && (s[I1] != ','))
+			while (I1 < s.Length && (s[I1] != ','))
 			{
 				t = t + s[I1];
 				I1++;
@@ -249,7 +249,7 @@ namespace CADImport
 			I1 += 2;
 			textObj.textParse.paramPL = 0.99996316f * StringToFloat(t);
 			t = "";
-			for (; I1 <= s.Length; I1++)
+			for (; I1 < s.Length; I1++)
 			{
 				if (s[I1] == ',')
 					break;
@@ -263,14 +263,14 @@ namespace CADImport
         {//форматирование букв и символов  PT
             string s = "";
             I += 2;
-            while (I <= vLengthS && (S[I] != ';'))
+            while (I < vLengthS && (S[I] != ';'))
             {
                 s = s + S[I];
                 I++;
             }
             int I1 = s.IndexOf(',');	//Search for ',' symbol
 			if(I1 >-1)
-				s = s.Remove(1,I1);		//and delete it
+				s = s.Remove(I1);		//and delete it with what follows
 
 			textObj.textParse.paramPT = 0.99996316f * StringToFloat(s);
         }
@@ -279,7 +279,7 @@ namespace CADImport
 			//необязательно символом ';'
 			string s = "",t ="";
 			I += 2;
-			while ((I <= vLengthS) && (S[I] != ';'))
+			while ((I < vLengthS) && (S[I] != ';'))
 			{
 				t = t + S[I];
 				I++;
@@ -292,17 +292,17 @@ namespace CADImport
 					(t[I1 + 1] != '8') && (t[I1 + 1] != '9'))
 				{
 					if (t.IndexOf("tz") == -1)
-						s = t.Substring(I1 + 2, t.Length - I1 - 1);
+						s = t.Substring(I1 + 2, t.Length - I1 - 2);
 					else
-						s = t.Substring(I1 + 3, t.Length - I1 - 2);
+						s = t.Substring(I1 + 3, t.Length - I1 - 3);
 				}
 				int I2 = s.IndexOf(',');
 				if (I2 > -1)
 				{
-					s = s.Remove(1, I2);
+					s = s.Remove(I2);
 				}
 				textObj.textParse.paramPT = 0.99996316f * StringToFloat(s);
-				textObj.textParse.paramPL = 0.99996316f * StringToFloat(t);
+				textObj.textParse.paramPL = 0.99996316f * StringToFloat(t.Remove(I1));
 			}
 		}
         private bool PUnicode()
@@ -320,7 +320,7 @@ namespace CADImport
 			else
             {
                 I += 4;
-                textObj.text = textObj.text+Convert.ToChar(0);
+                textObj.text = textObj.text+Convert.ToChar(Convert.ToInt32(s.Substring(1), 16));
                 result = true;
                 vIsChangeLevel = true;
                 ALevelText.Add(ABlock.Count);
@@ -432,7 +432,7 @@ namespace CADImport
 				string s = "";
 				if(i<ABlock.Count)
 					s = ((CADText)ABlock.entities[i]).text;
-				for (int I1 = 1; I1 < s.Length; I1++)
+				for (int I1 = 0; I1 < s.Length; I1++)
 				{
 					if (s[I1] != cnstSpace)
 					{
@@ -470,7 +470,7 @@ namespace CADImport
 							continue;
                         }
                         else
-                            if (I < vLengthS && (S[I + 1] != cnstSlash ))
+                            if (I + 1 < vLengthS && (S[I + 1] != cnstSlash ))
                             {
                               if (!vIsChangeLevel)
                               { 
@@ -535,13 +535,13 @@ namespace CADImport
 					{ 
 						if (textObj.text.Length == 0)
 						{
-							if (S.ToUpper()[I + 1] == 'I')
+							if (I + 1 < vLengthS && S.ToUpper()[I + 1] == 'I')
 								PParagraph();
 							else
 								textObj.text = textObj.text + S[I];
 						}
 						else
-							if (S[I + 1] == 'I')
+							if (I + 1 < vLengthS && S[I + 1] == 'I')
 							{
 								End(ref Res);
 								aS = S;

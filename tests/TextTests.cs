@@ -291,4 +291,19 @@ public class TextTests
 		Assert.True(R > G * 1.2, R + " " + G);
 		Assert.InRange(B, G * 0.9, G * 1.1);
 	}
+
+	[Fact]
+	public void CodesAndCharactersAreReadUpToTheEndOfTheText()
+	{
+		string[] Texts = { @"\pi1,l2,t3;a", @"\pt4,8,12;b", @"\pl3,t5,10;c", @"a\pl3,t5", @"a\fArial", @"a\S1/2", @"a\U+00D8b", "a^", @"a\",
+			@"w{\C1;x~\C3;y\C5;z}v", @"w{\C1;xy~\C3;y\C5;z}v" };
+		CADConverter C = Dxf.Load("0 SECTION 2 ENTITIES " + string.Concat(Texts.Select(T => "0 MTEXT 8 0 10 0 20 0 40 1 71 1 1 " + T + " ")) + "0 ENDSEC 0 EOF");
+		List<CADText>[] P = Enumerable.Range(0, Texts.Length).Select(I => Pieces(Ent(C, I))).ToArray();
+		Assert.Equal(new[] { "a", "b", "c", "a", "a", @"a\S1/2", "aØb", "a^", @"a\" }, P.Take(9).Select(L => string.Concat(L.Select(T => T.text))));
+		// Indents and tab stops: the first value of each list.
+		TextParse A = P[0][0].textParse, B = P[1][0].textParse, L3 = P[2][0].textParse;
+		Assert.All(new[] { A.paramPI - 1, A.paramPL - 2, A.paramPT - 3, B.paramPT - 4, L3.paramPL - 3, L3.paramPT - 5 }, D => Near(0, D));
+		// A piece of one letter and a blank counts as a text as one of two letters does.
+		Assert.Equal(P[10].Last().color, P[9].Last().color);
+	}
 }
