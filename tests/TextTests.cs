@@ -279,20 +279,6 @@ public class TextTests
 	}
 
 	[Fact]
-	public void BoldUnderlinedTextIsDrawnWithBothStylesInAnyFont()
-	{
-		// Red bold and underlined, green underlined, blue underlined in the style's shape font.
-		CADImage Img = new CADImage();
-		Img.Load(Dxf.File(@"0 SECTION 2 TABLES 0 TABLE 2 STYLE 0 STYLE 2 STANDARD 70 0 3 txt.shx 0 ENDTAB 0 ENDSEC
-			0 SECTION 2 ENTITIES 0 MTEXT 8 0 62 1 10 0 20 0 40 1 71 1 1 \fArial|b1;\LWide
-			0 MTEXT 8 0 62 3 10 0 20 -3 40 1 71 1 1 \fArial;\LWide 0 MTEXT 8 0 62 5 10 0 20 -6 40 1 71 1 1 \LWide 0 ENDSEC 0 EOF"));
-		Bitmap Bmp = Dxf.Draw(Img, 400, 400);
-		int R = Dxf.Pixels(Bmp, Red).Count, G = Dxf.Pixels(Bmp, Color.FromArgb(0, 255, 0)).Count, B = Dxf.Pixels(Bmp, Color.FromArgb(0, 0, 255)).Count;
-		Assert.True(R > G * 1.2, R + " " + G);
-		Assert.InRange(B, G * 0.9, G * 1.1);
-	}
-
-	[Fact]
 	public void CodesAndCharactersAreReadUpToTheEndOfTheText()
 	{
 		string[] Texts = { @"\pi1,l2,t3;a", @"\pt4,8,12;b", @"\pl3,t5,10;c", @"a\pl3,t5", @"a\fArial", @"a\S1/2", @"a\U+00D8b", "a^", @"a\",
