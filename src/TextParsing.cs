@@ -143,7 +143,7 @@ namespace CADImport
 				textObj.textParse.textPos = CADTextPos.csFraction;
 			else
 				textObj.text = "\\S" + textObj.text;
-			if (vIsChangeLevel)
+			if (!vIsChangeLevel)
 			{
 				vIsChangeLevel = true;
 				ALevelText.Add(ABlock.Count);
@@ -340,8 +340,11 @@ namespace CADImport
 				I1++;
 			}
 			vTxt = S.Substring(I + 1, I1 - I - 1);
-			if (vTxt.Length > 0)
-				textObj.scale = StringToFloat(vTxt);
+			// A width ending in x is relative to the current one; a width that does not read
+			// (StringToFloat gives -1) leaves it.
+			float W = StringToFloat(vTxt.TrimEnd('x', 'X'));
+			if (W >= 0)
+				textObj.scale = vTxt.TrimEnd('x', 'X').Length < vTxt.Length ? textObj.scale * W : W;
 			I = I1;
 		}
 		private void PMCode()
@@ -417,7 +420,8 @@ namespace CADImport
 				textObj.color = ct.color;
 				textObj.fontName = ct.fontName; ;
 				vSetupLastOptinos = true;
-				textObj.underline = ct.underline;
+				// A fraction's numerator is underlined as its bar, which is not the text's own underline.
+				textObj.underline = ct.underline && ct.textParse.textPos != CADTextPos.csFraction;
 			}
 		}
 		private bool IsLastOnlySpace()

@@ -202,8 +202,13 @@ public class TextTests
 	public void FractionsSplitAtTheSlashAndCaretsMakeSuperAndSubscripts()
 	{
 		CADConverter C = Dxf.Load(@"0 SECTION 2 ENTITIES 0 MTEXT 8 0 10 0 20 0 40 1 71 1
-			1 x~\S12/345;\S2^;\S^2; 0 ENDSEC 0 EOF");
+			1 x~\S12/345;\S2^;\S^2; 0 MTEXT 8 0 10 0 20 0 40 1 71 1 1 x{\H0.7x;\S1/2;}y 0 ENDSEC 0 EOF");
 		List<CADText> P = Pieces(Ent(C, 0));
+		// A stacked fraction in braces: the text after the braces is back at the height before them.
+		CADText Y = Pieces(Ent(C, 1)).Last();
+		Assert.Equal("y", Y.text);
+		Assert.Equal(1f, Y.height);
+		Assert.False(Y.underline);
 		Assert.Equal(new[] { "x ", "12", "345", "2", "2" }, P.Select(T => T.text));
 		Assert.Equal(new[] { CADTextPos.csNone, CADTextPos.csFraction, CADTextPos.csNone, CADTextPos.csHiWord, CADTextPos.csLowWord },
 			P.Select(T => T.textParse.textPos).ToArray());
