@@ -342,9 +342,10 @@ namespace CADImport
 			vTxt = S.Substring(I + 1, I1 - I - 1);
 			// A width ending in x is relative to the current one; a width that does not read
 			// (StringToFloat gives -1) leaves it.
-			float W = StringToFloat(vTxt.TrimEnd('x', 'X'));
+			string vNum = vTxt.TrimEnd('x', 'X');
+			float W = StringToFloat(vNum);
 			if (W >= 0)
-				textObj.scale = vTxt.TrimEnd('x', 'X').Length < vTxt.Length ? textObj.scale * W : W;
+				textObj.scale = vNum.Length < vTxt.Length ? textObj.scale * W : W;
 			I = I1;
 		}
 		private void PMCode()
