@@ -178,70 +178,68 @@ namespace CADImport
         {
             SFPoint PSingPt = new SFPoint();
 
-            float num = Pt2.X - Pt1.X;
-            float num2 = Pt2.Y - Pt1.Y;
-            float num3 = Pt2.Z - Pt1.Z;
-            float num4 = (float)(Math.Sqrt((double)(num * num + num2 * num2 + num3 * num3)) / scale);
+            float DX = Pt2.X - Pt1.X;
+            float DY = Pt2.Y - Pt1.Y;
+            float DZ = Pt2.Z - Pt1.Z;
+            float Len = (float)(Math.Sqrt(DX * DX + DY * DY + DZ * DZ) / scale);
             patternLength = 0.0F;
             for (int i = 0; i < ticks.Count; i++)
             {
                 patternLength += Math.Abs((float)ticks[i]);
             }
-            if (num4 == 0.0F || num4 / patternLength > CADConst.iMaxNumDottedLines)
+            if (Len == 0.0F || Len / patternLength > CADConst.iMaxNumDottedLines)
             {
-                if (num4 == 0.0F)
+                if (Len == 0.0F)
                 {
                     Pt2 = Pt1;
                 }
-                PSingPt = new SFPoint();
                 PSingPt = Pt1;
                 DottedSingPts.Add(PSingPt);
-                PSingPt = new SFPoint();
                 PSingPt = Pt2;
                 DottedSingPts.Add(PSingPt);
                 return;
             }
             float Cur = 0.0F;
             index = -1;
-            bool flag = true;
+            bool First = true;
             int counterPatterns = 0;
-            int num5 = SGFloor(num4 / patternLength);
-            float num6 = ((float)ticks[0] + (num4 - num5 * patternLength)) / 2.0F;
-            if (num5 == 0)
+            int PatternCount = SGFloor(Len / patternLength);
+            float EndDash = ((float)ticks[0] + (Len - PatternCount * patternLength)) / 2.0F;
+            if (PatternCount == 0)
             {
-                num6 = num4;
+                EndDash = Len;
             }
-            AddPt(Pt1, DottedSingPts, ref PSingPt, num, num2, num3, ref counterPatterns, Cur, num4);
+            AddPt(Pt1, DottedSingPts, ref PSingPt, DX, DY, DZ, ref counterPatterns, Cur, Len);
             for (; ; )
             {
-                if ((flag || counterPatterns == num5) && index != -1)
+                if ((First || counterPatterns == PatternCount) && index != -1)
                 {
                     if ((float)ticks[0] == 0.0F)
                     {
-                        AddPt(Pt1, DottedSingPts, ref PSingPt, num, num2, num3, ref counterPatterns, Cur, num4);
-                        if (counterPatterns == num5 || num5 == 1)
+                        AddPt(Pt1, DottedSingPts, ref PSingPt, DX, DY, DZ, ref counterPatterns, Cur, Len);
+                        if (counterPatterns == PatternCount || PatternCount == 1)
                         {
-                            Cur = num4;
-                            AddPt(Pt1, DottedSingPts, ref PSingPt, num, num2, num3, ref counterPatterns, Cur, num4);
-                            AddPt(Pt1, DottedSingPts, ref PSingPt, num, num2, num3, ref counterPatterns, Cur, num4);
+                            Cur = Len;
+                            AddPt(Pt1, DottedSingPts, ref PSingPt, DX, DY, DZ, ref counterPatterns, Cur, Len);
+                            AddPt(Pt1, DottedSingPts, ref PSingPt, DX, DY, DZ, ref counterPatterns, Cur, Len);
                             break;
                         }
                         counterPatterns++;
                         Cur += Math.Abs((float)ticks[index]);
                     }
-                    Cur += num6;
-                    flag = false;
+                    Cur += EndDash;
+                    First = false;
                 }
                 else
                 {
                     Cur += Math.Abs((float)ticks[index]);
                 }
-                if (Cur > num4)
+                if (Cur > Len)
                 {
-                    Cur = num4;
+                    Cur = Len;
                 }
-                AddPt(Pt1, DottedSingPts, ref PSingPt, num, num2, num3, ref counterPatterns, Cur, num4);
-                if (Math.Abs(Cur - num4) < CADConst.accuracy)
+                AddPt(Pt1, DottedSingPts, ref PSingPt, DX, DY, DZ, ref counterPatterns, Cur, Len);
+                if (Math.Abs(Cur - Len) < CADConst.accuracy)
                 {
                     break;
                 }
@@ -250,7 +248,7 @@ namespace CADImport
 
         private int SGFloor(float AValue)
         {
-            int result = (int)Math.Round((double)AValue);
+            int result = (int)Math.Round(AValue);
             if (result > AValue)
             {
                 result--;
@@ -286,125 +284,123 @@ namespace CADImport
             {
                 patternLength += Math.Abs((float)ticks[i]);
             }
-            float num = Pt2.X - Pt1.X;
-            float num2 = Pt2.Y - Pt1.Y;
-            float num3 = (float)(Math.Sqrt((double)(num * num + num2 * num2)) / scale);
-            if (Math.Abs(num3) < 0.0001F || num3 / patternLength > CADConst.iMaxNumDottedLines)
+            float DX = Pt2.X - Pt1.X;
+            float DY = Pt2.Y - Pt1.Y;
+            float Len = (float)(Math.Sqrt(DX * DX + DY * DY) / scale);
+            if (Math.Abs(Len) < 0.0001F || Len / patternLength > CADConst.iMaxNumDottedLines)
             {
-                if (num3 == 0.0F)
+                if (Len == 0.0F)
                 {
                     Pt2 = Pt1;
                 }
-                PSingPt = new SFPoint();
                 PSingPt = Pt1;
                 DottedSingPts.Add(PSingPt);
-                PSingPt = new SFPoint();
                 PSingPt = Pt2;
                 DottedSingPts.Add(PSingPt);
                 return;
             }
-            float num5;
+            float LineAngle;
             if (Pt1.X != Pt2.X)
             {
-                num5 = (float)Math.Atan((double)((Pt2.Y - Pt1.Y) / (Pt2.X - Pt1.X)));
+                LineAngle = (float)Math.Atan((Pt2.Y - Pt1.Y) / (Pt2.X - Pt1.X));
             }
             else
             {
-                num5 = 1.5707963267948966F;
+                LineAngle = 1.5707963267948966F;
             }
-            float num4;
-            int num6;
+            float BaseDist;
+            int PatternCount;
             if (Math.Abs(BasePt.Y - Pt1.Y) < CADConst.accuracy && Math.Abs(BasePt.Y - Pt2.Y) < CADConst.accuracy)
             {
                 if (Pt1.X < Pt2.X)
                 {
-                    num4 = (float)(Math.Sqrt(Math.Pow((double)(Pt1.X - BasePt.X), 2.0) + Math.Pow((double)(Pt1.Y - BasePt.Y), 2.0)) / scale);
+                    BaseDist = (float)(Math.Sqrt(Math.Pow(Pt1.X - BasePt.X, 2.0) + Math.Pow(Pt1.Y - BasePt.Y, 2.0)) / scale);
                 }
                 else
                 {
-                    num4 = (float)(Math.Sqrt(Math.Pow((double)(Pt2.X - BasePt.X), 2.0) + Math.Pow((double)(Pt2.Y - BasePt.Y), 2.0)) / scale);
+                    BaseDist = (float)(Math.Sqrt(Math.Pow(Pt2.X - BasePt.X, 2.0) + Math.Pow(Pt2.Y - BasePt.Y, 2.0)) / scale);
                 }
                 if (BasePt.X > Pt1.X || BasePt.X > Pt2.X)
                 {
-                    num6 = SGFloor(num4 / patternLength) + 1;
-                    BasePt.X -= patternLength * (float)num6;
+                    PatternCount = SGFloor(BaseDist / patternLength) + 1;
+                    BasePt.X -= patternLength * PatternCount;
                 }
                 else
                 {
-                    num6 = SGFloor(num4 / patternLength);
-                    BasePt.X += patternLength * (float)num6;
+                    PatternCount = SGFloor(BaseDist / patternLength);
+                    BasePt.X += patternLength * PatternCount;
                 }
             }
             else
             {
                 if (Pt1.Y < Pt2.Y)
                 {
-                    num4 = (float)(Math.Sqrt(Math.Pow((double)(Pt1.X - BasePt.X), 2.0) + Math.Pow((double)(Pt1.Y - BasePt.Y), 2.0)) / scale);
+                    BaseDist = (float)(Math.Sqrt(Math.Pow(Pt1.X - BasePt.X, 2.0) + Math.Pow(Pt1.Y - BasePt.Y, 2.0)) / scale);
                 }
                 else
                 {
-                    num4 = (float)(Math.Sqrt(Math.Pow((double)(Pt2.X - BasePt.X), 2.0) + Math.Pow((double)(Pt2.Y - BasePt.Y), 2.0)) / scale);
+                    BaseDist = (float)(Math.Sqrt(Math.Pow(Pt2.X - BasePt.X, 2.0) + Math.Pow(Pt2.Y - BasePt.Y, 2.0)) / scale);
                 }
                 if (BasePt.Y > Pt1.Y || BasePt.Y > Pt2.Y)
                 {
-                    num6 = SGFloor(num4 / patternLength) + 1;
-                    if (Math.Abs(num5 - 1.5707963267948966) > CADConst.accuracy)
+                    PatternCount = SGFloor(BaseDist / patternLength) + 1;
+                    if (Math.Abs(LineAngle - 1.5707963267948966) > CADConst.accuracy)
                     {
-                        if (Math.Tan((double)num5) >= 0.0)
+                        if (Math.Tan(LineAngle) >= 0.0)
                         {
-                            BasePt.X -= (float)(patternLength * num6 * Math.Cos((double)num5));
-                            BasePt.Y -= (float)(patternLength * num6 * Math.Sin((double)num5));
+                            BasePt.X -= (float)(patternLength * PatternCount * Math.Cos(LineAngle));
+                            BasePt.Y -= (float)(patternLength * PatternCount * Math.Sin(LineAngle));
                         }
                         else
                         {
-                            BasePt.X += (float)(patternLength * num6 * Math.Cos((double)num5));
-                            BasePt.Y += (float)(patternLength * num6 * Math.Sin((double)num5));
+                            BasePt.X += (float)(patternLength * PatternCount * Math.Cos(LineAngle));
+                            BasePt.Y += (float)(patternLength * PatternCount * Math.Sin(LineAngle));
                         }
                     }
                     else
                     {
-                        BasePt.Y -= patternLength * (float)num6;
+                        BasePt.Y -= patternLength * PatternCount;
                     }
                 }
                 else
                 {
-                    num6 = SGFloor(num4 / patternLength);
-                    if (Math.Abs(num5 - 1.5707963267948966) > CADConst.accuracy)
+                    PatternCount = SGFloor(BaseDist / patternLength);
+                    if (Math.Abs(LineAngle - 1.5707963267948966) > CADConst.accuracy)
                     {
-                        if (Math.Tan((double)num5) >= 0.0)
+                        if (Math.Tan(LineAngle) >= 0.0)
                         {
-                            BasePt.X += (float)(patternLength * num6 * Math.Cos((double)num5));
-                            BasePt.Y += (float)(patternLength * num6 * Math.Sin((double)num5));
+                            BasePt.X += (float)(patternLength * PatternCount * Math.Cos(LineAngle));
+                            BasePt.Y += (float)(patternLength * PatternCount * Math.Sin(LineAngle));
                         }
                         else
                         {
-                            BasePt.X -= (float)(patternLength * num6 * Math.Cos((double)num5));
-                            BasePt.Y -= (float)(patternLength * num6 * Math.Sin((double)num5));
+                            BasePt.X -= (float)(patternLength * PatternCount * Math.Cos(LineAngle));
+                            BasePt.Y -= (float)(patternLength * PatternCount * Math.Sin(LineAngle));
                         }
                     }
                     else
                     {
-                        BasePt.Y += patternLength * (float)num6;
+                        BasePt.Y += patternLength * PatternCount;
                     }
                 }
             }
 
-            num4 = (float)(Math.Sqrt(Math.Pow((double)(Pt1.X - BasePt.X), 2.0) + Math.Pow((double)(Pt1.Y - BasePt.Y), 2.0)) / scale);
-            float num7 = (float)(Math.Sqrt(Math.Pow((double)(Pt2.X - BasePt.X), 2.0) + Math.Pow((double)(Pt2.Y - BasePt.Y), 2.0)) / scale);
-            if (num4 > num7)
+            BaseDist = (float)(Math.Sqrt(Math.Pow(Pt1.X - BasePt.X, 2.0) + Math.Pow(Pt1.Y - BasePt.Y, 2.0)) / scale);
+            float BaseDist2 = (float)(Math.Sqrt(Math.Pow(Pt2.X - BasePt.X, 2.0) + Math.Pow(Pt2.Y - BasePt.Y, 2.0)) / scale);
+            if (BaseDist > BaseDist2)
             {
-                num4 = num7;
-                SFPoint sfpoint = Pt1;
+                BaseDist = BaseDist2;
+                SFPoint SwapPt = Pt1;
                 Pt1 = Pt2;
-                Pt2 = sfpoint;
-                num = Pt2.X - Pt1.X;
-                num2 = Pt2.Y - Pt1.Y;
+                Pt2 = SwapPt;
+                DX = Pt2.X - Pt1.X;
+                DY = Pt2.Y - Pt1.Y;
             }
-            float num8 = 0.0F;
-            if (patternLength != num4)
+            float Cur = 0.0F;
+            if (patternLength != BaseDist)
             {
                 int i = -1;
-                float num9 = 0.0F;
+                float TickSum = 0.0F;
                 do
                 {
                     i++;
@@ -412,72 +408,72 @@ namespace CADImport
                     {
                         return;
                     }
-                    num9 += Math.Abs((float)ticks[i]);
+                    TickSum += Math.Abs((float)ticks[i]);
                 }
-                while ((double)num9 < (double)num4);
+                while ((double)TickSum < (double)BaseDist);
                 if ((float)ticks[i] >= 0.0F)
                 {
-                    AddPt2(ref PSingPt, DottedSingPts, Pt1, num, num2, num8, num3);
+                    AddPt2(ref PSingPt, DottedSingPts, Pt1, DX, DY, Cur, Len);
                 }
-                num8 = num9 - num4;
-                if (num8 >= num3)
+                Cur = TickSum - BaseDist;
+                if (Cur >= Len)
                 {
-                    num8 = num3;
+                    Cur = Len;
                     if ((float)ticks[i] >= 0.0F)
                     {
-                        AddPt2(ref PSingPt, DottedSingPts, Pt1, num, num2, num8, num3);
+                        AddPt2(ref PSingPt, DottedSingPts, Pt1, DX, DY, Cur, Len);
                     }
                     return;
                 }
                 if (i != ticks.Count - 1 && (float)ticks[i] * (float)ticks[i + 1] <= 0.0F || i == ticks.Count - 1 && (float)ticks[i] * (float)ticks[0] <= 0.0F)
                 {
-                    AddPt2(ref PSingPt, DottedSingPts, Pt1, num, num2, num8, num3);
+                    AddPt2(ref PSingPt, DottedSingPts, Pt1, DX, DY, Cur, Len);
                 }
                 for (i++; i < ticks.Count; i++)
                 {
-                    num8 += Math.Abs((float)ticks[i]);
-                    if (num8 >= num3)
+                    Cur += Math.Abs((float)ticks[i]);
+                    if (Cur >= Len)
                     {
-                        num8 = num3;
+                        Cur = Len;
                         if ((float)ticks[i] >= 0.0F)
                         {
-                            AddPt2(ref PSingPt, DottedSingPts, Pt1, num, num2, num8, num3);
+                            AddPt2(ref PSingPt, DottedSingPts, Pt1, DX, DY, Cur, Len);
                         }
                         return;
                     }
                     if (i != ticks.Count - 1 && (float)ticks[i] * (float)ticks[i + 1] <= 0.0F || i == ticks.Count - 1 && (float)ticks[i] * (float)ticks[0] <= 0.0F)
                     {
-                        AddPt2(ref PSingPt, DottedSingPts, Pt1, num, num2, num8, num3);
+                        AddPt2(ref PSingPt, DottedSingPts, Pt1, DX, DY, Cur, Len);
                     }
                 }
             }
             else if ((float)ticks[0] >= 0.0F)
             {
-                AddPt2(ref PSingPt, DottedSingPts, Pt1, num, num2, num8, num3);
+                AddPt2(ref PSingPt, DottedSingPts, Pt1, DX, DY, Cur, Len);
             }
             index = 0;
             do
             {
-                num8 += Math.Abs((float)ticks[index]);
-                if (Math.Abs(num8 - num3) < CADConst.accuracy || num8 > num3)
+                Cur += Math.Abs((float)ticks[index]);
+                if (Math.Abs(Cur - Len) < CADConst.accuracy || Cur > Len)
                 {
-                    num8 = num3;
+                    Cur = Len;
                     if ((float)ticks[index] >= 0.0F)
                     {
-                        AddPt2(ref PSingPt, DottedSingPts, Pt1, num, num2, num8, num3);
+                        AddPt2(ref PSingPt, DottedSingPts, Pt1, DX, DY, Cur, Len);
                     }
                     break;
                 }
                 if (index != ticks.Count - 1 && (float)ticks[index] * (float)ticks[index + 1] <= 0.0F || index == ticks.Count - 1 && (float)ticks[index] * (float)ticks[0] <= 0.0F)
                 {
-                    AddPt2(ref PSingPt, DottedSingPts, Pt1, num, num2, num8, num3);
+                    AddPt2(ref PSingPt, DottedSingPts, Pt1, DX, DY, Cur, Len);
                 }
                 else
                 {
                     IncFIndex();
                 }
             }
-            while (Math.Abs(num8 - num3) >= CADConst.accuracy);
+            while (Math.Abs(Cur - Len) >= CADConst.accuracy);
         }
 
         private void AddPoly(ArrayList SingPts, ArrayList DottedSingPts, bool Close)
@@ -492,11 +488,11 @@ namespace CADImport
             }
             for (int i = 0; i < SingPts.Count - 1; i++)
             {
-                SFPoint sfpoint = (SFPoint)SingPts[i];
-                SFPoint sfpoint2 = (SFPoint)SingPts[i + 1];
-                if (i == 0 || sfpoint.X != sfpoint2.X || sfpoint.Y != sfpoint2.Y || sfpoint.Z != sfpoint2.Z)
+                SFPoint Pt1 = (SFPoint)SingPts[i];
+                SFPoint Pt2 = (SFPoint)SingPts[i + 1];
+                if (i == 0 || Pt1.X != Pt2.X || Pt1.Y != Pt2.Y || Pt1.Z != Pt2.Z)
                 {
-                    AddLine(sfpoint, sfpoint2, DottedSingPts);
+                    AddLine(Pt1, Pt2, DottedSingPts);
                 }
             }
         }
@@ -525,7 +521,7 @@ namespace CADImport
         private void AddCurve(ArrayList SingPts, ArrayList DottedSingPts, bool Close)
         {
             SFPoint PSingPt = new SFPoint();
-            bool flag = false;
+            bool DrawSolid = false;
 
             patternLength = 0.0F;
             for (int i = 0; i < ticks.Count; i++)
@@ -540,41 +536,39 @@ namespace CADImport
                 PSingPt.Z = ((SFPoint)SingPts[0]).Z;
                 SingPts.Add(PSingPt);
             }
-            float num = 0.0F;
-            ArrayList array = new ArrayList();
+            float TotalLen = 0.0F;
+            ArrayList SegmentLens = new ArrayList();
             try
             {
-                SFPoint sfpoint = (SFPoint)SingPts[SingPts.Count - 1];
+                SFPoint Pt = (SFPoint)SingPts[SingPts.Count - 1];
                 for (int i = SingPts.Count - 2; i != -1; i--)
                 {
-                    SFPoint sfpoint2 = (SFPoint)SingPts[i];
-                    if (sfpoint.X == sfpoint2.X && sfpoint.Y == sfpoint2.Y && sfpoint.Z == sfpoint2.Z)
+                    SFPoint PrevPt = (SFPoint)SingPts[i];
+                    if (Pt.X == PrevPt.X && Pt.Y == PrevPt.Y && Pt.Z == PrevPt.Z)
                     {
                         SingPts.RemoveAt(i);
                     }
                     else
                     {
-                        float num2 = (float)(Math.Sqrt((double)((sfpoint2.X - sfpoint.X) * (sfpoint2.X - sfpoint.X) + (sfpoint2.Y - sfpoint.Y) * (sfpoint2.Y - sfpoint.Y) + (sfpoint2.Z - sfpoint.Z) * (sfpoint2.Z - sfpoint.Z))) / scale);
-                        array.Add(num2);
-                        num += num2;
-                        sfpoint = (SFPoint)SingPts[i];
-                        if (num2 / patternLength > CADConst.iMaxNumDottedLines)
+                        float SegmentLen = (float)(Math.Sqrt((PrevPt.X - Pt.X) * (PrevPt.X - Pt.X) + (PrevPt.Y - Pt.Y) * (PrevPt.Y - Pt.Y) + (PrevPt.Z - Pt.Z) * (PrevPt.Z - Pt.Z)) / scale);
+                        SegmentLens.Add(SegmentLen);
+                        TotalLen += SegmentLen;
+                        Pt = (SFPoint)SingPts[i];
+                        if (SegmentLen / patternLength > CADConst.iMaxNumDottedLines)
                         {
-                            flag = true;
+                            DrawSolid = true;
                         }
                     }
                 }
 
                 if (SingPts.Count < 2)
                 {
-                    PSingPt = new SFPoint();
                     PSingPt = (SFPoint)SingPts[0];
                     DottedSingPts.Add(PSingPt);
-                    PSingPt = new SFPoint();
                     PSingPt = (SFPoint)SingPts[0];
                     DottedSingPts.Add(PSingPt);
                 }
-                else if (flag)
+                else if (DrawSolid)
                 {
                     for (int i = 0; i < SingPts.Count; i++)
                     {
@@ -589,100 +583,100 @@ namespace CADImport
                 }
                 else
                 {
-                    int num3 = SGFloor(num / patternLength);
-                    float num4 = ((float)ticks[0] + (num - (float)num3 * patternLength)) / 2.0F;
+                    int PatternCount = SGFloor(TotalLen / patternLength);
+                    float EndDash = ((float)ticks[0] + (TotalLen - PatternCount * patternLength)) / 2.0F;
                     index = -1;
                     int counterPatterns = 0;
                     int i = 0;
-                    sfpoint = (SFPoint)SingPts[i];
-                    SFPoint sfpoint3 = (SFPoint)SingPts[i + 1];
-                    float num2 = (float)array[array.Count - 1 - i];
-                    float num5 = sfpoint.X;
-                    float num6 = sfpoint3.X;
-                    float num7 = sfpoint.Y;
-                    float num8 = sfpoint3.Y;
-                    float num9 = sfpoint.Z;
-                    float num10 = sfpoint3.Z;
-                    float num11 = num6 - num5;
-                    float num12 = num8 - num7;
-                    float num13 = num10 - num9;
-                    float num14 = 0.0F;
-                    float num15 = 0.0F;
-                    bool flag2 = true;
-                    bool flag3 = true;
-                    AddPt3(0.0F, num2, true,
-                        ref PSingPt, ref counterPatterns, DottedSingPts, num5, num7, num9, num11, num12, num13);
+                    Pt = (SFPoint)SingPts[i];
+                    SFPoint NextPt = (SFPoint)SingPts[i + 1];
+                    float SegmentLen = (float)SegmentLens[SegmentLens.Count - 1 - i];
+                    float X1 = Pt.X;
+                    float X2 = NextPt.X;
+                    float Y1 = Pt.Y;
+                    float Y2 = NextPt.Y;
+                    float Z1 = Pt.Z;
+                    float Z2 = NextPt.Z;
+                    float DX = X2 - X1;
+                    float DY = Y2 - Y1;
+                    float DZ = Z2 - Z1;
+                    float Cur = 0.0F;
+                    float DoneLen = 0.0F;
+                    bool First = true;
+                    bool AddTick = true;
+                    AddPt3(0.0F, SegmentLen, true,
+                        ref PSingPt, ref counterPatterns, DottedSingPts, X1, Y1, Z1, DX, DY, DZ);
                     while (true)
                     {
-                        if (flag3)
+                        if (AddTick)
                         {
-                            if (flag2 || counterPatterns == num3)
+                            if (First || counterPatterns == PatternCount)
                             {
                                 if ((float)ticks[0] == 0.0F)
                                 {
-                                    AddPt3(num14, num2, true, ref PSingPt, ref counterPatterns, DottedSingPts,
-                                        num5, num7, num9, num11, num12, num13);
-                                    if (counterPatterns == num3 || num3 == 1)
+                                    AddPt3(Cur, SegmentLen, true, ref PSingPt, ref counterPatterns, DottedSingPts,
+                                        X1, Y1, Z1, DX, DY, DZ);
+                                    if (counterPatterns == PatternCount || PatternCount == 1)
                                     {
-                                        sfpoint3 = (SFPoint)SingPts[SingPts.Count - 1];
-                                        num5 = sfpoint3.X;
-                                        num7 = sfpoint3.Y;
-                                        num9 = sfpoint3.Z;
-                                        AddPt3(0.0F, num2, false, ref PSingPt, ref counterPatterns,
-                                            DottedSingPts, num5, num7, num9, num11, num12,
-                                            num13);
-                                        AddPt3(0.0F, num2, false, ref PSingPt, ref counterPatterns, DottedSingPts,
-                                            num5, num7, num9, num11, num12, num13);
+                                        NextPt = (SFPoint)SingPts[SingPts.Count - 1];
+                                        X1 = NextPt.X;
+                                        Y1 = NextPt.Y;
+                                        Z1 = NextPt.Z;
+                                        AddPt3(0.0F, SegmentLen, false, ref PSingPt, ref counterPatterns,
+                                            DottedSingPts, X1, Y1, Z1, DX, DY,
+                                            DZ);
+                                        AddPt3(0.0F, SegmentLen, false, ref PSingPt, ref counterPatterns, DottedSingPts,
+                                            X1, Y1, Z1, DX, DY, DZ);
                                         return;
                                     }
                                     counterPatterns++;
-                                    num14 += Math.Abs((float)ticks[index]);
+                                    Cur += Math.Abs((float)ticks[index]);
                                 }
-                                num14 += num4;
-                                flag2 = false;
+                                Cur += EndDash;
+                                First = false;
                             }
                             else
                             {
-                                num14 += Math.Abs((float)ticks[index]);
+                                Cur += Math.Abs((float)ticks[index]);
                             }
                         }
-                        if (num14 < num2)
+                        if (Cur < SegmentLen)
                         {
-                            AddPt3(num14, num2, true, ref PSingPt, ref counterPatterns, DottedSingPts,
-                                num5, num7, num9, num11, num12, num13);
-                            flag3 = true;
+                            AddPt3(Cur, SegmentLen, true, ref PSingPt, ref counterPatterns, DottedSingPts,
+                                X1, Y1, Z1, DX, DY, DZ);
+                            AddTick = true;
                         }
                         else
                         {
-                            if (flag2 || index % 2 == 0)
+                            if (First || index % 2 == 0)
                             {
-                                AddPt3(num2, num2, false, ref PSingPt, ref counterPatterns,
-                                    DottedSingPts, num5, num7,
-                                    num9, num11, num12, num13);
-                                AddPt3(num2, num2, false, ref PSingPt,
-                                    ref counterPatterns, DottedSingPts, num5, num7,
-                                    num9, num11, num12, num13);
+                                AddPt3(SegmentLen, SegmentLen, false, ref PSingPt, ref counterPatterns,
+                                    DottedSingPts, X1, Y1,
+                                    Z1, DX, DY, DZ);
+                                AddPt3(SegmentLen, SegmentLen, false, ref PSingPt,
+                                    ref counterPatterns, DottedSingPts, X1, Y1,
+                                    Z1, DX, DY, DZ);
                             }
-                            num15 += num2;
-                            if (Math.Abs(num15 - num) < CADConst.accuracy)
+                            DoneLen += SegmentLen;
+                            if (Math.Abs(DoneLen - TotalLen) < CADConst.accuracy)
                             {
                                 break;
                             }
-                            num14 -= num2;
+                            Cur -= SegmentLen;
                             i++;
-                            sfpoint = (SFPoint)SingPts[i];
-                            sfpoint3 = (SFPoint)SingPts[i + 1];
-                            num2 = (float)array[array.Count - 1 - i];
-                            num5 = sfpoint.X;
-                            num6 = sfpoint3.X;
-                            num7 = sfpoint.Y;
-                            num8 = sfpoint3.Y;
-                            num9 = sfpoint.Z;
-                            num10 = sfpoint3.Z;
-                            num11 = num6 - num5;
-                            num12 = num8 - num7;
-                            num13 = num10 - num9;
-                            flag3 = false;
+                            Pt = (SFPoint)SingPts[i];
+                            NextPt = (SFPoint)SingPts[i + 1];
+                            SegmentLen = (float)SegmentLens[SegmentLens.Count - 1 - i];
+                            X1 = Pt.X;
+                            X2 = NextPt.X;
+                            Y1 = Pt.Y;
+                            Y2 = NextPt.Y;
+                            Z1 = Pt.Z;
+                            Z2 = NextPt.Z;
+                            DX = X2 - X1;
+                            DY = Y2 - Y1;
+                            DZ = Z2 - Z1;
+                            AddTick = false;
                         }
                     }
                 }
