@@ -33,10 +33,10 @@ public class CADHatch : CADPenLine {
     curType = null;
   }
   public override void ReadProperty(CADConverter AConverter) {
-    var arr = default(ArrayList);
-    var h = default(sgHElem);
-    var num = 0;
-    var num2 = 0;
+    var path = default(ArrayList);
+    var elem = default(sgHElem);
+    var lastIndex = 0;
+    var lastElemIndex = 0;
     base.ReadProperty(AConverter);
     switch (AConverter.code) {
       case 470:
@@ -61,9 +61,9 @@ public class CADHatch : CADPenLine {
         break;
       case 72: {
         if (curType == null) {
-          arr = [];
-          polylines.Add(arr);
-          curType = arr;
+          path = [];
+          polylines.Add(path);
+          curType = path;
           hatchType = CADHatchType.htNone;
         }
         switch (AConverter.IntValue) {
@@ -78,13 +78,13 @@ public class CADHatch : CADPenLine {
             break;
           case 4: {
             hatchType = CADHatchType.htSpline;
-            h = new sgHElem {
+            elem = new sgHElem {
               entity = new CADSpline(),
               hatchType = CADHatchType.htSpline,
               bulge = 0f
             };
-            num = CADConst.Last(polylines);
-            ((ArrayList)polylines[num]).Add(h);
+            lastIndex = CADConst.Last(polylines);
+            ((ArrayList)polylines[lastIndex]).Add(elem);
             break;
           }
         }
@@ -92,42 +92,42 @@ public class CADHatch : CADPenLine {
       }
       case 11: {
         if (hatchType == CADHatchType.htPolyline) {
-          h = new sgHElem {
+          elem = new sgHElem {
             hatchType = hatchType,
             bulge = 0f,
             outerMost = outerMost
           };
-          num = CADConst.Last(polylines);
+          lastIndex = CADConst.Last(polylines);
           if (polylines.Count > 0) {
-            ((ArrayList)polylines[num]).Add(h);
-            num2 = CADConst.Last((ArrayList)polylines[num]);
-            if (num2 >= 0)
-              ((sgHElem)((ArrayList)polylines[num])[num2]).X = AConverter.FloatValue;
+            ((ArrayList)polylines[lastIndex]).Add(elem);
+            lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+            if (lastElemIndex >= 0)
+              ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).X = AConverter.FloatValue;
           }
         }
         if (hatchType == CADHatchType.htEllipse) {
-          num = CADConst.Last(polylines);
-          if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
-            num2 = CADConst.Last((ArrayList)polylines[num]);
-            ((sgHElem)((ArrayList)polylines[num])[num2]).X1 = AConverter.FloatValue;
+          lastIndex = CADConst.Last(polylines);
+          if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
+            lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+            ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).X1 = AConverter.FloatValue;
           }
         }
         break;
       }
       case 21: {
         if (hatchType == CADHatchType.htPolyline) {
-          num = CADConst.Last(polylines);
-          if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
-            num2 = CADConst.Last((ArrayList)polylines[num]);
-            ((sgHElem)((ArrayList)polylines[num])[num2]).Y = AConverter.FloatValue;
+          lastIndex = CADConst.Last(polylines);
+          if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
+            lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+            ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).Y = AConverter.FloatValue;
           }
           hatchType = CADHatchType.htStop;
         }
         if (hatchType == CADHatchType.htEllipse) {
-          num = CADConst.Last(polylines);
-          if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
-            num2 = CADConst.Last((ArrayList)polylines[num]);
-            ((sgHElem)((ArrayList)polylines[num])[num2]).Y1 = AConverter.FloatValue;
+          lastIndex = CADConst.Last(polylines);
+          if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
+            lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+            ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).Y1 = AConverter.FloatValue;
           }
         }
         break;
@@ -136,42 +136,42 @@ public class CADHatch : CADPenLine {
         hatchName = AConverter.fValue;
         break;
       case 42: {
-        num = CADConst.Last(polylines);
-        if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
-          num2 = CADConst.Last((ArrayList)polylines[num]);
-          ((sgHElem)((ArrayList)polylines[num])[num2]).bulge = AConverter.FloatValue;
+        lastIndex = CADConst.Last(polylines);
+        if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
+          lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+          ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).bulge = AConverter.FloatValue;
         }
         break;
       }
       case 40: {
-        num = CADConst.Last(polylines);
-        if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
-          num2 = CADConst.Last((ArrayList)polylines[num]);
-          ((sgHElem)((ArrayList)polylines[num])[num2]).radius = AConverter.FloatValue;
+        lastIndex = CADConst.Last(polylines);
+        if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
+          lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+          ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).radius = AConverter.FloatValue;
         }
         break;
       }
       case 50: {
-        num = CADConst.Last(polylines);
-        if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
-          num2 = CADConst.Last((ArrayList)polylines[num]);
-          ((sgHElem)((ArrayList)polylines[num])[num2]).startAngle = AConverter.FloatValue;
+        lastIndex = CADConst.Last(polylines);
+        if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
+          lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+          ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).startAngle = AConverter.FloatValue;
         }
         break;
       }
       case 51: {
-        num = CADConst.Last(polylines);
-        if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
-          num2 = CADConst.Last((ArrayList)polylines[num]);
-          ((sgHElem)((ArrayList)polylines[num])[num2]).endAngle = AConverter.FloatValue;
+        lastIndex = CADConst.Last(polylines);
+        if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
+          lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+          ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).endAngle = AConverter.FloatValue;
         }
         break;
       }
       case 73: {
-        num = CADConst.Last(polylines);
-        if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
-          num2 = CADConst.Last((ArrayList)polylines[num]);
-          ((sgHElem)((ArrayList)polylines[num])[num2]).counterClockWise = AConverter.IntValue == 1;
+        lastIndex = CADConst.Last(polylines);
+        if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
+          lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+          ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).counterClockWise = AConverter.IntValue == 1;
         }
         if (hatchType == CADHatchType.htEllipse || hatchType == CADHatchType.htCircle) {
           hatchType = CADHatchType.htStop;
@@ -191,62 +191,62 @@ public class CADHatch : CADPenLine {
       case 53: {
         var hp = new HatchPatternData();
         hatchPatternData.Add(hp);
-        num = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[num]).lineAngle = AConverter.FloatValue;
+        lastIndex = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[lastIndex]).lineAngle = AConverter.FloatValue;
         break;
       }
       case 43: {
         if (hatchPatternData.Count == 0)
           break;
-        num = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[num]).baseP.X = AConverter.FloatValue;
+        lastIndex = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[lastIndex]).baseP.X = AConverter.FloatValue;
         break;
       }
       case 44: {
         if (hatchPatternData.Count == 0)
           break;
-        num = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[num]).baseP.Y = AConverter.FloatValue;
+        lastIndex = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[lastIndex]).baseP.Y = AConverter.FloatValue;
         break;
       }
       case 45: {
         if (hatchPatternData.Count == 0)
           break;
-        num = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[num]).offset.X = AConverter.FloatValue;
+        lastIndex = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[lastIndex]).offset.X = AConverter.FloatValue;
         break;
       }
       case 46: {
         if (hatchPatternData.Count == 0)
           break;
-        num = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[num]).offset.Y = AConverter.FloatValue;
+        lastIndex = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[lastIndex]).offset.Y = AConverter.FloatValue;
         break;
       }
       case 79: {
         if (hatchPatternData.Count == 0)
           break;
-        num = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[num]).dashNum = AConverter.IntValue;
+        lastIndex = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[lastIndex]).dashNum = AConverter.IntValue;
         if (AConverter.IntValue > 0) {
-          num = CADConst.Last(hatchPatternData);
-          ((HatchPatternData)hatchPatternData[num]).lines = new sgLines();
-          ((HatchPatternData)hatchPatternData[num]).isDash = true;
+          lastIndex = CADConst.Last(hatchPatternData);
+          ((HatchPatternData)hatchPatternData[lastIndex]).lines = new sgLines();
+          ((HatchPatternData)hatchPatternData[lastIndex]).isDash = true;
         }
         else {
-          num = CADConst.Last(hatchPatternData);
-          ((HatchPatternData)hatchPatternData[num]).isDash = false;
-          ((HatchPatternData)hatchPatternData[num]).lines = null;
+          lastIndex = CADConst.Last(hatchPatternData);
+          ((HatchPatternData)hatchPatternData[lastIndex]).isDash = false;
+          ((HatchPatternData)hatchPatternData[lastIndex]).lines = null;
         }
         break;
       }
       case 49: {
         if (hatchPatternData.Count == 0)
           break;
-        num = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[num]).dashLen = AConverter.FloatValue;
-        if (((HatchPatternData)hatchPatternData[num]).lines != null)
-          ((HatchPatternData)hatchPatternData[num]).lines.ticks.Add(AConverter.FloatValue);
+        lastIndex = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[lastIndex]).dashLen = AConverter.FloatValue;
+        if (((HatchPatternData)hatchPatternData[lastIndex]).lines != null)
+          ((HatchPatternData)hatchPatternData[lastIndex]).lines.ticks.Add(AConverter.FloatValue);
         break;
       }
       case 210:
@@ -263,33 +263,33 @@ public class CADHatch : CADPenLine {
       switch (AConverter.code) {
         case 10:
           if ((hatchType == CADHatchType.htNone || hatchType == CADHatchType.htPolyline || hatchType == CADHatchType.htCircle || hatchType == CADHatchType.htEllipse) && (pointCount > 0 && polylines.Count > 0 && hatchType != CADHatchType.htSpline)) {
-            h = new sgHElem {
+            elem = new sgHElem {
               hatchType = hatchType,
               bulge = 0f,
               outerMost = outerMost
             };
-            num = CADConst.Last(polylines);
-            ((ArrayList)polylines[num]).Add(h);
-            num2 = CADConst.Last((ArrayList)polylines[num]);
-            if (num2 >= 0)
-              ((sgHElem)((ArrayList)polylines[num])[num2]).X = AConverter.FloatValue;
+            lastIndex = CADConst.Last(polylines);
+            ((ArrayList)polylines[lastIndex]).Add(elem);
+            lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+            if (lastElemIndex >= 0)
+              ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).X = AConverter.FloatValue;
           }
           break;
         case 20:
           if (hatchType == CADHatchType.htNone || hatchType == CADHatchType.htPolyline) {
-            num = CADConst.Last(polylines);
-            if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
+            lastIndex = CADConst.Last(polylines);
+            if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
               if (pointCount > 0) {
-                num2 = CADConst.Last((ArrayList)polylines[num]);
-                ((sgHElem)((ArrayList)polylines[num])[num2]).Y = AConverter.FloatValue;
+                lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+                ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).Y = AConverter.FloatValue;
               }
               pointCount--;
             }
           }
-          num = CADConst.Last(polylines);
-          if ((hatchType == CADHatchType.htCircle || hatchType == CADHatchType.htEllipse) && polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
-            num2 = CADConst.Last((ArrayList)polylines[num]);
-            ((sgHElem)((ArrayList)polylines[num])[num2]).Y = AConverter.FloatValue;
+          lastIndex = CADConst.Last(polylines);
+          if ((hatchType == CADHatchType.htCircle || hatchType == CADHatchType.htEllipse) && polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
+            lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+            ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).Y = AConverter.FloatValue;
           }
           break;
       }
@@ -308,17 +308,17 @@ public class CADHatch : CADPenLine {
       }
     }
     if (hatchType == CADHatchType.htSpline) {
-      num = CADConst.Last(polylines);
-      if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
-        num2 = CADConst.Last((ArrayList)polylines[num]);
-        var entity = ((sgHElem)((ArrayList)polylines[num])[num2]).entity;
+      lastIndex = CADConst.Last(polylines);
+      if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
+        lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
+        var entity = ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).entity;
         if (entity != null)
           entity.ReadProperty(AConverter);
       }
     }
   }
   public override void Loaded(CADConverter AConverter) {
-    var array = default(ArrayList);
+    var path = default(ArrayList);
     if (CADConst.Extruded(extrusion)) {
       matrix = CADMatrix.MatXMat(CADMatrix.StdMat(new SFPoint(1f, 1f, 1f), elevation), CADMatrix.MatFromExtr(extrusion, 0f));
     }
@@ -331,23 +331,23 @@ public class CADHatch : CADPenLine {
     DoBulges();
     DoSplines(AConverter);
     for (var i = 0; i < polylines.Count; i++) {
-      array = (ArrayList)polylines[i];
-      if (array.Count == 0)
+      path = (ArrayList)polylines[i];
+      if (path.Count == 0)
         continue;
-      if (((sgHElem)array[array.Count - 1]).hatchType != CADHatchType.htCircle && ((sgHElem)array[array.Count - 1]).hatchType != CADHatchType.htEllipse && ((sgHElem)array[array.Count - 1]).hatchType != CADHatchType.htSpline && Math.Abs(((sgHElem)array[0]).X - ((sgHElem)array[array.Count - 1]).X) > CADConst.accuracy && Math.Abs(((sgHElem)array[0]).Y - ((sgHElem)array[array.Count - 1]).Y) > CADConst.accuracy && array.Count == 2) {
-        var helem = new sgHElem {
-          X = ((sgHElem)array[0]).X,
-          Y = ((sgHElem)array[0]).Y,
+      if (((sgHElem)path[path.Count - 1]).hatchType != CADHatchType.htCircle && ((sgHElem)path[path.Count - 1]).hatchType != CADHatchType.htEllipse && ((sgHElem)path[path.Count - 1]).hatchType != CADHatchType.htSpline && Math.Abs(((sgHElem)path[0]).X - ((sgHElem)path[path.Count - 1]).X) > CADConst.accuracy && Math.Abs(((sgHElem)path[0]).Y - ((sgHElem)path[path.Count - 1]).Y) > CADConst.accuracy && path.Count == 2) {
+        var closeElem = new sgHElem {
+          X = ((sgHElem)path[0]).X,
+          Y = ((sgHElem)path[0]).Y,
           hatchType = CADHatchType.htNone
         };
-        array.Add(helem);
+        path.Add(closeElem);
       }
     }
     box = CADConst.BadRect();
     for (var i = 0; i < polylines.Count; i++) {
-      array = (ArrayList)polylines[i];
-      for (var j = 0; j < array.Count; j++) {
-        var p = new SFPoint(((sgHElem)array[j]).X, ((sgHElem)array[j]).Y, 0);
+      path = (ArrayList)polylines[i];
+      for (var j = 0; j < path.Count; j++) {
+        var p = new SFPoint(((sgHElem)path[j]).X, ((sgHElem)path[j]).Y, 0);
         CADConst.ExpandFRect(ref box, matrix == null ? p : matrix.PtXMat(p));
       }
     }
@@ -359,10 +359,10 @@ public class CADHatch : CADPenLine {
       CADConst.SwapSGFloats(ref box.top, ref box.bottom);
   }
   private float Angle(float X, float Y, float X0, float Y0) {
-    var num = (float)Math.Atan2(Y - Y0, X - X0);
-    if (num < 0.0)
-      num += (float)(Math.PI * 2.0);
-    return num;
+    var angle = (float)Math.Atan2(Y - Y0, X - X0);
+    if (angle < 0.0)
+      angle += (float)(Math.PI * 2.0);
+    return angle;
   }
   public void AddCircle(sgHElem ACircle, int Index, ArrayList vList, ref sgHElem vHelem) {
     var num = default(double);
@@ -372,38 +372,38 @@ public class CADHatch : CADPenLine {
       ACircle.startAngle = (float)-num;
     }
     num = ACircle.radius;
-    double num2 = ACircle.radius;
+    double radiusY = ACircle.radius;
     var center = new SFPoint {
       X = ACircle.X,
       Y = ACircle.Y
     };
-    var num3 = 0.0;
-    var num4 = 1.0;
-    var num5 = ACircle.startAngle - Math.Round(ACircle.startAngle / 360f) * 360.0;
-    var num6 = ACircle.endAngle - Math.Round(ACircle.endAngle / 360f) * 360.0;
-    if (num6 <= num5)
-      num6 += 360.0;
-    num5 = CADConst.Radian(num5);
-    num6 = CADConst.Radian(num6);
-    var num7 = (int)Math.Round((num6 - num5) / Math.PI * CADConst.iDefaultNumberOfCircleParts);
-    if (num7 < 4)
-      num7 = 4;
-    var num8 = (num6 - num5) / (num7 - 1);
-    for (var i = 0; i < num7; i++) {
-      var num9 = (float)Math.Sin(num5);
-      var num10 = (float)Math.Cos(num5);
-      var num11 = num * num10;
-      var num12 = num2 * num9;
+    var rotSin = 0.0;
+    var rotCos = 1.0;
+    var angle = ACircle.startAngle - Math.Round(ACircle.startAngle / 360f) * 360.0;
+    var endAngle = ACircle.endAngle - Math.Round(ACircle.endAngle / 360f) * 360.0;
+    if (endAngle <= angle)
+      endAngle += 360.0;
+    angle = CADConst.Radian(angle);
+    endAngle = CADConst.Radian(endAngle);
+    var partCount = (int)Math.Round((endAngle - angle) / Math.PI * CADConst.iDefaultNumberOfCircleParts);
+    if (partCount < 4)
+      partCount = 4;
+    var step = (endAngle - angle) / (partCount - 1);
+    for (var i = 0; i < partCount; i++) {
+      var sin = (float)Math.Sin(angle);
+      var cos = (float)Math.Cos(angle);
+      var x = num * cos;
+      var y = radiusY * sin;
       vHelem = new sgHElem {
         hatchType = CADHatchType.htNone,
-        X = (float)(center.X + num11 * num4 - num12 * num3),
-        Y = (float)(center.Y + num11 * num3 + num12 * num4)
+        X = (float)(center.X + x * rotCos - y * rotSin),
+        Y = (float)(center.Y + x * rotSin + y * rotCos)
       };
       if (ACircle.counterClockWise)
         vList.Insert(Index + 1 + i, vHelem);
       else
         vList.Insert(Index + 1, vHelem);
-      num5 += num8;
+      angle += step;
     }
   }
   public void AddEllipse(sgHElem ACircle, int Index, ArrayList vList, ref sgHElem vHelem) {
@@ -418,102 +418,102 @@ public class CADHatch : CADPenLine {
       Y = ACircle.Y
     };
     num = Math.Sqrt(CADConst.Sqr(ACircle.X1) + CADConst.Sqr(ACircle.Y1));
-    var num2 = num * ACircle.radius;
+    var minorRadius = num * ACircle.radius;
     var a = Math.Atan2(ACircle.Y1, ACircle.X1);
-    var num3 = ACircle.startAngle - Math.Round(ACircle.startAngle / 360f) * 360.0;
-    var num4 = ACircle.endAngle - Math.Round(ACircle.endAngle / 360f) * 360.0;
-    if (num4 <= num3)
-      num4 += 360.0;
-    num3 = CADConst.Radian(num3);
-    num4 = CADConst.Radian(num4);
-    var num5 = (int)Math.Round((num4 - num3) / Math.PI * CADConst.iDefaultNumberOfCircleParts);
-    if (num5 < 4)
-      num5 = 4;
-    var num6 = (num4 - num3) / (num5 - 1);
-    for (var i = 0; i < num5; i++) {
-      var num7 = (float)Math.Sin(num3);
-      var num8 = (float)Math.Cos(num3);
+    var angle = ACircle.startAngle - Math.Round(ACircle.startAngle / 360f) * 360.0;
+    var endAngle = ACircle.endAngle - Math.Round(ACircle.endAngle / 360f) * 360.0;
+    if (endAngle <= angle)
+      endAngle += 360.0;
+    angle = CADConst.Radian(angle);
+    endAngle = CADConst.Radian(endAngle);
+    var partCount = (int)Math.Round((endAngle - angle) / Math.PI * CADConst.iDefaultNumberOfCircleParts);
+    if (partCount < 4)
+      partCount = 4;
+    var step = (endAngle - angle) / (partCount - 1);
+    for (var i = 0; i < partCount; i++) {
+      var sin = (float)Math.Sin(angle);
+      var cos = (float)Math.Cos(angle);
       vHelem = new sgHElem {
         hatchType = CADHatchType.htNone,
-        X = (float)(center.X + num * num8 * Math.Cos(a) - num2 * num7 * Math.Sin(a)),
-        Y = (float)(center.Y + num2 * num7 * Math.Cos(a) + num * num8 * Math.Sin(a))
+        X = (float)(center.X + num * cos * Math.Cos(a) - minorRadius * sin * Math.Sin(a)),
+        Y = (float)(center.Y + minorRadius * sin * Math.Cos(a) + num * cos * Math.Sin(a))
       };
       if (ACircle.counterClockWise)
         vList.Insert(Index + 1 + i, vHelem);
       else
         vList.Insert(Index + 1, vHelem);
-      num3 += num6;
+      angle += step;
     }
   }
   private void DoBulges() {
-    var num = default(float);
-    var num2 = default(float);
-    var num3 = default(float);
-    var num4 = default(float);
-    var num5 = default(float);
+    var centerX = default(float);
+    var centerY = default(float);
+    var arcMidX = default(float);
+    var dx = default(float);
+    var dy = default(float);
     var num6 = default(float);
-    var num7 = default(float);
+    var arcMidY = default(float);
     var num8 = default(float);
-    var num9 = default(float);
-    var num10 = default(float);
-    var num11 = default(float);
+    var angle = default(float);
+    var sin = default(float);
+    var cos = default(float);
     var p = default(SFPoint);
     var p2 = default(SFPoint);
-    var helem = new sgHElem();
+    var elem = new sgHElem();
     for (var i = 0; i < polylines.Count; i++) {
-      var arrayList = (ArrayList)polylines[i];
-      if (arrayList.Count == 0)
+      var path = (ArrayList)polylines[i];
+      if (path.Count == 0)
         continue;
-      for (var num12 = arrayList.Count - 1; num12 >= 0; num12--) {
-        if (((sgHElem)arrayList[num12]).hatchType == CADHatchType.htCircle) {
-          AddCircle((sgHElem)arrayList[num12], num12, arrayList, ref helem);
-          arrayList.RemoveAt(num12);
+      for (var k = path.Count - 1; k >= 0; k--) {
+        if (((sgHElem)path[k]).hatchType == CADHatchType.htCircle) {
+          AddCircle((sgHElem)path[k], k, path, ref elem);
+          path.RemoveAt(k);
         }
-        else if (((sgHElem)arrayList[num12]).hatchType == CADHatchType.htEllipse) {
-          AddEllipse((sgHElem)arrayList[num12], num12, arrayList, ref helem);
-          arrayList.RemoveAt(num12);
+        else if (((sgHElem)path[k]).hatchType == CADHatchType.htEllipse) {
+          AddEllipse((sgHElem)path[k], k, path, ref elem);
+          path.RemoveAt(k);
         }
-        else if (((sgHElem)arrayList[num12]).hatchType == CADHatchType.htPolyline && ((sgHElem)arrayList[num12]).bulge != 0.0) {
-          p.X = ((sgHElem)arrayList[num12]).X;
-          p.Y = ((sgHElem)arrayList[num12]).Y;
-          if (num12 < arrayList.Count - 1) {
-            p2.X = ((sgHElem)arrayList[num12 + 1]).X;
-            p2.Y = ((sgHElem)arrayList[num12 + 1]).Y;
+        else if (((sgHElem)path[k]).hatchType == CADHatchType.htPolyline && ((sgHElem)path[k]).bulge != 0.0) {
+          p.X = ((sgHElem)path[k]).X;
+          p.Y = ((sgHElem)path[k]).Y;
+          if (k < path.Count - 1) {
+            p2.X = ((sgHElem)path[k + 1]).X;
+            p2.Y = ((sgHElem)path[k + 1]).Y;
           }
           else {
-            p2.X = ((sgHElem)arrayList[0]).X;
-            p2.Y = ((sgHElem)arrayList[0]).Y;
+            p2.X = ((sgHElem)path[0]).X;
+            p2.Y = ((sgHElem)path[0]).Y;
           }
-          num = (p.X + p2.X) / 2f;
-          num2 = (p.Y + p2.Y) / 2f;
-          num6 = ((sgHElem)arrayList[num12]).bulge;
-          num4 = p.X - num;
-          num5 = p.Y - num2;
-          num3 = num - num6 * num5;
-          num7 = num2 + num6 * num4;
+          centerX = (p.X + p2.X) / 2f;
+          centerY = (p.Y + p2.Y) / 2f;
+          num6 = ((sgHElem)path[k]).bulge;
+          dx = p.X - centerX;
+          dy = p.Y - centerY;
+          arcMidX = centerX - num6 * dy;
+          arcMidY = centerY + num6 * dx;
           num6 = (1f - num6 * num6) / 2f / num6;
-          num += num6 * num5;
-          num2 -= num6 * num4;
-          num4 = num3 - num;
-          num5 = num7 - num2;
-          num6 = (float)Math.Sqrt(num4 * num4 + num5 * num5);
-          num8 = Angle(p.X, p.Y, num, num2);
-          num9 = Angle(p2.X, p2.Y, num, num2);
-          if (((sgHElem)arrayList[num12]).bulge > 0.0 && num8 > (double)num9)
+          centerX += num6 * dy;
+          centerY -= num6 * dx;
+          dx = arcMidX - centerX;
+          dy = arcMidY - centerY;
+          num6 = (float)Math.Sqrt(dx * dx + dy * dy);
+          num8 = Angle(p.X, p.Y, centerX, centerY);
+          angle = Angle(p2.X, p2.Y, centerX, centerY);
+          if (((sgHElem)path[k]).bulge > 0.0 && num8 > (double)angle)
             num8 = (float)(num8 - (Math.PI * 2.0));
-          if (((sgHElem)arrayList[num12]).bulge < 0.0 && num8 < (double)num9)
-            num9 = (float)(num9 - (Math.PI * 2.0));
-          num8 = (num8 - num9) / CADConst.iDefaultNumberOfCircleParts;
+          if (((sgHElem)path[k]).bulge < 0.0 && num8 < (double)angle)
+            angle = (float)(angle - (Math.PI * 2.0));
+          num8 = (num8 - angle) / CADConst.iDefaultNumberOfCircleParts;
           for (var j = 0; j < CADConst.iDefaultNumberOfCircleParts - 1; j++) {
-            num9 += num8;
-            num10 = (float)Math.Sin(num9);
-            num11 = (float)Math.Cos(num9);
-            helem = new sgHElem {
+            angle += num8;
+            sin = (float)Math.Sin(angle);
+            cos = (float)Math.Cos(angle);
+            elem = new sgHElem {
               hatchType = CADHatchType.htNone,
-              X = num + num6 * num11,
-              Y = num2 + num6 * num10
+              X = centerX + num6 * cos,
+              Y = centerY + num6 * sin
             };
-            arrayList.Insert(num12 + 1, helem);
+            path.Insert(k + 1, elem);
           }
         }
       }
@@ -521,32 +521,32 @@ public class CADHatch : CADPenLine {
   }
   public void DoSplines(CADConverter AConverter) {
     for (var i = 0; i < polylines.Count; i++) {
-      var arrayList = (ArrayList)polylines[i];
-      if (arrayList.Count == 0)
+      var path = (ArrayList)polylines[i];
+      if (path.Count == 0)
         continue;
-      for (var num = arrayList.Count - 1; num >= 0; num--) {
-        if (((sgHElem)arrayList[num]).hatchType != CADHatchType.htSpline)
+      for (var k = path.Count - 1; k >= 0; k--) {
+        if (((sgHElem)path[k]).hatchType != CADHatchType.htSpline)
           continue;
-        var h = (sgHElem)arrayList[num];
-        h.entity.Loaded(AConverter);
-        var polyPoints = ((CADPolyLine)h.entity).polyPoints;
-        var flag = true;
-        if (polyPoints.Count > 1 && num < arrayList.Count - 1) {
-          h = (sgHElem)arrayList[num + 1];
-          flag = Math.Abs(h.X - ((SFPoint)polyPoints[0]).X) > Math.Abs(h.X - ((SFPoint)polyPoints[polyPoints.Count - 1]).X) && Math.Abs(h.Y - ((SFPoint)polyPoints[0]).Y) > Math.Abs(h.Y - ((SFPoint)polyPoints[polyPoints.Count - 1]).Y);
+        var elem = (sgHElem)path[k];
+        elem.entity.Loaded(AConverter);
+        var polyPoints = ((CADPolyLine)elem.entity).polyPoints;
+        var forward = true;
+        if (polyPoints.Count > 1 && k < path.Count - 1) {
+          elem = (sgHElem)path[k + 1];
+          forward = Math.Abs(elem.X - ((SFPoint)polyPoints[0]).X) > Math.Abs(elem.X - ((SFPoint)polyPoints[polyPoints.Count - 1]).X) && Math.Abs(elem.Y - ((SFPoint)polyPoints[0]).Y) > Math.Abs(elem.Y - ((SFPoint)polyPoints[polyPoints.Count - 1]).Y);
         }
         for (var j = 0; j < polyPoints.Count; j++) {
-          h = new sgHElem {
+          elem = new sgHElem {
             hatchType = CADHatchType.htNone,
             X = ((SFPoint)polyPoints[j]).X,
             Y = ((SFPoint)polyPoints[j]).Y
           };
-          if (flag)
-            arrayList.Insert(num + j + 1, h);
+          if (forward)
+            path.Insert(k + j + 1, elem);
           else
-            arrayList.Insert(num + 1, h);
+            path.Insert(k + 1, elem);
         }
-        arrayList.RemoveAt(num);
+        path.RemoveAt(k);
       }
     }
   }
