@@ -10,7 +10,7 @@ namespace CADImport
 		/// colour and paper space, and starts where the piece before ended (X), so that only
 		/// the first piece of a line has point.X = 0; the codes that follow may change all that.
 		/// </summary>
-		private void MakeDefaultCADTest()
+		private void MakeDefaultCADText()
 		{
 			vText.SetStyle(mText.style);
 			vText.scale = mText.style.widthFactor;

@@ -100,30 +100,30 @@ namespace CADImport
         AIndex++;
         if ( AIndex < mText.block.Count )
             {
-                CADText local_6 = (CADText)mText.block.entities[AIndex];
-                local_6.point1.X = 0f;
-                local_6.point.X = 0f;
-                local_6.Loaded(AConverter);
+                CADText nextPiece = (CADText)mText.block.entities[AIndex];
+                nextPiece.point1.X = 0f;
+                nextPiece.point.X = 0f;
+                nextPiece.Loaded(AConverter);
             }
     }
     
 
     public bool AddText(string vTextString, ref string vStrCpy, ref string vStr, ref int vPosSpace)
     {
-        bool flag = false;
+        bool added = false;
         vStrCpy = vStr;
-        int num = vTextString.Length;
-        while ( vPosSpace < num && vTextString[vPosSpace] != ' ' ) {
-            flag = true;
+        int textLength = vTextString.Length;
+        while ( vPosSpace < textLength && vTextString[vPosSpace] != ' ' ) {
+            added = true;
             vStr += vTextString[vPosSpace];
             vPosSpace++;
         }
-        if ( vPosSpace < num ) {
-            flag = true;
+        if ( vPosSpace < textLength ) {
+            added = true;
             vStr += vTextString[vPosSpace];
         }
         vPosSpace++;
-        return flag;
+        return added;
     }
 
 
@@ -132,12 +132,12 @@ namespace CADImport
         {
             vStr = vTextString;
             vPosSpace = 0;
-            bool flag = false;
+            bool inWord = false;
             while ( vPosSpace < vStr.Length ) {
                 if ( vStr[vPosSpace] != ' ' ) {
-                    flag = true;
+                    inWord = true;
                 }
-                else if ( flag ) {
+                else if ( inWord ) {
                     break;
                 }
                 vPosSpace++;
@@ -148,111 +148,111 @@ namespace CADImport
 
         private void SplitingText(int AIndexSplit)
     {
-        int num = 0;
-        string strOrg = "";
-        string text = "";
-        string text2 = "";
-        bool flag = true;
+        int splitPos = 0;
+        string fittedText = "";
+        string partText = "";
+        string originalText = "";
+        bool startsNewWord = true;
         if ( ((CADText)mText.block.entities[AIndexSplit]).point.X != 0f && AIndexSplit - 1 >= 0 && AIndexSplit - 1 < mText.block.Count ) {
-            CADText cADText = (CADText)mText.block.entities[AIndexSplit - 1];
-            flag = cADText.text[cADText.text.Length - 1] == ' ';
+            CADText prevPiece = (CADText)mText.block.entities[AIndexSplit - 1];
+            startsNewWord = prevPiece.text[prevPiece.text.Length - 1] == ' ';
         }
-        CADText cADText2 = (CADText)mText.block.entities[AIndexSplit];
-        if ( cADText2.text.Length <= 1 ) {
+        CADText piece = (CADText)mText.block.entities[AIndexSplit];
+        if ( piece.text.Length <= 1 ) {
             return;
         }
-        text2 = cADText2.text;
-        LoadFirstWord(text2, ref strOrg, ref text, ref num);
-        cADText2.text = text;
-        cADText2.Loaded(AConverter);
-        if ( flag ) {
-            if ( mText.rectWidth < vLen + (cADText2.Box.right - cADText2.Box.left) ) {
-                cADText2.point.X = 0f;
-                cADText2.point1.X = 0f;
-                cADText2.point1.Y = 0f;
+        originalText = piece.text;
+        LoadFirstWord(originalText, ref fittedText, ref partText, ref splitPos);
+        piece.text = partText;
+        piece.Loaded(AConverter);
+        if ( startsNewWord ) {
+            if ( mText.rectWidth < vLen + (piece.Box.right - piece.Box.left) ) {
+                piece.point.X = 0f;
+                piece.point1.X = 0f;
+                piece.point1.Y = 0f;
                 vLen = 0f;
-                cADText2.Loaded(AConverter);
+                piece.Loaded(AConverter);
             }
-            flag = false;
-            while ( mText.rectWidth > vLen + (cADText2.Box.right - cADText2.Box.left) && AddText(text2, ref strOrg, ref text, ref num) ) {
-                cADText2.text = text;
-                cADText2.Loaded(AConverter);
+            startsNewWord = false;
+            while ( mText.rectWidth > vLen + (piece.Box.right - piece.Box.left) && AddText(originalText, ref fittedText, ref partText, ref splitPos) ) {
+                piece.text = partText;
+                piece.Loaded(AConverter);
             }
         } else {
-            while ( mText.rectWidth > vLen + (cADText2.Box.right - cADText2.Box.left) && AddText(text2, ref strOrg, ref text, ref num) ) {
-                cADText2.text = text;
-                cADText2.Loaded(AConverter);
+            while ( mText.rectWidth > vLen + (piece.Box.right - piece.Box.left) && AddText(originalText, ref fittedText, ref partText, ref splitPos) ) {
+                piece.text = partText;
+                piece.Loaded(AConverter);
             }
         }
-        if ( text[text.Length - 1] == ' ' ) {
-            cADText2.text = text;
-            cADText2.Loaded(AConverter);
-            if ( mText.rectWidth > vLen + (cADText2.Box.right - cADText2.Box.left) ) {
-                strOrg = text;
+        if ( partText[partText.Length - 1] == ' ' ) {
+            piece.text = partText;
+            piece.Loaded(AConverter);
+            if ( mText.rectWidth > vLen + (piece.Box.right - piece.Box.left) ) {
+                fittedText = partText;
             }
         }
-        if ( strOrg.Length == 0 ) {
-            strOrg = text;
+        if ( fittedText.Length == 0 ) {
+            fittedText = partText;
         }
-        cADText2.text = strOrg;
-        cADText2.Loaded(AConverter);
-        num = strOrg.Length - 1;
-        text = text2;
-        while ( num + 1 < text.Length && text[num + 1] == ' ' ) {
-            num++;
-            if ( text.Length == num + 1 ) {
+        piece.text = fittedText;
+        piece.Loaded(AConverter);
+        splitPos = fittedText.Length - 1;
+        partText = originalText;
+        while ( splitPos + 1 < partText.Length && partText[splitPos + 1] == ' ' ) {
+            splitPos++;
+            if ( partText.Length == splitPos + 1 ) {
                 break;
             }
         }
-        text = text.Remove(0, num + 1);
-        if ( text.Length > 0 ) {
-            CADText cADText3 = new CADText();
-            CopyTextOptions(cADText2, cADText3);
-            cADText3.text = text;
-            cADText3.point.X = 0f;
-            cADText3.point1.X = 0f;
-            cADText3.point1.Y = 0f;
+        partText = partText.Remove(0, splitPos + 1);
+        if ( partText.Length > 0 ) {
+            CADText restPiece = new CADText();
+            CopyTextOptions(piece, restPiece);
+            restPiece.text = partText;
+            restPiece.point.X = 0f;
+            restPiece.point1.X = 0f;
+            restPiece.point1.Y = 0f;
             if ( AConverter == null ) {
                 AConverter = mText.converter;
             }
-            AConverter.OnCreate(cADText3);
-            mText.block.AddEntity(cADText3);
-            cADText3.Loaded(AConverter);
+            AConverter.OnCreate(restPiece);
+            mText.block.AddEntity(restPiece);
+            restPiece.Loaded(AConverter);
         }
     }
     
 
     private void DivisionString()
         {
-            int num = mText.block.Count - 1;
-            if ( ((CADText)mText.block.entities[num]).point.X == 0f ) {
+            int index = mText.block.Count - 1;
+            if ( ((CADText)mText.block.entities[index]).point.X == 0f ) {
                 vLen = 0f;
             }
-            while ( num < mText.block.Count ) {
-                vLen += ((CADText)mText.block.entities[num]).Box.right - ((CADText)mText.block.entities[num]).point.X;
+            while ( index < mText.block.Count ) {
+                vLen += ((CADText)mText.block.entities[index]).Box.right - ((CADText)mText.block.entities[index]).point.X;
                 if ( vLen > mText.rectWidth ) {
-                    int num2 = num;
-                    vLen -= ((CADText)mText.block.entities[num]).Box.right - ((CADText)mText.block.entities[num]).point.X;
-                    int num3 = ((CADText)mText.block.entities[num]).text.IndexOf(' ');
-                    if ( num3 == 0 && num > 0 ) {
-                        num2 = num - 1;
-                        num3 = ((CADText)mText.block.entities[num2]).text.IndexOf(' ');
-                        int length = ((CADText)mText.block.entities[num2]).text.Length;
-                        if ( length > 0 && ((CADText)mText.block.entities[num2]).text[length - 1] == ' ' ) {
-                            num3 = ((CADText)mText.block.entities[num2]).text.Length;
+                    int splitIndex = index;
+                    vLen -= ((CADText)mText.block.entities[index]).Box.right - ((CADText)mText.block.entities[index]).point.X;
+                    int blankPos = ((CADText)mText.block.entities[index]).text.IndexOf(' ');
+                    if ( blankPos == 0 && index > 0 ) {
+                        splitIndex = index - 1;
+                        blankPos = ((CADText)mText.block.entities[splitIndex]).text.IndexOf(' ');
+                        int textLength = ((CADText)mText.block.entities[splitIndex]).text.Length;
+                        if ( textLength > 0 && ((CADText)mText.block.entities[splitIndex]).text[textLength - 1] == ' ' ) {
+                            blankPos = ((CADText)mText.block.entities[splitIndex]).text.Length;
                         }
                     }
-                    if ( num3 > 0 ) {
-                        if ( num3 == ((CADText)mText.block.entities[num2]).text.Length ) {
-                            ReCalcOffset(ref num2);
+                    if ( blankPos > 0 ) {
+                        if ( blankPos == ((CADText)mText.block.entities[splitIndex]).text.Length ) {
+                            ReCalcOffset(ref splitIndex);
                         }
                         else {
-                            SplitingText(num2);
+                            SplitingText(splitIndex);
                         }
                         vLen = 0f;
                     }
                 }
-                num++;
+                index++;
             }
         }
     
@@ -265,11 +265,11 @@ namespace CADImport
     private void PIsChangeLevel()
         {
             if ( vChangeLevelHeigth1 == 0f ) {
-                vChangeLevelHeigth1 = vText.textParse.offsetY / (float)vCarryCount;
+                vChangeLevelHeigth1 = vText.textParse.offsetY / vCarryCount;
                 vText.textParse.offsetY = 0f;
             }
             else {
-                vChangeLevelHeigth2 = vText.textParse.offsetY / (float)vCarryCount;
+                vChangeLevelHeigth2 = vText.textParse.offsetY / vCarryCount;
                 if ( Math.Abs(vChangeLevelHeigth1 - vChangeLevelHeigth2) > 0.01f ) {
                     vChangeLevelHeigth1 = 0f;
                     vText.textParse.offsetY = GetLineSpacing(vText.height);
@@ -290,11 +290,11 @@ namespace CADImport
                 vCarry = true;
                 vText.Loaded(AConverter);
                 if ( vText.text.Length > 0 && mText.align == 7 && mText.lineSpacing != 2 ) {
-                    vText.textParse.offsetY = vText.textParse.offsetY / (float)vCarryCount * (float)(vCarryCount - 1);
+                    vText.textParse.offsetY = vText.textParse.offsetY / vCarryCount * (vCarryCount - 1);
                     vText.textParse.offsetY = vText.textParse.offsetY + GetLineSpacing(vText.height);
                 }
                 vCarryY += vText.textParse.offsetY;
-                vCarryY -= (float)vCarryCount * GetLineSpacing(vText.height);
+                vCarryY -= vCarryCount * GetLineSpacing(vText.height);
             }
             if ( vCarry ) {
                 if ( vCarryCount > 0 ) {
@@ -317,15 +317,15 @@ namespace CADImport
     
         private void FindIndexs()
         {
-            bool flag = true;
+            bool outsideLine = true;
             vFirstIndex = vLastIndex;
             vMaxHeigth = -1f;
             while ( vLastIndex < mText.block.Count ) {
                 vText = (CADText)mText.block.entities[vLastIndex];
                 if ( vText.point.X == 0f ) {
-                    flag = !flag;
+                    outsideLine = !outsideLine;
                 }
-                if ( flag ) {
+                if ( outsideLine ) {
                     break;
                 }
                 if ( vText.textParse.textPos == CADTextPos.csFraction || vText.textParse.textPos == CADTextPos.csHiWord ) {
@@ -559,7 +559,7 @@ namespace CADImport
             while ( vIndex < vLength ) {
                 vText = new CADText();
                 vText.insideMText = true;
-                MakeDefaultCADTest();
+                MakeDefaultCADText();
                 vCountLevel = vLevelText.Count;
                 TextParsing textParsing = new TextParsing(vText);
                 vCarryCount = textParsing.Parse(S, ref vIndex, vLevelText, mText.block); 
