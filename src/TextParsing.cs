@@ -112,14 +112,14 @@ namespace CADImport
 		public void PFontColor()
 		{
 			string vColor = "";
-			bool vB = !(S[I - 1] == cnstVertSlash);
+			bool vApplyColor = !(S[I - 1] == cnstVertSlash);
 			I++;
-			while (I < vLengthS && (S[I] != ';'))
+			while (I < vLengthS && (S[I] != cnstCommaPoint))
 			{
 				vColor = vColor + S[I];
 				I++;
 			}
-			if (vB)
+			if (vApplyColor)
 				textObj.color = CADConverter.IntToColor(Convert.ToInt32(vColor));
 		}
 		private void PFontItalic()
@@ -132,12 +132,12 @@ namespace CADImport
 		{
 			I++;
 			textObj.text = "";
-			bool isEnd = I < vLengthS && S[I] == ';';
+			bool isEnd = I < vLengthS && S[I] == cnstCommaPoint;
 			while (I < vLengthS && !isEnd)
 			{
 				textObj.text = textObj.text + S[I];
 				I++;
-				isEnd = I < vLengthS && S[I] == ';';
+				isEnd = I < vLengthS && S[I] == cnstCommaPoint;
 			}
 			if (isEnd)
 				textObj.textParse.textPos = CADTextPos.csFraction;
@@ -161,10 +161,10 @@ namespace CADImport
             {
                     XWasIt =XWasIt || (S[I] == 'x' || S[I] == 'X');
                     if ( 
-                        (S[I] == ';') || 
+                        (S[I] == cnstCommaPoint) || 
                         (S[I]!='0' && S[I] != '1' && S[I] != '2' &&  S[I]  != '3' 
                          && S[I] !='4' && S[I] != '5'  && S[I] != '6'  && S[I] != '7'
-                         && S[I] !='8' && S[I] != '9'  && S[I] != '.'   && S[I] != ',')  
+                         && S[I] !='8' && S[I] != '9'  && S[I] != cnstPoint   && S[I] != cnstComma)  
                        ) break;
 			Cnt++;
 			I++;
@@ -192,7 +192,7 @@ namespace CADImport
 
             textObj.height = textObj.height+h;
 
-            if ((I < vLengthS) && (S[I] == ';'))
+            if ((I < vLengthS) && (S[I] == cnstCommaPoint))
             {
                 I--;
             } 
@@ -226,14 +226,14 @@ namespace CADImport
 		{//форматирование букв и символов  Tpi
             string s = "", t = "";
             I += 2;
-            while (I < vLengthS && (S[I] != ';'))
+            while (I < vLengthS && (S[I] != cnstCommaPoint))
             {
                 s = s + S[I];
                 I++;
             }
             int I1 = 0;
             t = "";
-            while (I1 < s.Length && (s[I1] != ','))
+            while (I1 < s.Length && (s[I1] != cnstComma))
             {
                 t = t + s[I1];
                 I1++;
@@ -241,7 +241,7 @@ namespace CADImport
             I1 += 2;
 			textObj.textParse.paramPI = 0.99996316f * StringToFloat(t);
 			t = "";
-			while (I1 < s.Length && (s[I1] != ','))
+			while (I1 < s.Length && (s[I1] != cnstComma))
 			{
 				t = t + s[I1];
 				I1++;
@@ -251,9 +251,9 @@ namespace CADImport
 			t = "";
 			for (; I1 < s.Length; I1++)
 			{
-				if (s[I1] == ',')
+				if (s[I1] == cnstComma)
 					break;
-				if (s[I1] == ';')
+				if (s[I1] == cnstCommaPoint)
 					break;
 				t = t + s[I1];
             }
@@ -263,12 +263,12 @@ namespace CADImport
         {//форматирование букв и символов  PT
             string s = "";
             I += 2;
-            while (I < vLengthS && (S[I] != ';'))
+            while (I < vLengthS && (S[I] != cnstCommaPoint))
             {
                 s = s + S[I];
                 I++;
             }
-            int I1 = s.IndexOf(',');	//Search for ',' symbol
+            int I1 = s.IndexOf(cnstComma);	//Search for ',' symbol
 			if(I1 >-1)
 				s = s.Remove(I1);		//and delete it with what follows
 
@@ -279,12 +279,12 @@ namespace CADImport
 			//необязательно символом ';'
 			string s = "",t ="";
 			I += 2;
-			while ((I < vLengthS) && (S[I] != ';'))
+			while ((I < vLengthS) && (S[I] != cnstCommaPoint))
 			{
 				t = t + S[I];
 				I++;
 			}
-			int I1 = t.IndexOf(',');
+			int I1 = t.IndexOf(cnstComma);
 			if (I1 > -1)
 			{
 				if ((t[I1 + 1] != '0') && (t[I1 + 1] != '1') && (t[I1 + 1] != '2') && (t[I1 + 1] != '3') &&
@@ -296,7 +296,7 @@ namespace CADImport
 					else
 						s = t.Substring(I1 + 3, t.Length - I1 - 3);
 				}
-				int I2 = s.IndexOf(',');
+				int I2 = s.IndexOf(cnstComma);
 				if (I2 > -1)
 				{
 					s = s.Remove(I2);
@@ -395,7 +395,7 @@ namespace CADImport
 				case 'O': return;
 			}
 
-			if ((I > 1) & (S[I-1] == '\\'))
+			if ((I > 1) & (S[I-1] == cnstSlash))
 			{
 				textObj.text = textObj.text + cnstSlash;
 				if ((S[I] == cnstSlash)) I++;
@@ -466,7 +466,7 @@ namespace CADImport
 				switch (S[I])
 				{
 					case cnstSlash:
-					case '|':
+					case cnstVertSlash:
 					{						
                         	if (textObj.text.Length ==0)
 						{
