@@ -1,8 +1,5 @@
 using System;
 using System.Collections;
-using System.Drawing;
-using System.Drawing.Imaging;
-using System.IO.Compression;
 
 namespace CADImport
 {
@@ -224,7 +221,7 @@ namespace CADImport
 		}
 		public void PTagPI()
 		{//форматирование букв и символов  Tpi
-            string s = "", t = "";
+            string s = "", t;
             I += 2;
             while (I < vLengthS && (S[I] != cnstCommaPoint))
             {
@@ -486,10 +483,7 @@ namespace CADImport
 										ALevelText[ALevelText.Count - 1] = ABlock.Count;
                                  }
 								End(ref Res);
-								aS = S;
 								aI = I;
-								aBlock = ABlock;
-								aLevelText = ALevelText;
 								return Res;
 							}
 							else
@@ -504,10 +498,7 @@ namespace CADImport
                        	if (textObj.text.Length  >0)
 						{
 							End(ref Res);
-							aS = S;
 							aI = I;
-							aBlock = ABlock; 
-							aLevelText = ALevelText;
 							return Res;
                         } 
                         else
@@ -530,10 +521,7 @@ namespace CADImport
                         if (ALevelText.Count > 0) 
 							ALevelText.RemoveAt(ALevelText.Count - 1);
 						End(ref Res);
-						aS = S;
 						aI = I;
-						aBlock = ABlock; 
-						aLevelText = ALevelText;
 						return Res;
 					}
 					case cnstCover:
@@ -549,10 +537,7 @@ namespace CADImport
 							if (I + 1 < vLengthS && S[I + 1] == 'I')
 							{
 								End(ref Res);
-								aS = S;
 								aI = I;
-								aBlock = ABlock;
-								aLevelText = ALevelText;
 								return Res;
 							}
 							else
@@ -577,10 +562,7 @@ namespace CADImport
 				#endregion	
 			}	//while
 			End(ref Res);
-			aS = S;
 			aI = I;
-			aBlock = ABlock;
-			aLevelText = ALevelText;
 			return Res;
 		}
 		private void End(ref int Result)
