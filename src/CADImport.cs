@@ -110,14 +110,14 @@ namespace CADImport
 
 		private SolidBrush canvBrush;
 
-		private EventHandler d;
+		private EventHandler progressHandlers;
 
 		public FRect clientRect;
 		#region Event
 		public event EventHandler ProgressEvent
 		{
-			add { d = (EventHandler)Delegate.Combine(d, value); }
-			remove { d = (EventHandler)Delegate.Remove(d, value); }
+			add { progressHandlers = (EventHandler)Delegate.Combine(progressHandlers, value); }
+			remove { progressHandlers = (EventHandler)Delegate.Remove(progressHandlers, value); }
 		}
 
 		#endregion
@@ -158,7 +158,7 @@ namespace CADImport
 
 		virtual public void OnProgress(object Sender)
 		{
-			if (d != null) d(Sender);
+			if (progressHandlers != null) progressHandlers(Sender);
 		}
 
 		public FRect PictureRect
@@ -177,7 +177,7 @@ namespace CADImport
 
 		private void EndRead(object Sender)
 		{
-			if (d == null)
+			if (progressHandlers == null)
 				return;
 			DoProgress(ProgressStage.psEnding);
 		}
@@ -191,7 +191,7 @@ namespace CADImport
 		{
 			FRect R = new FRect(0, 0, 0, 0);
 
-			if (d == null) return;
+			if (progressHandlers == null) return;
 			OnProgress(Stage);
 		}
 
