@@ -615,7 +615,7 @@ namespace CADImport
 			if (!this.textVisible)
 				return;
 
-			CADIterate d = draw;
+			CADIterate savedDraw = draw;
 			SFPoint APt;
 			string S;
 			float scale, H, HW;
@@ -667,7 +667,7 @@ namespace CADImport
 				else
 					CADConst.Draw_String(gr, S, APt.X, APt.Y, -angle, font, this.pen.Color);
 				font.Dispose();
-				draw = d;
+				draw = savedDraw;
 			}
 			catch
 			{
@@ -757,13 +757,13 @@ namespace CADImport
 
 		private void DrawCurrentSpline(CADSpline vSpline)
 		{
-			ArrayList arrList;
+			ArrayList dottedSingPts;
 
-			arrList = vSpline.dottedSingPts;
+			dottedSingPts = vSpline.dottedSingPts;
 
 			if (vSpline.Lines.IsSolid())
 			{
-				CreateIntList(arrList);
+				CreateIntList(dottedSingPts);
 				DrawPoly(intPoints);
 			}
 			else
@@ -771,7 +771,7 @@ namespace CADImport
 				isPolyPolyLine = true;
 				try
 				{
-					CreateIntList(arrList);
+					CreateIntList(dottedSingPts);
 				}
 				finally
 				{
@@ -785,7 +785,7 @@ namespace CADImport
 
 		private void DrawPolyPolyLine(ArrayList IntPoints)
 		{
-			ArrayList arrList = new ArrayList();
+			ArrayList lens = new ArrayList();
 
 			int I;
 			int count = IntPoints.Count >> 2;
@@ -795,11 +795,11 @@ namespace CADImport
 
 			for (I = 0; I < count; I++)
 			{
-				arrList.Add(2);
+				lens.Add(2);
 
 			}
 
-			PolyPolyline(IntPoints, arrList, count);
+			PolyPolyline(IntPoints, lens, count);
 		}
 
 		public void DrawSpline(object sender)
@@ -1140,7 +1140,7 @@ namespace CADImport
 			catch { poly.Clear(); }
 		}
 
-		private void PolyPolyline(ArrayList a1, ArrayList a2, int cn)
+		private void PolyPolyline(ArrayList coords, ArrayList lens, int cn)
 		{
 			PointF[] list;
 			int i, k;
@@ -1149,14 +1149,14 @@ namespace CADImport
 
 			for (i = 0; i < cn; i++)
 			{
-				if (k >= a1.Count) return;
-				list = new PointF[(int)a2[i]];
+				if (k >= coords.Count) return;
+				list = new PointF[(int)lens[i]];
 
 				int j = 0;
-				for (int I = 0; I < (int)a2[i] * 2; I += 2)
+				for (int I = 0; I < (int)lens[i] * 2; I += 2)
 				{
-					list[j].X = (float)a1[k];
-					list[j].Y = (float)a1[k + 1];
+					list[j].X = (float)coords[k];
+					list[j].Y = (float)coords[k + 1];
 					j++;
 					k += 2;
 				}
@@ -1372,7 +1372,7 @@ namespace CADImport
 
 		public void SetExtentsParameters(FRect ARect, bool AIs3DExtents)
 		{
-			FRect Extents2;
+			FRect vExtents;
 
 			if (CADConst.IsBadRect(ARect))
 			{
@@ -1387,28 +1387,28 @@ namespace CADImport
 				ResetExtents();
 				return;
 			}
-			Extents2 = ARect;
+			vExtents = ARect;
 
-			center.X = 0.5f * (Extents2.right + Extents2.left);
-			center.Y = 0.5f * (Extents2.top + Extents2.bottom);
-			center.Z = 0.5f * (Extents2.z1 + Extents2.z2);
+			center.X = 0.5f * (vExtents.right + vExtents.left);
+			center.Y = 0.5f * (vExtents.top + vExtents.bottom);
+			center.Z = 0.5f * (vExtents.z1 + vExtents.z2);
 
 			if (AIs3DExtents)
 			{
-				TransRectCorners(ref Extents2, GetRealImageMatrix());
+				TransRectCorners(ref vExtents, GetRealImageMatrix());
 			}
 
 			xMin = 0;
 			yMin = 0;
-			pureExtents = Extents2;
+			pureExtents = vExtents;
 
 			if (!(isWithoutBorder))
 			{
 				switch (borderType)
 				{
 					case CADBorderType.btRatio:
-						xMin = (float)(Extents2.right - Extents2.left) * borderSize;
-						yMin = (float)(Extents2.top - Extents2.bottom) * borderSize;
+						xMin = (float)(vExtents.right - vExtents.left) * borderSize;
+						yMin = (float)(vExtents.top - vExtents.bottom) * borderSize;
 
 						break;
 
@@ -1423,7 +1423,7 @@ namespace CADImport
 					yMin = 1;
 			}
 
-			if (CADConst.IsBadRect(Extents2))
+			if (CADConst.IsBadRect(vExtents))
 			{
 				pureExtents = CADConst.UnitRect();
 				xMax = pureExtents.right;
@@ -1435,13 +1435,13 @@ namespace CADImport
 			}
 			else
 			{
-				xMax = Extents2.right + xMin;
-				yMax = Extents2.top + yMin;
-				zMax = (float)Extents2.z2;
+				xMax = vExtents.right + xMin;
+				yMax = vExtents.top + yMin;
+				zMax = (float)vExtents.z2;
 
-				xMin = Extents2.left - xMin;
-				yMin = Extents2.bottom - yMin;
-				zMin = (float)Extents2.z1;
+				xMin = vExtents.left - xMin;
+				yMin = vExtents.bottom - yMin;
+				zMin = (float)vExtents.z1;
 			}
 
 			ResetExtents();
@@ -1613,18 +1613,18 @@ namespace CADImport
 
 
 			var dashedLine = Sender is CADPenLine && ((CADPenLine)Sender).Pen.DashStyle != DashStyle.Solid;
-			double cADThickness = ((CADEntity)Sender).Thickness;
+			double thickness = ((CADEntity)Sender).Thickness;
 
 			if (Sender is CADPenLine)
 			{
-				cADThickness = ((CADPenLine)Sender).thickness;
+				thickness = ((CADPenLine)Sender).thickness;
 			}
 
-			if (!dashedLine && cADThickness != 0 && isShowLineWeight)
+			if (!dashedLine && thickness != 0 && isShowLineWeight)
 			{
 				CADConst.TextParms(ref draw);
 				float pixSize = gr.DpiX * 0.0032f;
-				vLineWeight = (int)Math.Round(cADThickness / pixSize);
+				vLineWeight = (int)Math.Round(thickness / pixSize);
 			}
 
 			if (vLineWeight < 1) vLineWeight = nullWidth;
