@@ -425,8 +425,8 @@ namespace CADImport
 
 			APt = GetPoint(center);
 
-			dX = (int)((int)(AWidth >> 1) - APt.X);
-			dY = (int)((int)(AHeight >> 1) - APt.Y);
+			dX = (int)((AWidth >> 1) - APt.X);
+			dY = (int)((AHeight >> 1) - APt.Y);
 		}
 
 
@@ -512,13 +512,13 @@ namespace CADImport
 
 			if (((CADEllipse)sender).radPt.X == 0)
 			{
-				R = (float)Math.Abs(((CADEllipse)sender).radius * ((CADEllipse)sender).ratio);
+				R = Math.Abs(((CADEllipse)sender).radius * ((CADEllipse)sender).ratio);
 				R2 = ((CADEllipse)sender).radius;
 			}
 			else
 			{
 				R = ((CADEllipse)sender).radius;
-				R2 = (float)Math.Abs(((CADEllipse)sender).radius * ((CADEllipse)sender).ratio);
+				R2 = Math.Abs(((CADEllipse)sender).radius * ((CADEllipse)sender).ratio);
 			}
 
 			APt = GetPoint(((CADEllipse)sender).Point);
@@ -642,7 +642,7 @@ namespace CADImport
 
 				ApplyText();
 
-				float angle = (float)(aText.rotation - converter.fParams.angle);
+				float angle = aText.rotation - converter.fParams.angle;
 
 				FontStyle fStyle = 0;
 				if (aText.bold)
@@ -1045,7 +1045,7 @@ namespace CADImport
 
 				N2 = poly.Count;
 
-				IT = (int)(N2 >> 2);
+				IT = N2 >> 2;
 				for (I = 1; I <= IT; I++)
 				{
 					lens.Add(2);
@@ -1081,7 +1081,7 @@ namespace CADImport
 
 		private void DoFace(int ASubIndex, int I, object e, int prevCount)
 		{
-			DoFaceByVertex((int)(I + (int)ASubIndex), e, prevCount);
+			DoFaceByVertex(I + ASubIndex, e, prevCount);
 			DoFaceByVertex(I, e, prevCount);
 		}
 
@@ -1109,7 +1109,7 @@ namespace CADImport
 						sizePoly = poly.Count;
 						for (subIndex = 0; subIndex < 4; subIndex++)
 						{
-							VI = GetVertexIndex((int)(I + (int)subIndex), sender);
+							VI = GetVertexIndex(I + subIndex, sender);
 							if (VI >= 1 && VI <= ((CADPolyLine)sender).polyPoints.Count)
 							{
 								pt = GetPoint((SFPoint)((CADPolyLine)sender).polyPoints[VI - 1]);
@@ -1119,7 +1119,7 @@ namespace CADImport
 						}
 						if (poly.Count > sizePoly)
 						{
-							int vn = (int)((poly.Count - sizePoly) >> 1);
+							int vn = (poly.Count - sizePoly) >> 1;
 							if (vn == 2 || vn == 3) DoFace(vn, I, sender, sizePoly);
 							SetClosed((vn == 4), sizePoly);
 							if (poly.Count - sizePoly > 2)
@@ -1290,7 +1290,7 @@ namespace CADImport
 			Result = yMax - yMin;
 			if (!(CADConst.IsBadRect(drawingBox)))
 			{
-				Result = (float)drawingBox.top - (float)drawingBox.bottom;
+				Result = drawingBox.top - drawingBox.bottom;
 			}
 			return Result;
 		}
@@ -1301,7 +1301,7 @@ namespace CADImport
 			Result = xMax - xMin;
 			if (!(CADConst.IsBadRect(drawingBox)))
 			{
-				Result = (float)drawingBox.right - (float)drawingBox.left;
+				Result = drawingBox.right - drawingBox.left;
 			}
 			return Result;
 		}
@@ -1357,15 +1357,15 @@ namespace CADImport
 			FRect ARectT;
 			ARectT = CADConst.BadRect();
 
-			ExpR(ref ARectT, (float)ARect.left, (float)ARect.top, ARect.z1, AMatrix);
-			ExpR(ref ARectT, (float)ARect.left, (float)ARect.top, ARect.z2, AMatrix);
-			ExpR(ref ARectT, (float)ARect.left, (float)ARect.bottom, ARect.z1, AMatrix);
-			ExpR(ref ARectT, (float)ARect.left, (float)ARect.bottom, ARect.z2, AMatrix);
+			ExpR(ref ARectT, ARect.left, ARect.top, ARect.z1, AMatrix);
+			ExpR(ref ARectT, ARect.left, ARect.top, ARect.z2, AMatrix);
+			ExpR(ref ARectT, ARect.left, ARect.bottom, ARect.z1, AMatrix);
+			ExpR(ref ARectT, ARect.left, ARect.bottom, ARect.z2, AMatrix);
 
-			ExpR(ref ARectT, (float)ARect.right, (float)ARect.top, ARect.z1, AMatrix);
-			ExpR(ref ARectT, (float)ARect.right, (float)ARect.top, ARect.z2, AMatrix);
-			ExpR(ref ARectT, (float)ARect.right, (float)ARect.bottom, ARect.z1, AMatrix);
-			ExpR(ref ARectT, (float)ARect.right, (float)ARect.bottom, ARect.z2, AMatrix);
+			ExpR(ref ARectT, ARect.right, ARect.top, ARect.z1, AMatrix);
+			ExpR(ref ARectT, ARect.right, ARect.top, ARect.z2, AMatrix);
+			ExpR(ref ARectT, ARect.right, ARect.bottom, ARect.z1, AMatrix);
+			ExpR(ref ARectT, ARect.right, ARect.bottom, ARect.z2, AMatrix);
 
 			ARect = ARectT;
 		}
@@ -1407,8 +1407,8 @@ namespace CADImport
 				switch (borderType)
 				{
 					case CADBorderType.btRatio:
-						xMin = (float)(vExtents.right - vExtents.left) * borderSize;
-						yMin = (float)(vExtents.top - vExtents.bottom) * borderSize;
+						xMin = (vExtents.right - vExtents.left) * borderSize;
+						yMin = (vExtents.top - vExtents.bottom) * borderSize;
 
 						break;
 
@@ -1437,11 +1437,11 @@ namespace CADImport
 			{
 				xMax = vExtents.right + xMin;
 				yMax = vExtents.top + yMin;
-				zMax = (float)vExtents.z2;
+				zMax = vExtents.z2;
 
 				xMin = vExtents.left - xMin;
 				yMin = vExtents.bottom - yMin;
-				zMin = (float)vExtents.z1;
+				zMin = vExtents.z1;
 			}
 
 			ResetExtents();
@@ -1478,7 +1478,7 @@ namespace CADImport
 		private RectangleF CBounds(CADEntity Sender)
 		{
 			RectangleF Result;
-			SFPoint pt = GetPoint((SFPoint)((CADCircle)Sender).Point);
+			SFPoint pt = GetPoint(((CADCircle)Sender).Point);
 
 			Result = new RectangleF(pt.X, pt.Y, pt.X, pt.Y);
 			Result.Inflate((float)Math.Abs(Math.Round(((CADCircle)Sender).radius * scaling.scale.X)), (float)Math.Abs(Math.Round(((CADCircle)Sender).radius * scaling.scale.Y)));
