@@ -165,8 +165,7 @@ namespace CADImport
 		{
 			get
 			{
-				FRect Dest = clientRect;
-				return Dest;
+				return clientRect;
 			}
 		}
 
@@ -189,8 +188,6 @@ namespace CADImport
 
 		private void DoProgress(ProgressStage Stage)
 		{
-			FRect R = new FRect(0, 0, 0, 0);
-
 			if (progressHandlers == null) return;
 			OnProgress(Stage);
 		}
@@ -791,7 +788,6 @@ namespace CADImport
 			int count = IntPoints.Count >> 2;
 			if (count == 0)
 				return;
-			int len = IntPoints.Count;
 
 			for (I = 0; I < count; I++)
 			{
@@ -1058,9 +1054,7 @@ namespace CADImport
 
 		private int GetVertexIndex(int AItemIndex, object e)
 		{
-			int result = 0;
-			result = (int)((CADPolyLine)e).PolyFaceVertexIndexes[AItemIndex];
-			return result;
+			return (int)((CADPolyLine)e).PolyFaceVertexIndexes[AItemIndex];
 		}
 
 
@@ -1223,9 +1217,7 @@ namespace CADImport
 			}
 
 
-			bool Result = Entity.visibility && (Layer == null || Layer.visible || Layer.name == "0" && Entity is CADInsert);
-
-			return Result;
+			return Entity.visibility && (Layer == null || Layer.visible || Layer.name == "0" && Entity is CADInsert);
 		}
 		protected void DrawEntity(CADEntity Ent)
 		{
