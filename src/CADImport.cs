@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Drawing;
-using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 
@@ -1399,8 +1398,8 @@ namespace CADImport
 				switch (borderType)
 				{
 					case CADBorderType.btRatio:
-						xMin = (vExtents.right - vExtents.left) * borderSize;
-						yMin = (vExtents.top - vExtents.bottom) * borderSize;
+						xMin = (float)(vExtents.right - vExtents.left) * borderSize;
+						yMin = (float)(vExtents.top - vExtents.bottom) * borderSize;
 
 						break;
 
