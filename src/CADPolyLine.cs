@@ -275,23 +275,23 @@ namespace CADImport{
 		}
 		private void DoArrows(){
 			int i;
-			CADVertex V = new CADVertex() as CADVertex, V1;
+			CADVertex V = new CADVertex(), V1;
 			float DX = 0, DY = 0, aLen = 0;
-			bool flag;
+			bool sameWidth;
 
 			// If the first vertex has a width and every segment keeps one equal start and end
 			// width, that width becomes globalW and no outline points are made, e.g. widths 2, 2,
 			// 2 give globalW 2.
 			if (this.entities.Count > 0 && ((CADVertex)(this.Vertexes[0])).startWidth > 0){
-				flag = true;
+				sameWidth = true;
 				aLen = ((CADVertex)(this.Vertexes[0])).startWidth;
 				for (i = 0; i < this.entities.Count - 1; i++){
 					V = (CADVertex)(this.Vertexes[i]);
-				flag = (V.startWidth == V.endWidth) && (V.startWidth == aLen) && flag;
+				sameWidth = (V.startWidth == V.endWidth) && (V.startWidth == aLen) && sameWidth;
 					aLen = V.startWidth;
-					if (! flag) break;
+					if (! sameWidth) break;
 				}
-				if (flag){
+				if (sameWidth){
 					this.globalW = V.startWidth;
 					return;
 				}
@@ -305,7 +305,7 @@ namespace CADImport{
 				V1 = (CADVertex)(this.Vertexes[i + 1]);
 				DX = V1.point.X - V.point.X;
 				DY = V1.point.Y - V.point.Y;
-				aLen = (float)Math.Sqrt((double)(DX * DX + DY * DY));
+				aLen = (float)Math.Sqrt(DX * DX + DY * DY);
 				if (aLen == 0)
 					continue;
 				DX = DX / aLen;
@@ -332,8 +332,8 @@ namespace CADImport{
 			CADLine L;
 			CADArc A;
 			float x0, y0;
-			float r, a, b0, da1, da2, dz;
-			float xp, yp, dxp, dyp;
+			float midY, a, b0, da1, da2, dz;
+			float scale, midX, dx, dy;
 			float start;
 			float z;
 
@@ -343,7 +343,7 @@ namespace CADImport{
 			for (i = (this.entities.Count - 2) + Convert.ToInt32(this.closed); i >= 0; i--){
 				if (i == this.entities.Count - 1)
 					j = 0;
-				else j = (int)(i + 1);
+				else j = i + 1;
 				V1 = (CADVertex)(this.entities[i]);
 				V2 = (CADVertex)(this.entities[j]);
 				if (V1.bulge == 0){
@@ -364,24 +364,24 @@ namespace CADImport{
 					y0 = (V1.point.Y + V2.point.Y) / 2;
 					z = V2.point.Z;
 					dz = (V1.point.Z - z) / CADConst.iDefaultNumberOfCircleParts;
-					xp = V1.bulge;
-					dxp = V1.point.X - (float)x0;
-					dyp = V1.point.Y - (float)y0;
-					yp = (float)x0 - xp * dyp;
-					r = (float)y0 + xp * dxp;
-					xp = (1 - xp * xp) / 2 / xp;
-					x0 = x0 + xp * dyp;
-					y0 = y0 - xp * dxp;
-					dxp = yp - (float)x0;
-					dyp = r - (float)y0;
-					xp = (float)Math.Sqrt((double)(dxp * dxp + dyp * dyp));
+					scale = V1.bulge;
+					dx = V1.point.X - (float)x0;
+					dy = V1.point.Y - (float)y0;
+					midX = (float)x0 - scale * dy;
+					midY = (float)y0 + scale * dx;
+					scale = (1 - scale * scale) / 2 / scale;
+					x0 = x0 + scale * dy;
+					y0 = y0 - scale * dx;
+					dx = midX - (float)x0;
+					dy = midY - (float)y0;
+					scale = (float)Math.Sqrt(dx * dx + dy * dy);
 					da1 = this.Angle(V1.point.X, V1.point.Y, x0, y0);
 					da2 = this.Angle(V2.point.X, V2.point.Y, x0, y0);
 					if (this.converter.importMode == ImportMode.imImport){
 						A = new CADArc();					
 						A.pen.lines = this.pen.lines;
 						A.Point = new SFPoint((float)x0, (float)y0, 0);
-						A.radius = (float)xp;
+						A.radius = (float)scale;
 						A.startAngle = CADConst.Degree(da2);
 						A.endAngle = CADConst.Degree(da1);
 						// A positive bulge swaps the angles so the arc starts at V1's angle; in
@@ -406,8 +406,8 @@ namespace CADImport{
 						b0 = (float)Math.Sin(da2);
 						a = (float)Math.Cos(da2);
 						V1 = new CADVertex();
-						V1.point.X = (float)(x0 + xp * a);
-						V1.point.Y = (float)(y0 + xp * b0);
+						V1.point.X = (float)(x0 + scale * a);
+						V1.point.Y = (float)(y0 + scale * b0);
 						V1.point.Z = z + dz;
 						z = z + dz / 1;
 						// Each new vertex goes right after V1, so the last one made comes first:
@@ -468,7 +468,7 @@ namespace CADImport{
 			}
 		}
 		protected void CreateDottedList(){
-			CADVertex V = new CADVertex() as CADVertex;
+			CADVertex V = new CADVertex();
 			SFPoint P;
 			P = new SFPoint();
 			this.dottedSingPts.Clear();
@@ -502,17 +502,17 @@ namespace CADImport{
 			return (CADVertex)(this.entities[id]);
 		}
 		public override bool GetBoxPoints(FPointProc Proc, bool Full){
-			bool f;
+			bool usePoints;
 			int i;
 
 			// The drawn points stand in for the box only when Full is asked, the box is valid and
 			// there are at most 8 points; the result says which was used.
-			f = Full && (this.box.right >= this.box.left) && (this.dottedSingPts.Count <= 8);
-			if (! f)
+			usePoints = Full && (this.box.right >= this.box.left) && (this.dottedSingPts.Count <= 8);
+			if (! usePoints)
 				base.GetBoxPoints(Proc, Full);
 			else for (i = 0; i < this.dottedSingPts.Count; i++)
 					Proc.Invoke((SFPoint)(this.dottedSingPts[i]));
-			return f;
+			return usePoints;
 		}
 		public override void Iterate(CADConverter AConverter, CADEntityProc Proc){
 			if (! AConverter.allArcsAsCurves){
