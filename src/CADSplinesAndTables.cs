@@ -172,16 +172,16 @@ namespace CADImport
     protected void BuildSplineByAngles()
     {
       double A00, A01, A10, A11, A20, A21, A30, A31, AA, BX, D0, D1, DynVar0;
-      float Delta, DeltaT, DeltaLast, X, X0, X1, KX, HeightOfBar;
+      float Delta, DeltaT, DeltaLast, X, X0, X1, KX, H;
       int I, J, Z;
-      ArrayList a11 = new ArrayList();
-      ArrayList a12 = new ArrayList();
-      ArrayList a21 = new ArrayList();
-      ArrayList a31 = new ArrayList();
-      ArrayList a32 = new ArrayList();
-      ArrayList NN = new ArrayList();
+      ArrayList Factors = new ArrayList();
+      ArrayList Offsets = new ArrayList();
+      ArrayList SecondDerivX = new ArrayList();
+      ArrayList SecondDerivY = new ArrayList();
+      ArrayList SecondDerivZ = new ArrayList();
+      ArrayList SecondDeriv = new ArrayList();
       SFPoint CP0 = new SFPoint(0, 0, 0);
-      SFPoint CP9 = new SFPoint(0, 0, 0);
+      SFPoint CurvePt = new SFPoint(0, 0, 0);
       SFPoint CP1 = new SFPoint(0, 0, 0);
       CADVertex V1 = new CADVertex();
       AA = System.Math.Sqrt(System.Math.Pow(beginningTangent.X, 2) + System.Math.Pow(beginningTangent.Y, 2));
@@ -207,8 +207,8 @@ namespace CADImport
       try{
       for (J = 1; J <= 3; J++)
       {
-        a11 = new ArrayList();
-        a12 = new ArrayList();
+        Factors = new ArrayList();
+        Offsets = new ArrayList();
         try
         {
           A00 = 0;
@@ -219,44 +219,44 @@ namespace CADImport
             A01 = 0;
             if (fit.Count > 2)
             {
-              a11.Add(A00);
-              a12.Add(A01);
+              Factors.Add(A00);
+              Offsets.Add(A01);
               A00 = 0;
               A01 = 0;
               switch (J)
               {
                 case 1:
-                  IEnumerator ie0 = fit.GetEnumerator();
-                  ie0.MoveNext();
-                  X0 = ((CADVertex)ie0.Current).point.X;
-                  ie0.MoveNext();
-                  X = ((CADVertex)ie0.Current).point.X;
-                  ie0.MoveNext();
-                  X1 = ((CADVertex)ie0.Current).point.X;
+                  IEnumerator FitEnumX = fit.GetEnumerator();
+                  FitEnumX.MoveNext();
+                  X0 = ((CADVertex)FitEnumX.Current).point.X;
+                  FitEnumX.MoveNext();
+                  X = ((CADVertex)FitEnumX.Current).point.X;
+                  FitEnumX.MoveNext();
+                  X1 = ((CADVertex)FitEnumX.Current).point.X;
                   break;
                 case 2:
-                  IEnumerator ie1 = fit.GetEnumerator();
-                  ie1.MoveNext();
-                  X0 = ((CADVertex)ie1.Current).point.Y;
-                  ie1.MoveNext();
-                  X = ((CADVertex)ie1.Current).point.Y;
-                  ie1.MoveNext();
-                  X1 = ((CADVertex)ie1.Current).point.Y;
+                  IEnumerator FitEnumY = fit.GetEnumerator();
+                  FitEnumY.MoveNext();
+                  X0 = ((CADVertex)FitEnumY.Current).point.Y;
+                  FitEnumY.MoveNext();
+                  X = ((CADVertex)FitEnumY.Current).point.Y;
+                  FitEnumY.MoveNext();
+                  X1 = ((CADVertex)FitEnumY.Current).point.Y;
                   break;
                 default:
-                  IEnumerator ie2 = fit.GetEnumerator();
-                  ie2.MoveNext();
-                  X0 = ((CADVertex)ie2.Current).point.Z;
-                  ie2.MoveNext();
-                  X = ((CADVertex)ie2.Current).point.Z;
-                  ie2.MoveNext();
-                  X1 = ((CADVertex)ie2.Current).point.Z;
+                  IEnumerator FitEnumZ = fit.GetEnumerator();
+                  FitEnumZ.MoveNext();
+                  X0 = ((CADVertex)FitEnumZ.Current).point.Z;
+                  FitEnumZ.MoveNext();
+                  X = ((CADVertex)FitEnumZ.Current).point.Z;
+                  FitEnumZ.MoveNext();
+                  X1 = ((CADVertex)FitEnumZ.Current).point.Z;
                   break;
               }
-              HeightOfBar = 1;
+              H = 1;
               Delta = 1;
-              A00 = -(HeightOfBar / ((Delta / 3 + HeightOfBar / 3) * 6));
-              A01 = 3 * ((X1 - X) / HeightOfBar - (X - X0) / Delta) / (Delta + HeightOfBar);
+              A00 = -(H / ((Delta / 3 + H / 3) * 6));
+              A01 = 3 * ((X1 - X) / H - (X - X0) / Delta) / (Delta + H);
 
             }
           }
@@ -265,141 +265,138 @@ namespace CADImport
             switch (J)
             {
               case 1:
-                IEnumerator ie3 = fit.GetEnumerator();
-                ie3.MoveNext();
-                X = ((CADVertex)ie3.Current).point.X;
-                ie3.MoveNext();
-                X1 = ((CADVertex)ie3.Current).point.X;
+                IEnumerator FitEnumX = fit.GetEnumerator();
+                FitEnumX.MoveNext();
+                X = ((CADVertex)FitEnumX.Current).point.X;
+                FitEnumX.MoveNext();
+                X1 = ((CADVertex)FitEnumX.Current).point.X;
                 A30 = beginningTangent.X * DeltaT;
                 break;
               case 2:
-                IEnumerator ie4 = fit.GetEnumerator();
-                ie4.MoveNext();
-                X = ((CADVertex)ie4.Current).point.Y;
-                ie4.MoveNext();
-                X1 = ((CADVertex)ie4.Current).point.Y;
+                IEnumerator FitEnumY = fit.GetEnumerator();
+                FitEnumY.MoveNext();
+                X = ((CADVertex)FitEnumY.Current).point.Y;
+                FitEnumY.MoveNext();
+                X1 = ((CADVertex)FitEnumY.Current).point.Y;
                 A30 = beginningTangent.Y * DeltaT;
                 break;
               default:
-                IEnumerator ie5 = fit.GetEnumerator();
-                ie5.MoveNext();
-                X = ((CADVertex)ie5.Current).point.Z;
-                ie5.MoveNext();
-                X1 = ((CADVertex)ie5.Current).point.Z;
+                IEnumerator FitEnumZ = fit.GetEnumerator();
+                FitEnumZ.MoveNext();
+                X = ((CADVertex)FitEnumZ.Current).point.Z;
+                FitEnumZ.MoveNext();
+                X1 = ((CADVertex)FitEnumZ.Current).point.Z;
                 A30 = beginningTangent.Z * DeltaT;
                 break;
             }
-            HeightOfBar = 1;
+            H = 1;
             A00 = 0;
-            A01 = ((X1 - X) / HeightOfBar - A30) * 3 / HeightOfBar;
+            A01 = ((X1 - X) / H - A30) * 3 / H;
           }
-          a11.Add(A00);
-          a12.Add(A01);
+          Factors.Add(A00);
+          Offsets.Add(A01);
           D0 = A00;
           D1 = A01;
-          for (I = a11.Count; I <= fit.Count - 2; I++)
+          for (I = Factors.Count; I <= fit.Count - 2; I++)
           {
             switch (J)
             {
               case 1:
-                IEnumerator ie6 = fit.GetEnumerator(I - 1, 3);
-                ie6.MoveNext();
-                X0 = ((CADVertex)ie6.Current).point.X;
-                ie6.MoveNext();
-                X = ((CADVertex)ie6.Current).point.X;
-                ie6.MoveNext();
-                X1 = ((CADVertex)ie6.Current).point.X;
+                IEnumerator FitEnumX = fit.GetEnumerator(I - 1, 3);
+                FitEnumX.MoveNext();
+                X0 = ((CADVertex)FitEnumX.Current).point.X;
+                FitEnumX.MoveNext();
+                X = ((CADVertex)FitEnumX.Current).point.X;
+                FitEnumX.MoveNext();
+                X1 = ((CADVertex)FitEnumX.Current).point.X;
                 break;
               case 2:
-                IEnumerator ie7 = fit.GetEnumerator(I - 1, 3);
-                ie7.MoveNext();
-                X0 = ((CADVertex)ie7.Current).point.Y;
-                ie7.MoveNext();
-                X = ((CADVertex)ie7.Current).point.Y;
-                ie7.MoveNext();
-                X1 = ((CADVertex)ie7.Current).point.Y;
+                IEnumerator FitEnumY = fit.GetEnumerator(I - 1, 3);
+                FitEnumY.MoveNext();
+                X0 = ((CADVertex)FitEnumY.Current).point.Y;
+                FitEnumY.MoveNext();
+                X = ((CADVertex)FitEnumY.Current).point.Y;
+                FitEnumY.MoveNext();
+                X1 = ((CADVertex)FitEnumY.Current).point.Y;
                 break;
               default:
-                IEnumerator ie8 = fit.GetEnumerator(I - 1, 3);
-                ie8.MoveNext();
-                X0 = ((CADVertex)ie8.Current).point.Z;
-                ie8.MoveNext();
-                X = ((CADVertex)ie8.Current).point.Z;
-                ie8.MoveNext();
-                X1 = ((CADVertex)ie8.Current).point.Z;
+                IEnumerator FitEnumZ = fit.GetEnumerator(I - 1, 3);
+                FitEnumZ.MoveNext();
+                X0 = ((CADVertex)FitEnumZ.Current).point.Z;
+                FitEnumZ.MoveNext();
+                X = ((CADVertex)FitEnumZ.Current).point.Z;
+                FitEnumZ.MoveNext();
+                X1 = ((CADVertex)FitEnumZ.Current).point.Z;
                 break;
             }
             Delta = 1;
-            HeightOfBar = 1;
-            DynVar0 = 1 / ((Delta * D0) / 6 + (Delta + HeightOfBar) / 3);
-            A00 = 0;
-            A01 = 0;
-            A00 = -(DynVar0 * HeightOfBar) / 6;
-            A01 = DynVar0 * ((X1 - X) / HeightOfBar - (X - X0) / Delta - Delta * D1 / 6);
-            a11.Add(A00);
-            a12.Add(A01);
+            H = 1;
+            DynVar0 = 1 / ((Delta * D0) / 6 + (Delta + H) / 3);
+            A00 = -(DynVar0 * H) / 6;
+            A01 = DynVar0 * ((X1 - X) / H - (X - X0) / Delta - Delta * D1 / 6);
+            Factors.Add(A00);
+            Offsets.Add(A01);
             D0 = A00;
             D1 = A01;
           }
           switch (J)
           {
-            case 1:  NN = a21;
+            case 1:  SecondDeriv = SecondDerivX;
               break;
-            case 2:  NN = a31;
+            case 2:  SecondDeriv = SecondDerivY;
               break;
-            case 3:  NN = a32;
+            case 3:  SecondDeriv = SecondDerivZ;
               break;
           }
           A10 = 0;
           if (endingTangent.X == 0 && endingTangent.Y == 0 && endingTangent.Z == 0)
           {
             A10 = 0;
-            NN.Add(A10);
+            SecondDeriv.Add(A10);
             A10 = A01;
-            NN.Insert(0, A10);
+            SecondDeriv.Insert(0, A10);
           }
           else
           {
             switch (J)
             {
               case 1:
-                IEnumerator ie9 = fit.GetEnumerator(fit.Count - 2, 2);
-                ie9.MoveNext();
-                X = ((CADVertex)ie9.Current).point.X;
-                ie9.MoveNext();
-                X1 = ((CADVertex)ie9.Current).point.X;
+                IEnumerator FitEnumX = fit.GetEnumerator(fit.Count - 2, 2);
+                FitEnumX.MoveNext();
+                X = ((CADVertex)FitEnumX.Current).point.X;
+                FitEnumX.MoveNext();
+                X1 = ((CADVertex)FitEnumX.Current).point.X;
                 A20 = endingTangent.X * DeltaLast;
                 break;
               case 2:
-                IEnumerator ie10 = fit.GetEnumerator(fit.Count - 2, 2);
-                ie10.MoveNext();
-                X = ((CADVertex)ie10.Current).point.Y;
-                ie10.MoveNext();
-                X1 = ((CADVertex)ie10.Current).point.Y;
+                IEnumerator FitEnumY = fit.GetEnumerator(fit.Count - 2, 2);
+                FitEnumY.MoveNext();
+                X = ((CADVertex)FitEnumY.Current).point.Y;
+                FitEnumY.MoveNext();
+                X1 = ((CADVertex)FitEnumY.Current).point.Y;
                 A20 = endingTangent.Y * DeltaLast;
                 break;
               default:
-                IEnumerator ie11 = fit.GetEnumerator(fit.Count - 2, 2);
-                ie11.MoveNext();
-                X = ((CADVertex)ie11.Current).point.Z;
-                ie11.MoveNext();
-                X1 = ((CADVertex)ie11.Current).point.Z;
+                IEnumerator FitEnumZ = fit.GetEnumerator(fit.Count - 2, 2);
+                FitEnumZ.MoveNext();
+                X = ((CADVertex)FitEnumZ.Current).point.Z;
+                FitEnumZ.MoveNext();
+                X1 = ((CADVertex)FitEnumZ.Current).point.Z;
                 A20 = endingTangent.Z * DeltaLast;
                 break;
             }
             Delta = 1;
             A10 = (A20 - (X1 - X) / Delta - Delta * A01 / 6) / (Delta * A00 / 6 + Delta / 3);
-            NN.Add(A10);
+            SecondDeriv.Add(A10);
           }
-          for (I = fit.Count - 1 - NN.Count; I >= 0; I--)
+          for (I = fit.Count - 1 - SecondDeriv.Count; I >= 0; I--)
           {
-            System.Collections.IEnumerator insertsEnum = a11.GetEnumerator(I, 1);
-            insertsEnum.MoveNext();
-            A00 = System.Convert.ToDouble(insertsEnum.Current);
-            A01 = System.Convert.ToDouble(a12.ToArray()[I]);
-            A11 = 0;
+            System.Collections.IEnumerator FactorEnum = Factors.GetEnumerator(I, 1);
+            FactorEnum.MoveNext();
+            A00 = System.Convert.ToDouble(FactorEnum.Current);
+            A01 = System.Convert.ToDouble(Offsets.ToArray()[I]);
             A11 = A00 * A10 + A01;
-            NN.Insert(0, A11);
+            SecondDeriv.Insert(0, A11);
             A10 = A11;
           }
         }
@@ -410,30 +407,30 @@ namespace CADImport
         // The curve is evaluated once the second derivatives of X, Y and Z are all known.
         if (J < 3)
           continue;
-        CP9 = new SFPoint(0, 0, 0);
+        CurvePt = new SFPoint(0, 0, 0);
         try
         {
           for (I = 0; I <= fit.Count - 2; I++)
           {
             CP0 = ((CADVertex)(fit.ToArray()[I])).point;
             CP1 = ((CADVertex)(fit.ToArray()[I+1])).point;
-            HeightOfBar = 1;
-            A10 = System.Convert.ToDouble(a21.ToArray()[I]);
-            A11 = System.Convert.ToDouble(a21.ToArray()[I+1]);
-            A20 = System.Convert.ToDouble(a31.ToArray()[I]);
-            A21 = System.Convert.ToDouble(a31.ToArray()[I+1]);
-            A30 = System.Convert.ToDouble(a32.ToArray()[I]);
-            A31 = System.Convert.ToDouble(a32.ToArray()[I+1]);
+            H = 1;
+            A10 = System.Convert.ToDouble(SecondDerivX.ToArray()[I]);
+            A11 = System.Convert.ToDouble(SecondDerivX.ToArray()[I+1]);
+            A20 = System.Convert.ToDouble(SecondDerivY.ToArray()[I]);
+            A21 = System.Convert.ToDouble(SecondDerivY.ToArray()[I+1]);
+            A30 = System.Convert.ToDouble(SecondDerivZ.ToArray()[I]);
+            A31 = System.Convert.ToDouble(SecondDerivZ.ToArray()[I+1]);
             for (Z = 0; Z <= numberOfParts; Z++)
             {
               V1 = new CADVertex();
               DynVar0 = (double)Z / numberOfParts + I;
               BX = I;
               KX = I + 1;
-              CP9.X = System.Convert.ToSingle((A10 * System.Math.Pow((KX - DynVar0), 3) + A11 * System.Math.Pow((DynVar0 - BX), 3)) / 6 * HeightOfBar + ((A10 - A11) * HeightOfBar / 6 + (CP1.X - CP0.X) / HeightOfBar) * (DynVar0 - BX) + CP0.X - A10 * HeightOfBar * HeightOfBar / 6);
-              CP9.Y = System.Convert.ToSingle((A20 * System.Math.Pow((KX - DynVar0), 3) + A21 * System.Math.Pow((DynVar0 - BX), 3)) / 6 * HeightOfBar + ((A20 - A21) * HeightOfBar / 6 + (CP1.Y - CP0.Y) / HeightOfBar) * (DynVar0 - BX) + CP0.Y - A20 * HeightOfBar * HeightOfBar / 6);
-              CP9.Z = System.Convert.ToSingle((A30 * System.Math.Pow((KX - DynVar0), 3) + A31 * System.Math.Pow((DynVar0 - BX), 3)) / 6 * HeightOfBar + ((A30 - A31) * HeightOfBar / 6 + (CP1.Z - CP0.Z) / HeightOfBar) * (DynVar0 - BX) + CP0.Z - A30 * HeightOfBar * HeightOfBar / 6);
-              V1.point = CP9;
+              CurvePt.X = System.Convert.ToSingle((A10 * System.Math.Pow((KX - DynVar0), 3) + A11 * System.Math.Pow((DynVar0 - BX), 3)) / 6 * H + ((A10 - A11) * H / 6 + (CP1.X - CP0.X) / H) * (DynVar0 - BX) + CP0.X - A10 * H * H / 6);
+              CurvePt.Y = System.Convert.ToSingle((A20 * System.Math.Pow((KX - DynVar0), 3) + A21 * System.Math.Pow((DynVar0 - BX), 3)) / 6 * H + ((A20 - A21) * H / 6 + (CP1.Y - CP0.Y) / H) * (DynVar0 - BX) + CP0.Y - A20 * H * H / 6);
+              CurvePt.Z = System.Convert.ToSingle((A30 * System.Math.Pow((KX - DynVar0), 3) + A31 * System.Math.Pow((DynVar0 - BX), 3)) / 6 * H + ((A30 - A31) * H / 6 + (CP1.Z - CP0.Z) / H) * (DynVar0 - BX) + CP0.Z - A30 * H * H / 6);
+              V1.point = CurvePt;
               entities.Add(V1);
             }
           }
@@ -519,22 +516,19 @@ namespace CADImport
       {
         polyPoints = new ArrayList();
       }
-      SFP = new SFPoint(0,0,0);
       SFP = GetControlPoint(0);
       polyPoints.Add(SFP);
       for (I = 3; I <= C-1; I++)
       {
-        CurKnot = (double)(float)knots[I];
+        CurKnot = (float)knots[I];
         Dlt = Accuracy*System.Math.Abs((float)knots[I+1]-(float)knots[I]);
         while (CurKnot < (float)knots[I+1])
         {
-          SFP = new SFPoint(0,0,0);
           SFP = GetNURBS(I, CurKnot);
           polyPoints.Add(SFP);
           CurKnot = CurKnot + Dlt;
         }
       }
-      SFP = new SFPoint(0,0,0);
       SFP = GetControlPoint(C - 1);
       polyPoints.Add(SFP);
       if (! Lines.IsSolid())
@@ -638,16 +632,16 @@ namespace CADImport
       int N;
       double Length;
       float knotPerameter;
-      SFPoint TempSFP = new SFPoint(0,0,0);
+      SFPoint FirstPt = new SFPoint(0,0,0);
       SFPoint SFP1 = new SFPoint(0,0,0);
       if (controls.Count < 2)
       {
         base.Loaded(AConverter);
         return;
       }
-      TempSFP = (SFPoint)controls[0];
+      FirstPt = (SFPoint)controls[0];
       SFP1 = (SFPoint)controls[controls.Count - 1];
-      arrowPoint = TempSFP;
+      arrowPoint = FirstPt;
       textPoint = SFP1;
       SFP1 = (SFPoint)controls[1];
       Length = System.Math.Sqrt(System.Math.Pow(arrowPoint.X - SFP1.X, 2) + System.Math.Pow(arrowPoint.Y - SFP1.Y, 2) + System.Math.Pow(arrowPoint.Z - SFP1.Z, 2));
