@@ -29,9 +29,7 @@ namespace CADImport{
 		}
 		public override void ReadProperty(CADConverter AConverter){
 			base.ReadProperty(AConverter);
-			int caseVar;
-			caseVar = AConverter.code;
-			if (caseVar != 62)
+			if (AConverter.code != 62)
 				return;
 			this.pen.Color = CADConverter.IntToColor(AConverter.IntValue);
 		}
