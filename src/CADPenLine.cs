@@ -55,9 +55,7 @@ namespace CADImport{
 		}
 		public override FRect Box{
 			get{
-				FRect result;
-				result = new FRect(this.point.X, this.point.Y, this.point.Z, this.point.X, this.point.Y, this.point.Z);
-				return result;
+				return new FRect(this.point.X, this.point.Y, this.point.Z, this.point.X, this.point.Y, this.point.Z);
 			}
 		}
 		public override void Loaded(CADConverter AConverter){
