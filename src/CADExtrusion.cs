@@ -1,6 +1,4 @@
 using System;
-using System.IO.Compression;
-using System.Windows.Forms;
 
 namespace CADImport
 {
@@ -56,7 +54,7 @@ namespace CADImport
 		/// <param name="N"> экструзия</param>
 		public static void DoExtrusion(ref SFPoint P, SFPoint N)
 		{
-			SFPoint N1 = new SFPoint(0, 0, 0);
+			SFPoint Result = new SFPoint(0, 0, 0);
 			SFPoint X = new SFPoint(1, 0, 0);
 			DoPreExtrusion(ref X, N);
 			SFPoint Y = new SFPoint(0, 1, 0);
@@ -66,10 +64,10 @@ namespace CADImport
 			X = Ort(X);
 			Y = Ort(Y);
 			Z = Ort(Z);
-			N1.X = P.X * X.X + P.Y * X.Y + P.Z * X.Z;
-			N1.Y = P.X * Y.X + P.Y * Y.Y + P.Z * Y.Z;
-			N1.Z = P.X * Z.X + P.Y * Z.Y + P.Z * Z.Z;
-			P = N1;
+			Result.X = P.X * X.X + P.Y * X.Y + P.Z * X.Z;
+			Result.Y = P.X * Y.X + P.Y * Y.Y + P.Z * Y.Z;
+			Result.Z = P.X * Z.X + P.Y * Z.Y + P.Z * Z.Z;
+			P = Result;
 		}
 		/// <summary>
 		/// находит векторное произведение вектора A и B
