@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Reflection;
-using Ext=CADImport.CADExtrusion;
 
 namespace CADImport
 {
@@ -68,11 +67,11 @@ namespace CADImport
 		private bool InsideOf(SFPoint CPt, int Radius, int X, int Y)
 		{
 			SFPoint dP;
-			bool R = false;
+			bool result = false;
 			dP = new SFPoint(X - CPt.X, Y - CPt.Y, 0);
 			if (System.Math.Sqrt(System.Math.Pow(dP.X, 2) + System.Math.Pow(dP.Y, 2)) <= Radius)
-				R = true;
-			return R;
+				result = true;
+			return result;
         }
         
         /// <summary>
