@@ -185,8 +185,7 @@ namespace CADImport
 			CADInsert Insert = Ins;
 			if (Ent is CADPolyLine)
 			{
-				CADPolyLine polyEnt =(CADPolyLine)Ent;
-				Result = ((CADPenEntity)polyEnt.pen).Pen.Color;
+				Result = ((CADPolyLine)Ent).pen.Pen.Color;
 			}
 			if (Ent is CADPenEntity)
 			{
@@ -317,13 +316,13 @@ namespace CADImport
 		/// </summary>
 		public static SFPoint RotateFPoint(SFPoint P, float Angle)
 		{
-			float f, R;
+			float S, C;
 			SFPoint result;
 			Angle = (float) Radian(Angle);
-			f = (float)Math.Sin(Angle);
-			R = (float)Math.Cos(Angle);
-			result.X = R * P.X - f * P.Y;
-			result.Y = f * P.X + R * P.Y;
+			S = (float)Math.Sin(Angle);
+			C = (float)Math.Cos(Angle);
+			result.X = C * P.X - S * P.Y;
+			result.Y = S * P.X + C * P.Y;
 			result.Z = P.Z;
 
 			return result;
@@ -331,12 +330,12 @@ namespace CADImport
 
 		public static void OffsetFRect(ref FRect R, float DX, float DY, float DZ)
 		{
-			(R).left += DX;
-			(R).top += DY;
-			(R).right += DX;
-			(R).bottom += DY;
-			(R).z1 += DZ;
-			(R).z2 += DZ;
+			R.left += DX;
+			R.top += DY;
+			R.right += DX;
+			R.bottom += DY;
+			R.z1 += DZ;
+			R.z2 += DZ;
 		}
 
 		private static void DoPoint(float X, float Y, float Z, ref FRect R1,   double C, double S)
@@ -351,7 +350,7 @@ namespace CADImport
 		/// </summary>
 		public static void RotateFRect(ref FRect R, float Angle)
 		{
-			FRect R1 = new FRect();
+			FRect R1;
 			double C, S;
 			if (Angle== 0)
 				return;
@@ -377,18 +376,18 @@ namespace CADImport
 		/// </summary>
 		public static void ExpandFRect(ref FRect R, SFPoint P)
 		{
-			if ((R).left > P.X)
-				(R).left = P.X;
-			if ((R).top < P.Y)
-				(R).top = P.Y;
-			if ((R).z1 > P.Z)
-				(R).z1 = P.Z;
-			if ((R).right < P.X)
-				(R).right = P.X;
-			if ((R).bottom > P.Y)
-				(R).bottom = P.Y;
-			if ((R).z2 < P.Z)
-				(R).z2 = P.Z;
+			if (R.left > P.X)
+				R.left = P.X;
+			if (R.top < P.Y)
+				R.top = P.Y;
+			if (R.z1 > P.Z)
+				R.z1 = P.Z;
+			if (R.right < P.X)
+				R.right = P.X;
+			if (R.bottom > P.Y)
+				R.bottom = P.Y;
+			if (R.z2 < P.Z)
+				R.z2 = P.Z;
 	    }
 
 		/// <summary>
@@ -423,17 +422,17 @@ namespace CADImport
 		{
 			if ((P.scale.X != 0) || (P.scale.Y != 0))
 				return;
-			SFPoint AX, AY;
+			SFPoint AY, AX;
 			CADIterate p = P;
-			AX = new SFPoint(p.matrix.data[1, 0], p.matrix.data[1, 1], p.matrix.data[1, 2]);
-			AY = new SFPoint(p.matrix.data[0, 0], p.matrix.data[0, 1], p.matrix.data[0, 2]);
-			p.scale.X = (float) Math.Sqrt(AY.X * AY.X + AY.Y * AY.Y);
-			p.scale.Y = (float) Math.Sqrt(AX.X * AX.X + AX.Y * AX.Y);
+			AY = new SFPoint(p.matrix.data[1, 0], p.matrix.data[1, 1], p.matrix.data[1, 2]);
+			AX = new SFPoint(p.matrix.data[0, 0], p.matrix.data[0, 1], p.matrix.data[0, 2]);
+			p.scale.X = (float) Math.Sqrt(AX.X * AX.X + AX.Y * AX.Y);
+			p.scale.Y = (float) Math.Sqrt(AY.X * AY.X + AY.Y * AY.Y);
 			if (Math.Abs(p.scale.X) < 0.0000000001)
 				p.scale.X = 0;
-            if (AY.X * AX.Y < AY.Y * AX.X)
+            if (AX.X * AY.Y < AX.Y * AY.X)
                 p.scale.X = -p.scale.X;
-			p.angle = (float)(57.29577951308232 * Math.Atan2(AY.Y, AY.X));
+			p.angle = (float)(57.29577951308232 * Math.Atan2(AX.Y, AX.X));
 			P = p;
 		}
 
@@ -443,11 +442,11 @@ namespace CADImport
 		/// </summary>
 		public static SFPoint GetPoint(SFPoint P, CADMatrix matrix)
 		{
-			SFPoint SFPointResult = new SFPoint();
+			SFPoint result = new SFPoint();
 		
-			SFPointResult.X = (float) Math.Round(P.X * matrix.data[0,0] + P.Y * matrix.data[1,0] + P.Z * matrix.data[2,0] + matrix.data [3,0]);
-			SFPointResult.Y = (float) Math.Round(P.X * matrix.data[0,1] + P.Y * matrix.data[1,1] + P.Z * matrix.data[2,1] + matrix.data [3,1]);
-			return SFPointResult;
+			result.X = (float) Math.Round(P.X * matrix.data[0,0] + P.Y * matrix.data[1,0] + P.Z * matrix.data[2,0] + matrix.data [3,0]);
+			result.Y = (float) Math.Round(P.X * matrix.data[0,1] + P.Y * matrix.data[1,1] + P.Z * matrix.data[2,1] + matrix.data [3,1]);
+			return result;
 		}
 
 		/// <summary>
@@ -608,7 +607,7 @@ namespace CADImport
 		/// </summary>
 		public static bool GetLineInViewPort(ref SFPoint APt1, ref SFPoint APt2, FRect ARect, CADMatrix AMatrix)
 		{
-			float teil;
+			float crossing;
 			bool result = false;
 			if (IsBadRect(ARect))
 				return result;
@@ -618,63 +617,63 @@ namespace CADImport
 				SwapSGFloats(ref ARect.bottom, ref ARect.top);
 			APt1 = AMatrix.PtXMat(APt1);
 			APt2 = AMatrix.PtXMat(APt2);
-			teil = GetYByX(ARect.left, APt1, APt2, ARect);
-			if (teil!= BadSingValue)
+			crossing = GetYByX(ARect.left, APt1, APt2, ARect);
+			if (crossing!= BadSingValue)
 			{
 				if (APt1.X< ARect.left)
 				{
 					APt1.X = ARect.left;
-					APt1.Y = teil;
+					APt1.Y = crossing;
 				}
 				else
 				{
 					APt2.X = ARect.left;
-					APt2.Y = teil;
+					APt2.Y = crossing;
 				}
 				result = true;
 			}
-			teil = GetYByX(ARect.right, APt1, APt2, ARect);
-			if (teil!= BadSingValue)
+			crossing = GetYByX(ARect.right, APt1, APt2, ARect);
+			if (crossing!= BadSingValue)
 			{
 				if (APt2.X> ARect.right)
 				{
 					APt2.X = ARect.right;
-					APt2.Y = teil;
+					APt2.Y = crossing;
 				}
 				else
 				{
 					APt1.X = ARect.right;
-					APt1.Y = teil;
+					APt1.Y = crossing;
 				}
 				result = true;
 			}
-			teil = GetXByY(ARect.bottom, APt1, APt2, ARect);
-			if (teil!= BadSingValue)
+			crossing = GetXByY(ARect.bottom, APt1, APt2, ARect);
+			if (crossing!= BadSingValue)
 			{
 				if (APt1.Y< ARect.bottom)
 				{
 					APt1.Y = ARect.bottom;
-					APt1.X = teil;
+					APt1.X = crossing;
 				}
 				else
 				{
 					APt2.Y = ARect.bottom;
-					APt2.X = teil;
+					APt2.X = crossing;
 				}
 				result = true;
 			}
-			teil = GetXByY(ARect.top, APt1, APt2, ARect);
-			if (teil!= BadSingValue)
+			crossing = GetXByY(ARect.top, APt1, APt2, ARect);
+			if (crossing!= BadSingValue)
 			{
 				if (APt2.Y> ARect.top)
 				{
 					APt2.Y = ARect.top;
-					APt2.X = teil;
+					APt2.X = crossing;
 				}
 				else
 				{
 					APt1.Y = ARect.top;
-					APt1.X = teil;
+					APt1.X = crossing;
 				}
 				result = true;
 			}
@@ -688,14 +687,13 @@ namespace CADImport
 		/// </summary>
 		public static PenStyle EntStyle(CADEntity E)
 		{
-		  float m_solid, m_space;
+		  float solid, space;
 		  sgLines AStyle;
 		  PenStyle result = PenStyle.psSolid;
 
 		  if (E is CADPolyLine)
 		  {
-			  CADPolyLine oldPEntity = (CADPolyLine)E;
-			  E = oldPEntity.pen;
+			  E = ((CADPolyLine)E).pen;
 		  }
 		  if (!(E is CADPenLine))
 		  {
@@ -710,9 +708,9 @@ namespace CADImport
 		  {
 			 return result;
 		  }
-		  m_solid = (float) AStyle.ticks[0];
-		  m_space = (float) AStyle.ticks[1];
-		  if ((m_solid != 0) && (Math.Abs(m_space / m_solid) <= 0.25))
+		  solid = (float) AStyle.ticks[0];
+		  space = (float) AStyle.ticks[1];
+		  if ((solid != 0) && (Math.Abs(space / solid) <= 0.25))
 		  {
 			 result = PenStyle.psDash;
 		  }
@@ -721,7 +719,7 @@ namespace CADImport
 			  result = PenStyle.psDot;
 		  }
 		  // A dash becomes dash-dot when the third tick is at most one eighth of the dash length.
-		  if ((result == PenStyle.psDash) && (AStyle.ticks.Count > 2) && (Math.Abs((float) AStyle.ticks[2] / m_solid) <= 0.125))
+		  if ((result == PenStyle.psDash) && (AStyle.ticks.Count > 2) && (Math.Abs((float) AStyle.ticks[2] / solid) <= 0.125))
 		  {
 			  result = PenStyle.psDashDot;
 		  }
