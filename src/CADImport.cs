@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Drawing;
-using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 
@@ -110,14 +109,14 @@ namespace CADImport
 
 		private SolidBrush canvBrush;
 
-		private EventHandler d;
+		private EventHandler progressHandlers;
 
 		public FRect clientRect;
 		#region Event
 		public event EventHandler ProgressEvent
 		{
-			add { d = (EventHandler)Delegate.Combine(d, value); }
-			remove { d = (EventHandler)Delegate.Remove(d, value); }
+			add { progressHandlers = (EventHandler)Delegate.Combine(progressHandlers, value); }
+			remove { progressHandlers = (EventHandler)Delegate.Remove(progressHandlers, value); }
 		}
 
 		#endregion
@@ -158,15 +157,14 @@ namespace CADImport
 
 		virtual public void OnProgress(object Sender)
 		{
-			if (d != null) d(Sender);
+			if (progressHandlers != null) progressHandlers(Sender);
 		}
 
 		public FRect PictureRect
 		{
 			get
 			{
-				FRect Dest = clientRect;
-				return Dest;
+				return clientRect;
 			}
 		}
 
@@ -177,7 +175,7 @@ namespace CADImport
 
 		private void EndRead(object Sender)
 		{
-			if (d == null)
+			if (progressHandlers == null)
 				return;
 			DoProgress(ProgressStage.psEnding);
 		}
@@ -189,9 +187,7 @@ namespace CADImport
 
 		private void DoProgress(ProgressStage Stage)
 		{
-			FRect R = new FRect(0, 0, 0, 0);
-
-			if (d == null) return;
+			if (progressHandlers == null) return;
 			OnProgress(Stage);
 		}
 
@@ -425,8 +421,8 @@ namespace CADImport
 
 			APt = GetPoint(center);
 
-			dX = (int)((int)(AWidth >> 1) - APt.X);
-			dY = (int)((int)(AHeight >> 1) - APt.Y);
+			dX = (int)((AWidth >> 1) - APt.X);
+			dY = (int)((AHeight >> 1) - APt.Y);
 		}
 
 
@@ -512,13 +508,13 @@ namespace CADImport
 
 			if (((CADEllipse)sender).radPt.X == 0)
 			{
-				R = (float)Math.Abs(((CADEllipse)sender).radius * ((CADEllipse)sender).ratio);
+				R = Math.Abs(((CADEllipse)sender).radius * ((CADEllipse)sender).ratio);
 				R2 = ((CADEllipse)sender).radius;
 			}
 			else
 			{
 				R = ((CADEllipse)sender).radius;
-				R2 = (float)Math.Abs(((CADEllipse)sender).radius * ((CADEllipse)sender).ratio);
+				R2 = Math.Abs(((CADEllipse)sender).radius * ((CADEllipse)sender).ratio);
 			}
 
 			APt = GetPoint(((CADEllipse)sender).Point);
@@ -615,7 +611,7 @@ namespace CADImport
 			if (!this.textVisible)
 				return;
 
-			CADIterate d = draw;
+			CADIterate savedDraw = draw;
 			SFPoint APt;
 			string S;
 			float scale, H, HW;
@@ -642,7 +638,7 @@ namespace CADImport
 
 				ApplyText();
 
-				float angle = (float)(aText.rotation - converter.fParams.angle);
+				float angle = aText.rotation - converter.fParams.angle;
 
 				FontStyle fStyle = 0;
 				if (aText.bold)
@@ -667,7 +663,7 @@ namespace CADImport
 				else
 					CADConst.Draw_String(gr, S, APt.X, APt.Y, -angle, font, this.pen.Color);
 				font.Dispose();
-				draw = d;
+				draw = savedDraw;
 			}
 			catch
 			{
@@ -757,13 +753,13 @@ namespace CADImport
 
 		private void DrawCurrentSpline(CADSpline vSpline)
 		{
-			ArrayList arrList;
+			ArrayList dottedSingPts;
 
-			arrList = vSpline.dottedSingPts;
+			dottedSingPts = vSpline.dottedSingPts;
 
 			if (vSpline.Lines.IsSolid())
 			{
-				CreateIntList(arrList);
+				CreateIntList(dottedSingPts);
 				DrawPoly(intPoints);
 			}
 			else
@@ -771,7 +767,7 @@ namespace CADImport
 				isPolyPolyLine = true;
 				try
 				{
-					CreateIntList(arrList);
+					CreateIntList(dottedSingPts);
 				}
 				finally
 				{
@@ -785,21 +781,20 @@ namespace CADImport
 
 		private void DrawPolyPolyLine(ArrayList IntPoints)
 		{
-			ArrayList arrList = new ArrayList();
+			ArrayList lens = new ArrayList();
 
 			int I;
 			int count = IntPoints.Count >> 2;
 			if (count == 0)
 				return;
-			int len = IntPoints.Count;
 
 			for (I = 0; I < count; I++)
 			{
-				arrList.Add(2);
+				lens.Add(2);
 
 			}
 
-			PolyPolyline(IntPoints, arrList, count);
+			PolyPolyline(IntPoints, lens, count);
 		}
 
 		public void DrawSpline(object sender)
@@ -1045,7 +1040,7 @@ namespace CADImport
 
 				N2 = poly.Count;
 
-				IT = (int)(N2 >> 2);
+				IT = N2 >> 2;
 				for (I = 1; I <= IT; I++)
 				{
 					lens.Add(2);
@@ -1058,9 +1053,7 @@ namespace CADImport
 
 		private int GetVertexIndex(int AItemIndex, object e)
 		{
-			int result = 0;
-			result = (int)((CADPolyLine)e).PolyFaceVertexIndexes[AItemIndex];
-			return result;
+			return (int)((CADPolyLine)e).PolyFaceVertexIndexes[AItemIndex];
 		}
 
 
@@ -1081,7 +1074,7 @@ namespace CADImport
 
 		private void DoFace(int ASubIndex, int I, object e, int prevCount)
 		{
-			DoFaceByVertex((int)(I + (int)ASubIndex), e, prevCount);
+			DoFaceByVertex(I + ASubIndex, e, prevCount);
 			DoFaceByVertex(I, e, prevCount);
 		}
 
@@ -1109,7 +1102,7 @@ namespace CADImport
 						sizePoly = poly.Count;
 						for (subIndex = 0; subIndex < 4; subIndex++)
 						{
-							VI = GetVertexIndex((int)(I + (int)subIndex), sender);
+							VI = GetVertexIndex(I + subIndex, sender);
 							if (VI >= 1 && VI <= ((CADPolyLine)sender).polyPoints.Count)
 							{
 								pt = GetPoint((SFPoint)((CADPolyLine)sender).polyPoints[VI - 1]);
@@ -1119,7 +1112,7 @@ namespace CADImport
 						}
 						if (poly.Count > sizePoly)
 						{
-							int vn = (int)((poly.Count - sizePoly) >> 1);
+							int vn = (poly.Count - sizePoly) >> 1;
 							if (vn == 2 || vn == 3) DoFace(vn, I, sender, sizePoly);
 							SetClosed((vn == 4), sizePoly);
 							if (poly.Count - sizePoly > 2)
@@ -1140,7 +1133,7 @@ namespace CADImport
 			catch { poly.Clear(); }
 		}
 
-		private void PolyPolyline(ArrayList a1, ArrayList a2, int cn)
+		private void PolyPolyline(ArrayList coords, ArrayList lens, int cn)
 		{
 			PointF[] list;
 			int i, k;
@@ -1149,14 +1142,14 @@ namespace CADImport
 
 			for (i = 0; i < cn; i++)
 			{
-				if (k >= a1.Count) return;
-				list = new PointF[(int)a2[i]];
+				if (k >= coords.Count) return;
+				list = new PointF[(int)lens[i]];
 
 				int j = 0;
-				for (int I = 0; I < (int)a2[i] * 2; I += 2)
+				for (int I = 0; I < (int)lens[i] * 2; I += 2)
 				{
-					list[j].X = (float)a1[k];
-					list[j].Y = (float)a1[k + 1];
+					list[j].X = (float)coords[k];
+					list[j].Y = (float)coords[k + 1];
 					j++;
 					k += 2;
 				}
@@ -1223,9 +1216,7 @@ namespace CADImport
 			}
 
 
-			bool Result = Entity.visibility && (Layer == null || Layer.visible || Layer.name == "0" && Entity is CADInsert);
-
-			return Result;
+			return Entity.visibility && (Layer == null || Layer.visible || Layer.name == "0" && Entity is CADInsert);
 		}
 		protected void DrawEntity(CADEntity Ent)
 		{
@@ -1290,7 +1281,7 @@ namespace CADImport
 			Result = yMax - yMin;
 			if (!(CADConst.IsBadRect(drawingBox)))
 			{
-				Result = (float)drawingBox.top - (float)drawingBox.bottom;
+				Result = drawingBox.top - drawingBox.bottom;
 			}
 			return Result;
 		}
@@ -1301,7 +1292,7 @@ namespace CADImport
 			Result = xMax - xMin;
 			if (!(CADConst.IsBadRect(drawingBox)))
 			{
-				Result = (float)drawingBox.right - (float)drawingBox.left;
+				Result = drawingBox.right - drawingBox.left;
 			}
 			return Result;
 		}
@@ -1357,22 +1348,22 @@ namespace CADImport
 			FRect ARectT;
 			ARectT = CADConst.BadRect();
 
-			ExpR(ref ARectT, (float)ARect.left, (float)ARect.top, ARect.z1, AMatrix);
-			ExpR(ref ARectT, (float)ARect.left, (float)ARect.top, ARect.z2, AMatrix);
-			ExpR(ref ARectT, (float)ARect.left, (float)ARect.bottom, ARect.z1, AMatrix);
-			ExpR(ref ARectT, (float)ARect.left, (float)ARect.bottom, ARect.z2, AMatrix);
+			ExpR(ref ARectT, ARect.left, ARect.top, ARect.z1, AMatrix);
+			ExpR(ref ARectT, ARect.left, ARect.top, ARect.z2, AMatrix);
+			ExpR(ref ARectT, ARect.left, ARect.bottom, ARect.z1, AMatrix);
+			ExpR(ref ARectT, ARect.left, ARect.bottom, ARect.z2, AMatrix);
 
-			ExpR(ref ARectT, (float)ARect.right, (float)ARect.top, ARect.z1, AMatrix);
-			ExpR(ref ARectT, (float)ARect.right, (float)ARect.top, ARect.z2, AMatrix);
-			ExpR(ref ARectT, (float)ARect.right, (float)ARect.bottom, ARect.z1, AMatrix);
-			ExpR(ref ARectT, (float)ARect.right, (float)ARect.bottom, ARect.z2, AMatrix);
+			ExpR(ref ARectT, ARect.right, ARect.top, ARect.z1, AMatrix);
+			ExpR(ref ARectT, ARect.right, ARect.top, ARect.z2, AMatrix);
+			ExpR(ref ARectT, ARect.right, ARect.bottom, ARect.z1, AMatrix);
+			ExpR(ref ARectT, ARect.right, ARect.bottom, ARect.z2, AMatrix);
 
 			ARect = ARectT;
 		}
 
 		public void SetExtentsParameters(FRect ARect, bool AIs3DExtents)
 		{
-			FRect Extents2;
+			FRect vExtents;
 
 			if (CADConst.IsBadRect(ARect))
 			{
@@ -1387,28 +1378,28 @@ namespace CADImport
 				ResetExtents();
 				return;
 			}
-			Extents2 = ARect;
+			vExtents = ARect;
 
-			center.X = 0.5f * (Extents2.right + Extents2.left);
-			center.Y = 0.5f * (Extents2.top + Extents2.bottom);
-			center.Z = 0.5f * (Extents2.z1 + Extents2.z2);
+			center.X = 0.5f * (vExtents.right + vExtents.left);
+			center.Y = 0.5f * (vExtents.top + vExtents.bottom);
+			center.Z = 0.5f * (vExtents.z1 + vExtents.z2);
 
 			if (AIs3DExtents)
 			{
-				TransRectCorners(ref Extents2, GetRealImageMatrix());
+				TransRectCorners(ref vExtents, GetRealImageMatrix());
 			}
 
 			xMin = 0;
 			yMin = 0;
-			pureExtents = Extents2;
+			pureExtents = vExtents;
 
 			if (!(isWithoutBorder))
 			{
 				switch (borderType)
 				{
 					case CADBorderType.btRatio:
-						xMin = (float)(Extents2.right - Extents2.left) * borderSize;
-						yMin = (float)(Extents2.top - Extents2.bottom) * borderSize;
+						xMin = (float)(vExtents.right - vExtents.left) * borderSize;
+						yMin = (float)(vExtents.top - vExtents.bottom) * borderSize;
 
 						break;
 
@@ -1423,7 +1414,7 @@ namespace CADImport
 					yMin = 1;
 			}
 
-			if (CADConst.IsBadRect(Extents2))
+			if (CADConst.IsBadRect(vExtents))
 			{
 				pureExtents = CADConst.UnitRect();
 				xMax = pureExtents.right;
@@ -1435,13 +1426,13 @@ namespace CADImport
 			}
 			else
 			{
-				xMax = Extents2.right + xMin;
-				yMax = Extents2.top + yMin;
-				zMax = (float)Extents2.z2;
+				xMax = vExtents.right + xMin;
+				yMax = vExtents.top + yMin;
+				zMax = vExtents.z2;
 
-				xMin = Extents2.left - xMin;
-				yMin = Extents2.bottom - yMin;
-				zMin = (float)Extents2.z1;
+				xMin = vExtents.left - xMin;
+				yMin = vExtents.bottom - yMin;
+				zMin = vExtents.z1;
 			}
 
 			ResetExtents();
@@ -1478,7 +1469,7 @@ namespace CADImport
 		private RectangleF CBounds(CADEntity Sender)
 		{
 			RectangleF Result;
-			SFPoint pt = GetPoint((SFPoint)((CADCircle)Sender).Point);
+			SFPoint pt = GetPoint(((CADCircle)Sender).Point);
 
 			Result = new RectangleF(pt.X, pt.Y, pt.X, pt.Y);
 			Result.Inflate((float)Math.Abs(Math.Round(((CADCircle)Sender).radius * scaling.scale.X)), (float)Math.Abs(Math.Round(((CADCircle)Sender).radius * scaling.scale.Y)));
@@ -1613,18 +1604,18 @@ namespace CADImport
 
 
 			var dashedLine = Sender is CADPenLine && ((CADPenLine)Sender).Pen.DashStyle != DashStyle.Solid;
-			double cADThickness = ((CADEntity)Sender).Thickness;
+			double thickness = ((CADEntity)Sender).Thickness;
 
 			if (Sender is CADPenLine)
 			{
-				cADThickness = ((CADPenLine)Sender).thickness;
+				thickness = ((CADPenLine)Sender).thickness;
 			}
 
-			if (!dashedLine && cADThickness != 0 && isShowLineWeight)
+			if (!dashedLine && thickness != 0 && isShowLineWeight)
 			{
 				CADConst.TextParms(ref draw);
 				float pixSize = gr.DpiX * 0.0032f;
-				vLineWeight = (int)Math.Round(cADThickness / pixSize);
+				vLineWeight = (int)Math.Round(thickness / pixSize);
 			}
 
 			if (vLineWeight < 1) vLineWeight = nullWidth;

@@ -1,8 +1,5 @@
 using System;
 using System.Collections;
-using System.Drawing;
-using System.Drawing.Imaging;
-using System.IO.Compression;
 
 namespace CADImport
 {
@@ -112,14 +109,14 @@ namespace CADImport
 		public void PFontColor()
 		{
 			string vColor = "";
-			bool vB = !(S[I - 1] == cnstVertSlash);
+			bool vApplyColor = !(S[I - 1] == cnstVertSlash);
 			I++;
-			while (I < vLengthS && (S[I] != ';'))
+			while (I < vLengthS && (S[I] != cnstCommaPoint))
 			{
 				vColor = vColor + S[I];
 				I++;
 			}
-			if (vB)
+			if (vApplyColor)
 				textObj.color = CADConverter.IntToColor(Convert.ToInt32(vColor));
 		}
 		private void PFontItalic()
@@ -132,12 +129,12 @@ namespace CADImport
 		{
 			I++;
 			textObj.text = "";
-			bool isEnd = I < vLengthS && S[I] == ';';
+			bool isEnd = I < vLengthS && S[I] == cnstCommaPoint;
 			while (I < vLengthS && !isEnd)
 			{
 				textObj.text = textObj.text + S[I];
 				I++;
-				isEnd = I < vLengthS && S[I] == ';';
+				isEnd = I < vLengthS && S[I] == cnstCommaPoint;
 			}
 			if (isEnd)
 				textObj.textParse.textPos = CADTextPos.csFraction;
@@ -161,10 +158,10 @@ namespace CADImport
             {
                     XWasIt =XWasIt || (S[I] == 'x' || S[I] == 'X');
                     if ( 
-                        (S[I] == ';') || 
+                        (S[I] == cnstCommaPoint) || 
                         (S[I]!='0' && S[I] != '1' && S[I] != '2' &&  S[I]  != '3' 
                          && S[I] !='4' && S[I] != '5'  && S[I] != '6'  && S[I] != '7'
-                         && S[I] !='8' && S[I] != '9'  && S[I] != '.'   && S[I] != ',')  
+                         && S[I] !='8' && S[I] != '9'  && S[I] != cnstPoint   && S[I] != cnstComma)  
                        ) break;
 			Cnt++;
 			I++;
@@ -192,7 +189,7 @@ namespace CADImport
 
             textObj.height = textObj.height+h;
 
-            if ((I < vLengthS) && (S[I] == ';'))
+            if ((I < vLengthS) && (S[I] == cnstCommaPoint))
             {
                 I--;
             } 
@@ -224,16 +221,16 @@ namespace CADImport
 		}
 		public void PTagPI()
 		{//форматирование букв и символов  Tpi
-            string s = "", t = "";
+            string s = "", t;
             I += 2;
-            while (I < vLengthS && (S[I] != ';'))
+            while (I < vLengthS && (S[I] != cnstCommaPoint))
             {
                 s = s + S[I];
                 I++;
             }
             int I1 = 0;
             t = "";
-            while (I1 < s.Length && (s[I1] != ','))
+            while (I1 < s.Length && (s[I1] != cnstComma))
             {
                 t = t + s[I1];
                 I1++;
@@ -241,7 +238,7 @@ namespace CADImport
             I1 += 2;
 			textObj.textParse.paramPI = 0.99996316f * StringToFloat(t);
 			t = "";
-			while (I1 < s.Length && (s[I1] != ','))
+			while (I1 < s.Length && (s[I1] != cnstComma))
 			{
 				t = t + s[I1];
 				I1++;
@@ -251,9 +248,9 @@ namespace CADImport
 			t = "";
 			for (; I1 < s.Length; I1++)
 			{
-				if (s[I1] == ',')
+				if (s[I1] == cnstComma)
 					break;
-				if (s[I1] == ';')
+				if (s[I1] == cnstCommaPoint)
 					break;
 				t = t + s[I1];
             }
@@ -263,12 +260,12 @@ namespace CADImport
         {//форматирование букв и символов  PT
             string s = "";
             I += 2;
-            while (I < vLengthS && (S[I] != ';'))
+            while (I < vLengthS && (S[I] != cnstCommaPoint))
             {
                 s = s + S[I];
                 I++;
             }
-            int I1 = s.IndexOf(',');	//Search for ',' symbol
+            int I1 = s.IndexOf(cnstComma);	//Search for ',' symbol
 			if(I1 >-1)
 				s = s.Remove(I1);		//and delete it with what follows
 
@@ -279,12 +276,12 @@ namespace CADImport
 			//необязательно символом ';'
 			string s = "",t ="";
 			I += 2;
-			while ((I < vLengthS) && (S[I] != ';'))
+			while ((I < vLengthS) && (S[I] != cnstCommaPoint))
 			{
 				t = t + S[I];
 				I++;
 			}
-			int I1 = t.IndexOf(',');
+			int I1 = t.IndexOf(cnstComma);
 			if (I1 > -1)
 			{
 				if ((t[I1 + 1] != '0') && (t[I1 + 1] != '1') && (t[I1 + 1] != '2') && (t[I1 + 1] != '3') &&
@@ -296,7 +293,7 @@ namespace CADImport
 					else
 						s = t.Substring(I1 + 3, t.Length - I1 - 3);
 				}
-				int I2 = s.IndexOf(',');
+				int I2 = s.IndexOf(cnstComma);
 				if (I2 > -1)
 				{
 					s = s.Remove(I2);
@@ -395,7 +392,7 @@ namespace CADImport
 				case 'O': return;
 			}
 
-			if ((I > 1) & (S[I-1] == '\\'))
+			if ((I > 1) & (S[I-1] == cnstSlash))
 			{
 				textObj.text = textObj.text + cnstSlash;
 				if ((S[I] == cnstSlash)) I++;
@@ -466,7 +463,7 @@ namespace CADImport
 				switch (S[I])
 				{
 					case cnstSlash:
-					case '|':
+					case cnstVertSlash:
 					{						
                         	if (textObj.text.Length ==0)
 						{
@@ -486,10 +483,7 @@ namespace CADImport
 										ALevelText[ALevelText.Count - 1] = ABlock.Count;
                                  }
 								End(ref Res);
-								aS = S;
 								aI = I;
-								aBlock = ABlock;
-								aLevelText = ALevelText;
 								return Res;
 							}
 							else
@@ -504,10 +498,7 @@ namespace CADImport
                        	if (textObj.text.Length  >0)
 						{
 							End(ref Res);
-							aS = S;
 							aI = I;
-							aBlock = ABlock; 
-							aLevelText = ALevelText;
 							return Res;
                         } 
                         else
@@ -530,10 +521,7 @@ namespace CADImport
                         if (ALevelText.Count > 0) 
 							ALevelText.RemoveAt(ALevelText.Count - 1);
 						End(ref Res);
-						aS = S;
 						aI = I;
-						aBlock = ABlock; 
-						aLevelText = ALevelText;
 						return Res;
 					}
 					case cnstCover:
@@ -549,10 +537,7 @@ namespace CADImport
 							if (I + 1 < vLengthS && S[I + 1] == 'I')
 							{
 								End(ref Res);
-								aS = S;
 								aI = I;
-								aBlock = ABlock;
-								aLevelText = ALevelText;
 								return Res;
 							}
 							else
@@ -577,10 +562,7 @@ namespace CADImport
 				#endregion	
 			}	//while
 			End(ref Res);
-			aS = S;
 			aI = I;
-			aBlock = ABlock;
-			aLevelText = ALevelText;
 			return Res;
 		}
 		private void End(ref int Result)
