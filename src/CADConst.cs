@@ -422,7 +422,7 @@ namespace CADImport
 		{
 			if ((P.scale.X != 0) || (P.scale.Y != 0))
 				return;
-			SFPoint AY, AX;
+			SFPoint AX, AY;
 			CADIterate p = P;
 			AY = new SFPoint(p.matrix.data[1, 0], p.matrix.data[1, 1], p.matrix.data[1, 2]);
 			AX = new SFPoint(p.matrix.data[0, 0], p.matrix.data[0, 1], p.matrix.data[0, 2]);

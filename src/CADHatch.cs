@@ -451,9 +451,9 @@ public class CADHatch : CADPenLine {
     var arcMidX = default(float);
     var dx = default(float);
     var dy = default(float);
-    var num6 = default(float);
+    var scale = default(float);
     var arcMidY = default(float);
-    var num8 = default(float);
+    var da1 = default(float);
     var angle = default(float);
     var sin = default(float);
     var cos = default(float);
@@ -486,32 +486,32 @@ public class CADHatch : CADPenLine {
           }
           centerX = (p.X + p2.X) / 2f;
           centerY = (p.Y + p2.Y) / 2f;
-          num6 = ((sgHElem)path[k]).bulge;
+          scale = ((sgHElem)path[k]).bulge;
           dx = p.X - centerX;
           dy = p.Y - centerY;
-          arcMidX = centerX - num6 * dy;
-          arcMidY = centerY + num6 * dx;
-          num6 = (1f - num6 * num6) / 2f / num6;
-          centerX += num6 * dy;
-          centerY -= num6 * dx;
+          arcMidX = centerX - scale * dy;
+          arcMidY = centerY + scale * dx;
+          scale = (1f - scale * scale) / 2f / scale;
+          centerX += scale * dy;
+          centerY -= scale * dx;
           dx = arcMidX - centerX;
           dy = arcMidY - centerY;
-          num6 = (float)Math.Sqrt(dx * dx + dy * dy);
-          num8 = Angle(p.X, p.Y, centerX, centerY);
+          scale = (float)Math.Sqrt(dx * dx + dy * dy);
+          da1 = Angle(p.X, p.Y, centerX, centerY);
           angle = Angle(p2.X, p2.Y, centerX, centerY);
-          if (((sgHElem)path[k]).bulge > 0.0 && num8 > (double)angle)
-            num8 = (float)(num8 - (Math.PI * 2.0));
-          if (((sgHElem)path[k]).bulge < 0.0 && num8 < (double)angle)
+          if (((sgHElem)path[k]).bulge > 0.0 && da1 > (double)angle)
+            da1 = (float)(da1 - (Math.PI * 2.0));
+          if (((sgHElem)path[k]).bulge < 0.0 && da1 < (double)angle)
             angle = (float)(angle - (Math.PI * 2.0));
-          num8 = (num8 - angle) / CADConst.iDefaultNumberOfCircleParts;
+          da1 = (da1 - angle) / CADConst.iDefaultNumberOfCircleParts;
           for (var j = 0; j < CADConst.iDefaultNumberOfCircleParts - 1; j++) {
-            angle += num8;
+            angle += da1;
             sin = (float)Math.Sin(angle);
             cos = (float)Math.Cos(angle);
             elem = new sgHElem {
               hatchType = CADHatchType.htNone,
-              X = centerX + num6 * cos,
-              Y = centerY + num6 * sin
+              X = centerX + scale * cos,
+              Y = centerY + scale * sin
             };
             path.Insert(k + 1, elem);
           }

@@ -365,23 +365,23 @@ namespace CADImport{
 					z = V2.point.Z;
 					dz = (V1.point.Z - z) / CADConst.iDefaultNumberOfCircleParts;
 					scale = V1.bulge;
-					dx = V1.point.X - (float)x0;
-					dy = V1.point.Y - (float)y0;
-					midX = (float)x0 - scale * dy;
-					midY = (float)y0 + scale * dx;
+					dx = V1.point.X - x0;
+					dy = V1.point.Y - y0;
+					midX = x0 - scale * dy;
+					midY = y0 + scale * dx;
 					scale = (1 - scale * scale) / 2 / scale;
 					x0 = x0 + scale * dy;
 					y0 = y0 - scale * dx;
-					dx = midX - (float)x0;
-					dy = midY - (float)y0;
+					dx = midX - x0;
+					dy = midY - y0;
 					scale = (float)Math.Sqrt(dx * dx + dy * dy);
 					da1 = this.Angle(V1.point.X, V1.point.Y, x0, y0);
 					da2 = this.Angle(V2.point.X, V2.point.Y, x0, y0);
 					if (this.converter.importMode == ImportMode.imImport){
 						A = new CADArc();					
 						A.pen.lines = this.pen.lines;
-						A.Point = new SFPoint((float)x0, (float)y0, 0);
-						A.radius = (float)scale;
+						A.Point = new SFPoint(x0, y0, 0);
+						A.radius = scale;
 						A.startAngle = CADConst.Degree(da2);
 						A.endAngle = CADConst.Degree(da1);
 						// A positive bulge swaps the angles so the arc starts at V1's angle; in
@@ -409,7 +409,7 @@ namespace CADImport{
 						V1.point.X = (float)(x0 + scale * a);
 						V1.point.Y = (float)(y0 + scale * b0);
 						V1.point.Z = z + dz;
-						z = z + dz / 1;
+						z = z + dz;
 						// Each new vertex goes right after V1, so the last one made comes first:
 						// the inserted run starts at V1's angle and height and ends one step
 						// before V2, the heights made from V2's towards V1's.
