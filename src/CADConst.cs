@@ -607,7 +607,7 @@ namespace CADImport
 		/// </summary>
 		public static bool GetLineInViewPort(ref SFPoint APt1, ref SFPoint APt2, FRect ARect, CADMatrix AMatrix)
 		{
-			float crossing;
+			float teil;
 			bool result = false;
 			if (IsBadRect(ARect))
 				return result;
@@ -617,63 +617,63 @@ namespace CADImport
 				SwapSGFloats(ref ARect.bottom, ref ARect.top);
 			APt1 = AMatrix.PtXMat(APt1);
 			APt2 = AMatrix.PtXMat(APt2);
-			crossing = GetYByX(ARect.left, APt1, APt2, ARect);
-			if (crossing!= BadSingValue)
+			teil = GetYByX(ARect.left, APt1, APt2, ARect);
+			if (teil!= BadSingValue)
 			{
 				if (APt1.X< ARect.left)
 				{
 					APt1.X = ARect.left;
-					APt1.Y = crossing;
+					APt1.Y = teil;
 				}
 				else
 				{
 					APt2.X = ARect.left;
-					APt2.Y = crossing;
+					APt2.Y = teil;
 				}
 				result = true;
 			}
-			crossing = GetYByX(ARect.right, APt1, APt2, ARect);
-			if (crossing!= BadSingValue)
+			teil = GetYByX(ARect.right, APt1, APt2, ARect);
+			if (teil!= BadSingValue)
 			{
 				if (APt2.X> ARect.right)
 				{
 					APt2.X = ARect.right;
-					APt2.Y = crossing;
+					APt2.Y = teil;
 				}
 				else
 				{
 					APt1.X = ARect.right;
-					APt1.Y = crossing;
+					APt1.Y = teil;
 				}
 				result = true;
 			}
-			crossing = GetXByY(ARect.bottom, APt1, APt2, ARect);
-			if (crossing!= BadSingValue)
+			teil = GetXByY(ARect.bottom, APt1, APt2, ARect);
+			if (teil!= BadSingValue)
 			{
 				if (APt1.Y< ARect.bottom)
 				{
 					APt1.Y = ARect.bottom;
-					APt1.X = crossing;
+					APt1.X = teil;
 				}
 				else
 				{
 					APt2.Y = ARect.bottom;
-					APt2.X = crossing;
+					APt2.X = teil;
 				}
 				result = true;
 			}
-			crossing = GetXByY(ARect.top, APt1, APt2, ARect);
-			if (crossing!= BadSingValue)
+			teil = GetXByY(ARect.top, APt1, APt2, ARect);
+			if (teil!= BadSingValue)
 			{
 				if (APt2.Y> ARect.top)
 				{
 					APt2.Y = ARect.top;
-					APt2.X = crossing;
+					APt2.X = teil;
 				}
 				else
 				{
 					APt1.Y = ARect.top;
-					APt1.X = crossing;
+					APt1.X = teil;
 				}
 				result = true;
 			}

@@ -33,10 +33,10 @@ public class CADHatch : CADPenLine {
     curType = null;
   }
   public override void ReadProperty(CADConverter AConverter) {
-    var path = default(ArrayList);
-    var elem = default(sgHElem);
-    var lastIndex = 0;
-    var lastElemIndex = 0;
+    var arr = default(ArrayList);
+    var h = default(sgHElem);
+    var num = 0;
+    var num2 = 0;
     base.ReadProperty(AConverter);
     switch (AConverter.code) {
       case 470:
@@ -61,9 +61,9 @@ public class CADHatch : CADPenLine {
         break;
       case 72: {
         if (curType == null) {
-          path = [];
-          polylines.Add(path);
-          curType = path;
+          arr = [];
+          polylines.Add(arr);
+          curType = arr;
           hatchType = CADHatchType.htNone;
         }
         switch (AConverter.IntValue) {
@@ -78,13 +78,13 @@ public class CADHatch : CADPenLine {
             break;
           case 4: {
             hatchType = CADHatchType.htSpline;
-            elem = new sgHElem {
+            h = new sgHElem {
               entity = new CADSpline(),
               hatchType = CADHatchType.htSpline,
               bulge = 0f
             };
-            lastIndex = CADConst.Last(polylines);
-            ((ArrayList)polylines[lastIndex]).Add(elem);
+            num = CADConst.Last(polylines);
+            ((ArrayList)polylines[num]).Add(h);
             break;
           }
         }
@@ -92,42 +92,42 @@ public class CADHatch : CADPenLine {
       }
       case 11: {
         if (hatchType == CADHatchType.htPolyline) {
-          elem = new sgHElem {
+          h = new sgHElem {
             hatchType = hatchType,
             bulge = 0f,
             outerMost = outerMost
           };
-          lastIndex = CADConst.Last(polylines);
+          num = CADConst.Last(polylines);
           if (polylines.Count > 0) {
-            ((ArrayList)polylines[lastIndex]).Add(elem);
-            lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-            if (lastElemIndex >= 0)
-              ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).X = AConverter.FloatValue;
+            ((ArrayList)polylines[num]).Add(h);
+            num2 = CADConst.Last((ArrayList)polylines[num]);
+            if (num2 >= 0)
+              ((sgHElem)((ArrayList)polylines[num])[num2]).X = AConverter.FloatValue;
           }
         }
         if (hatchType == CADHatchType.htEllipse) {
-          lastIndex = CADConst.Last(polylines);
-          if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
-            lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-            ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).X1 = AConverter.FloatValue;
+          num = CADConst.Last(polylines);
+          if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
+            num2 = CADConst.Last((ArrayList)polylines[num]);
+            ((sgHElem)((ArrayList)polylines[num])[num2]).X1 = AConverter.FloatValue;
           }
         }
         break;
       }
       case 21: {
         if (hatchType == CADHatchType.htPolyline) {
-          lastIndex = CADConst.Last(polylines);
-          if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
-            lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-            ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).Y = AConverter.FloatValue;
+          num = CADConst.Last(polylines);
+          if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
+            num2 = CADConst.Last((ArrayList)polylines[num]);
+            ((sgHElem)((ArrayList)polylines[num])[num2]).Y = AConverter.FloatValue;
           }
           hatchType = CADHatchType.htStop;
         }
         if (hatchType == CADHatchType.htEllipse) {
-          lastIndex = CADConst.Last(polylines);
-          if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
-            lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-            ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).Y1 = AConverter.FloatValue;
+          num = CADConst.Last(polylines);
+          if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
+            num2 = CADConst.Last((ArrayList)polylines[num]);
+            ((sgHElem)((ArrayList)polylines[num])[num2]).Y1 = AConverter.FloatValue;
           }
         }
         break;
@@ -136,42 +136,42 @@ public class CADHatch : CADPenLine {
         hatchName = AConverter.fValue;
         break;
       case 42: {
-        lastIndex = CADConst.Last(polylines);
-        if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
-          lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-          ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).bulge = AConverter.FloatValue;
+        num = CADConst.Last(polylines);
+        if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
+          num2 = CADConst.Last((ArrayList)polylines[num]);
+          ((sgHElem)((ArrayList)polylines[num])[num2]).bulge = AConverter.FloatValue;
         }
         break;
       }
       case 40: {
-        lastIndex = CADConst.Last(polylines);
-        if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
-          lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-          ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).radius = AConverter.FloatValue;
+        num = CADConst.Last(polylines);
+        if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
+          num2 = CADConst.Last((ArrayList)polylines[num]);
+          ((sgHElem)((ArrayList)polylines[num])[num2]).radius = AConverter.FloatValue;
         }
         break;
       }
       case 50: {
-        lastIndex = CADConst.Last(polylines);
-        if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
-          lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-          ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).startAngle = AConverter.FloatValue;
+        num = CADConst.Last(polylines);
+        if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
+          num2 = CADConst.Last((ArrayList)polylines[num]);
+          ((sgHElem)((ArrayList)polylines[num])[num2]).startAngle = AConverter.FloatValue;
         }
         break;
       }
       case 51: {
-        lastIndex = CADConst.Last(polylines);
-        if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
-          lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-          ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).endAngle = AConverter.FloatValue;
+        num = CADConst.Last(polylines);
+        if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
+          num2 = CADConst.Last((ArrayList)polylines[num]);
+          ((sgHElem)((ArrayList)polylines[num])[num2]).endAngle = AConverter.FloatValue;
         }
         break;
       }
       case 73: {
-        lastIndex = CADConst.Last(polylines);
-        if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
-          lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-          ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).counterClockWise = AConverter.IntValue == 1;
+        num = CADConst.Last(polylines);
+        if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
+          num2 = CADConst.Last((ArrayList)polylines[num]);
+          ((sgHElem)((ArrayList)polylines[num])[num2]).counterClockWise = AConverter.IntValue == 1;
         }
         if (hatchType == CADHatchType.htEllipse || hatchType == CADHatchType.htCircle) {
           hatchType = CADHatchType.htStop;
@@ -191,62 +191,62 @@ public class CADHatch : CADPenLine {
       case 53: {
         var hp = new HatchPatternData();
         hatchPatternData.Add(hp);
-        lastIndex = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[lastIndex]).lineAngle = AConverter.FloatValue;
+        num = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[num]).lineAngle = AConverter.FloatValue;
         break;
       }
       case 43: {
         if (hatchPatternData.Count == 0)
           break;
-        lastIndex = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[lastIndex]).baseP.X = AConverter.FloatValue;
+        num = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[num]).baseP.X = AConverter.FloatValue;
         break;
       }
       case 44: {
         if (hatchPatternData.Count == 0)
           break;
-        lastIndex = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[lastIndex]).baseP.Y = AConverter.FloatValue;
+        num = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[num]).baseP.Y = AConverter.FloatValue;
         break;
       }
       case 45: {
         if (hatchPatternData.Count == 0)
           break;
-        lastIndex = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[lastIndex]).offset.X = AConverter.FloatValue;
+        num = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[num]).offset.X = AConverter.FloatValue;
         break;
       }
       case 46: {
         if (hatchPatternData.Count == 0)
           break;
-        lastIndex = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[lastIndex]).offset.Y = AConverter.FloatValue;
+        num = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[num]).offset.Y = AConverter.FloatValue;
         break;
       }
       case 79: {
         if (hatchPatternData.Count == 0)
           break;
-        lastIndex = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[lastIndex]).dashNum = AConverter.IntValue;
+        num = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[num]).dashNum = AConverter.IntValue;
         if (AConverter.IntValue > 0) {
-          lastIndex = CADConst.Last(hatchPatternData);
-          ((HatchPatternData)hatchPatternData[lastIndex]).lines = new sgLines();
-          ((HatchPatternData)hatchPatternData[lastIndex]).isDash = true;
+          num = CADConst.Last(hatchPatternData);
+          ((HatchPatternData)hatchPatternData[num]).lines = new sgLines();
+          ((HatchPatternData)hatchPatternData[num]).isDash = true;
         }
         else {
-          lastIndex = CADConst.Last(hatchPatternData);
-          ((HatchPatternData)hatchPatternData[lastIndex]).isDash = false;
-          ((HatchPatternData)hatchPatternData[lastIndex]).lines = null;
+          num = CADConst.Last(hatchPatternData);
+          ((HatchPatternData)hatchPatternData[num]).isDash = false;
+          ((HatchPatternData)hatchPatternData[num]).lines = null;
         }
         break;
       }
       case 49: {
         if (hatchPatternData.Count == 0)
           break;
-        lastIndex = CADConst.Last(hatchPatternData);
-        ((HatchPatternData)hatchPatternData[lastIndex]).dashLen = AConverter.FloatValue;
-        if (((HatchPatternData)hatchPatternData[lastIndex]).lines != null)
-          ((HatchPatternData)hatchPatternData[lastIndex]).lines.ticks.Add(AConverter.FloatValue);
+        num = CADConst.Last(hatchPatternData);
+        ((HatchPatternData)hatchPatternData[num]).dashLen = AConverter.FloatValue;
+        if (((HatchPatternData)hatchPatternData[num]).lines != null)
+          ((HatchPatternData)hatchPatternData[num]).lines.ticks.Add(AConverter.FloatValue);
         break;
       }
       case 210:
@@ -263,33 +263,33 @@ public class CADHatch : CADPenLine {
       switch (AConverter.code) {
         case 10:
           if ((hatchType == CADHatchType.htNone || hatchType == CADHatchType.htPolyline || hatchType == CADHatchType.htCircle || hatchType == CADHatchType.htEllipse) && (pointCount > 0 && polylines.Count > 0 && hatchType != CADHatchType.htSpline)) {
-            elem = new sgHElem {
+            h = new sgHElem {
               hatchType = hatchType,
               bulge = 0f,
               outerMost = outerMost
             };
-            lastIndex = CADConst.Last(polylines);
-            ((ArrayList)polylines[lastIndex]).Add(elem);
-            lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-            if (lastElemIndex >= 0)
-              ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).X = AConverter.FloatValue;
+            num = CADConst.Last(polylines);
+            ((ArrayList)polylines[num]).Add(h);
+            num2 = CADConst.Last((ArrayList)polylines[num]);
+            if (num2 >= 0)
+              ((sgHElem)((ArrayList)polylines[num])[num2]).X = AConverter.FloatValue;
           }
           break;
         case 20:
           if (hatchType == CADHatchType.htNone || hatchType == CADHatchType.htPolyline) {
-            lastIndex = CADConst.Last(polylines);
-            if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
+            num = CADConst.Last(polylines);
+            if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
               if (pointCount > 0) {
-                lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-                ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).Y = AConverter.FloatValue;
+                num2 = CADConst.Last((ArrayList)polylines[num]);
+                ((sgHElem)((ArrayList)polylines[num])[num2]).Y = AConverter.FloatValue;
               }
               pointCount--;
             }
           }
-          lastIndex = CADConst.Last(polylines);
-          if ((hatchType == CADHatchType.htCircle || hatchType == CADHatchType.htEllipse) && polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
-            lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-            ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).Y = AConverter.FloatValue;
+          num = CADConst.Last(polylines);
+          if ((hatchType == CADHatchType.htCircle || hatchType == CADHatchType.htEllipse) && polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
+            num2 = CADConst.Last((ArrayList)polylines[num]);
+            ((sgHElem)((ArrayList)polylines[num])[num2]).Y = AConverter.FloatValue;
           }
           break;
       }
@@ -308,10 +308,10 @@ public class CADHatch : CADPenLine {
       }
     }
     if (hatchType == CADHatchType.htSpline) {
-      lastIndex = CADConst.Last(polylines);
-      if (polylines.Count > 0 && ((ArrayList)polylines[lastIndex]).Count > 0) {
-        lastElemIndex = CADConst.Last((ArrayList)polylines[lastIndex]);
-        var entity = ((sgHElem)((ArrayList)polylines[lastIndex])[lastElemIndex]).entity;
+      num = CADConst.Last(polylines);
+      if (polylines.Count > 0 && ((ArrayList)polylines[num]).Count > 0) {
+        num2 = CADConst.Last((ArrayList)polylines[num]);
+        var entity = ((sgHElem)((ArrayList)polylines[num])[num2]).entity;
         if (entity != null)
           entity.ReadProperty(AConverter);
       }

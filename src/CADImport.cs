@@ -1363,7 +1363,7 @@ namespace CADImport
 
 		public void SetExtentsParameters(FRect ARect, bool AIs3DExtents)
 		{
-			FRect vExtents;
+			FRect Extents2;
 
 			if (CADConst.IsBadRect(ARect))
 			{
@@ -1378,28 +1378,28 @@ namespace CADImport
 				ResetExtents();
 				return;
 			}
-			vExtents = ARect;
+			Extents2 = ARect;
 
-			center.X = 0.5f * (vExtents.right + vExtents.left);
-			center.Y = 0.5f * (vExtents.top + vExtents.bottom);
-			center.Z = 0.5f * (vExtents.z1 + vExtents.z2);
+			center.X = 0.5f * (Extents2.right + Extents2.left);
+			center.Y = 0.5f * (Extents2.top + Extents2.bottom);
+			center.Z = 0.5f * (Extents2.z1 + Extents2.z2);
 
 			if (AIs3DExtents)
 			{
-				TransRectCorners(ref vExtents, GetRealImageMatrix());
+				TransRectCorners(ref Extents2, GetRealImageMatrix());
 			}
 
 			xMin = 0;
 			yMin = 0;
-			pureExtents = vExtents;
+			pureExtents = Extents2;
 
 			if (!(isWithoutBorder))
 			{
 				switch (borderType)
 				{
 					case CADBorderType.btRatio:
-						xMin = (float)(vExtents.right - vExtents.left) * borderSize;
-						yMin = (float)(vExtents.top - vExtents.bottom) * borderSize;
+						xMin = (float)(Extents2.right - Extents2.left) * borderSize;
+						yMin = (float)(Extents2.top - Extents2.bottom) * borderSize;
 
 						break;
 
@@ -1414,7 +1414,7 @@ namespace CADImport
 					yMin = 1;
 			}
 
-			if (CADConst.IsBadRect(vExtents))
+			if (CADConst.IsBadRect(Extents2))
 			{
 				pureExtents = CADConst.UnitRect();
 				xMax = pureExtents.right;
@@ -1426,13 +1426,13 @@ namespace CADImport
 			}
 			else
 			{
-				xMax = vExtents.right + xMin;
-				yMax = vExtents.top + yMin;
-				zMax = vExtents.z2;
+				xMax = Extents2.right + xMin;
+				yMax = Extents2.top + yMin;
+				zMax = Extents2.z2;
 
-				xMin = vExtents.left - xMin;
-				yMin = vExtents.bottom - yMin;
-				zMin = vExtents.z1;
+				xMin = Extents2.left - xMin;
+				yMin = Extents2.bottom - yMin;
+				zMin = Extents2.z1;
 			}
 
 			ResetExtents();

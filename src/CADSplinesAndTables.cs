@@ -226,31 +226,31 @@ namespace CADImport
               switch (J)
               {
                 case 1:
-                  IEnumerator FitEnumX = fit.GetEnumerator();
-                  FitEnumX.MoveNext();
-                  X0 = ((CADVertex)FitEnumX.Current).point.X;
-                  FitEnumX.MoveNext();
-                  X = ((CADVertex)FitEnumX.Current).point.X;
-                  FitEnumX.MoveNext();
-                  X1 = ((CADVertex)FitEnumX.Current).point.X;
+                  IEnumerator ie0 = fit.GetEnumerator();
+                  ie0.MoveNext();
+                  X0 = ((CADVertex)ie0.Current).point.X;
+                  ie0.MoveNext();
+                  X = ((CADVertex)ie0.Current).point.X;
+                  ie0.MoveNext();
+                  X1 = ((CADVertex)ie0.Current).point.X;
                   break;
                 case 2:
-                  IEnumerator FitEnumY = fit.GetEnumerator();
-                  FitEnumY.MoveNext();
-                  X0 = ((CADVertex)FitEnumY.Current).point.Y;
-                  FitEnumY.MoveNext();
-                  X = ((CADVertex)FitEnumY.Current).point.Y;
-                  FitEnumY.MoveNext();
-                  X1 = ((CADVertex)FitEnumY.Current).point.Y;
+                  IEnumerator ie1 = fit.GetEnumerator();
+                  ie1.MoveNext();
+                  X0 = ((CADVertex)ie1.Current).point.Y;
+                  ie1.MoveNext();
+                  X = ((CADVertex)ie1.Current).point.Y;
+                  ie1.MoveNext();
+                  X1 = ((CADVertex)ie1.Current).point.Y;
                   break;
                 default:
-                  IEnumerator FitEnumZ = fit.GetEnumerator();
-                  FitEnumZ.MoveNext();
-                  X0 = ((CADVertex)FitEnumZ.Current).point.Z;
-                  FitEnumZ.MoveNext();
-                  X = ((CADVertex)FitEnumZ.Current).point.Z;
-                  FitEnumZ.MoveNext();
-                  X1 = ((CADVertex)FitEnumZ.Current).point.Z;
+                  IEnumerator ie2 = fit.GetEnumerator();
+                  ie2.MoveNext();
+                  X0 = ((CADVertex)ie2.Current).point.Z;
+                  ie2.MoveNext();
+                  X = ((CADVertex)ie2.Current).point.Z;
+                  ie2.MoveNext();
+                  X1 = ((CADVertex)ie2.Current).point.Z;
                   break;
               }
               H = 1;
@@ -265,27 +265,27 @@ namespace CADImport
             switch (J)
             {
               case 1:
-                IEnumerator FitEnumX = fit.GetEnumerator();
-                FitEnumX.MoveNext();
-                X = ((CADVertex)FitEnumX.Current).point.X;
-                FitEnumX.MoveNext();
-                X1 = ((CADVertex)FitEnumX.Current).point.X;
+                IEnumerator ie3 = fit.GetEnumerator();
+                ie3.MoveNext();
+                X = ((CADVertex)ie3.Current).point.X;
+                ie3.MoveNext();
+                X1 = ((CADVertex)ie3.Current).point.X;
                 A30 = beginningTangent.X * DeltaT;
                 break;
               case 2:
-                IEnumerator FitEnumY = fit.GetEnumerator();
-                FitEnumY.MoveNext();
-                X = ((CADVertex)FitEnumY.Current).point.Y;
-                FitEnumY.MoveNext();
-                X1 = ((CADVertex)FitEnumY.Current).point.Y;
+                IEnumerator ie4 = fit.GetEnumerator();
+                ie4.MoveNext();
+                X = ((CADVertex)ie4.Current).point.Y;
+                ie4.MoveNext();
+                X1 = ((CADVertex)ie4.Current).point.Y;
                 A30 = beginningTangent.Y * DeltaT;
                 break;
               default:
-                IEnumerator FitEnumZ = fit.GetEnumerator();
-                FitEnumZ.MoveNext();
-                X = ((CADVertex)FitEnumZ.Current).point.Z;
-                FitEnumZ.MoveNext();
-                X1 = ((CADVertex)FitEnumZ.Current).point.Z;
+                IEnumerator ie5 = fit.GetEnumerator();
+                ie5.MoveNext();
+                X = ((CADVertex)ie5.Current).point.Z;
+                ie5.MoveNext();
+                X1 = ((CADVertex)ie5.Current).point.Z;
                 A30 = beginningTangent.Z * DeltaT;
                 break;
             }
@@ -302,31 +302,31 @@ namespace CADImport
             switch (J)
             {
               case 1:
-                IEnumerator FitEnumX = fit.GetEnumerator(I - 1, 3);
-                FitEnumX.MoveNext();
-                X0 = ((CADVertex)FitEnumX.Current).point.X;
-                FitEnumX.MoveNext();
-                X = ((CADVertex)FitEnumX.Current).point.X;
-                FitEnumX.MoveNext();
-                X1 = ((CADVertex)FitEnumX.Current).point.X;
+                IEnumerator ie6 = fit.GetEnumerator(I - 1, 3);
+                ie6.MoveNext();
+                X0 = ((CADVertex)ie6.Current).point.X;
+                ie6.MoveNext();
+                X = ((CADVertex)ie6.Current).point.X;
+                ie6.MoveNext();
+                X1 = ((CADVertex)ie6.Current).point.X;
                 break;
               case 2:
-                IEnumerator FitEnumY = fit.GetEnumerator(I - 1, 3);
-                FitEnumY.MoveNext();
-                X0 = ((CADVertex)FitEnumY.Current).point.Y;
-                FitEnumY.MoveNext();
-                X = ((CADVertex)FitEnumY.Current).point.Y;
-                FitEnumY.MoveNext();
-                X1 = ((CADVertex)FitEnumY.Current).point.Y;
+                IEnumerator ie7 = fit.GetEnumerator(I - 1, 3);
+                ie7.MoveNext();
+                X0 = ((CADVertex)ie7.Current).point.Y;
+                ie7.MoveNext();
+                X = ((CADVertex)ie7.Current).point.Y;
+                ie7.MoveNext();
+                X1 = ((CADVertex)ie7.Current).point.Y;
                 break;
               default:
-                IEnumerator FitEnumZ = fit.GetEnumerator(I - 1, 3);
-                FitEnumZ.MoveNext();
-                X0 = ((CADVertex)FitEnumZ.Current).point.Z;
-                FitEnumZ.MoveNext();
-                X = ((CADVertex)FitEnumZ.Current).point.Z;
-                FitEnumZ.MoveNext();
-                X1 = ((CADVertex)FitEnumZ.Current).point.Z;
+                IEnumerator ie8 = fit.GetEnumerator(I - 1, 3);
+                ie8.MoveNext();
+                X0 = ((CADVertex)ie8.Current).point.Z;
+                ie8.MoveNext();
+                X = ((CADVertex)ie8.Current).point.Z;
+                ie8.MoveNext();
+                X1 = ((CADVertex)ie8.Current).point.Z;
                 break;
             }
             Delta = 1;
@@ -361,27 +361,27 @@ namespace CADImport
             switch (J)
             {
               case 1:
-                IEnumerator FitEnumX = fit.GetEnumerator(fit.Count - 2, 2);
-                FitEnumX.MoveNext();
-                X = ((CADVertex)FitEnumX.Current).point.X;
-                FitEnumX.MoveNext();
-                X1 = ((CADVertex)FitEnumX.Current).point.X;
+                IEnumerator ie9 = fit.GetEnumerator(fit.Count - 2, 2);
+                ie9.MoveNext();
+                X = ((CADVertex)ie9.Current).point.X;
+                ie9.MoveNext();
+                X1 = ((CADVertex)ie9.Current).point.X;
                 A20 = endingTangent.X * DeltaLast;
                 break;
               case 2:
-                IEnumerator FitEnumY = fit.GetEnumerator(fit.Count - 2, 2);
-                FitEnumY.MoveNext();
-                X = ((CADVertex)FitEnumY.Current).point.Y;
-                FitEnumY.MoveNext();
-                X1 = ((CADVertex)FitEnumY.Current).point.Y;
+                IEnumerator ie10 = fit.GetEnumerator(fit.Count - 2, 2);
+                ie10.MoveNext();
+                X = ((CADVertex)ie10.Current).point.Y;
+                ie10.MoveNext();
+                X1 = ((CADVertex)ie10.Current).point.Y;
                 A20 = endingTangent.Y * DeltaLast;
                 break;
               default:
-                IEnumerator FitEnumZ = fit.GetEnumerator(fit.Count - 2, 2);
-                FitEnumZ.MoveNext();
-                X = ((CADVertex)FitEnumZ.Current).point.Z;
-                FitEnumZ.MoveNext();
-                X1 = ((CADVertex)FitEnumZ.Current).point.Z;
+                IEnumerator ie11 = fit.GetEnumerator(fit.Count - 2, 2);
+                ie11.MoveNext();
+                X = ((CADVertex)ie11.Current).point.Z;
+                ie11.MoveNext();
+                X1 = ((CADVertex)ie11.Current).point.Z;
                 A20 = endingTangent.Z * DeltaLast;
                 break;
             }

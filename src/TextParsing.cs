@@ -111,7 +111,7 @@ namespace CADImport
 			string vColor = "";
 			bool vApplyColor = !(S[I - 1] == cnstVertSlash);
 			I++;
-			while (I < vLengthS && (S[I] != cnstCommaPoint))
+			while (I < vLengthS && (S[I] != ';'))
 			{
 				vColor = vColor + S[I];
 				I++;
@@ -129,12 +129,12 @@ namespace CADImport
 		{
 			I++;
 			textObj.text = "";
-			bool isEnd = I < vLengthS && S[I] == cnstCommaPoint;
+			bool isEnd = I < vLengthS && S[I] == ';';
 			while (I < vLengthS && !isEnd)
 			{
 				textObj.text = textObj.text + S[I];
 				I++;
-				isEnd = I < vLengthS && S[I] == cnstCommaPoint;
+				isEnd = I < vLengthS && S[I] == ';';
 			}
 			if (isEnd)
 				textObj.textParse.textPos = CADTextPos.csFraction;
@@ -158,10 +158,10 @@ namespace CADImport
             {
                     XWasIt =XWasIt || (S[I] == 'x' || S[I] == 'X');
                     if ( 
-                        (S[I] == cnstCommaPoint) || 
+                        (S[I] == ';') || 
                         (S[I]!='0' && S[I] != '1' && S[I] != '2' &&  S[I]  != '3' 
                          && S[I] !='4' && S[I] != '5'  && S[I] != '6'  && S[I] != '7'
-                         && S[I] !='8' && S[I] != '9'  && S[I] != cnstPoint   && S[I] != cnstComma)  
+                         && S[I] !='8' && S[I] != '9'  && S[I] != '.'   && S[I] != ',')  
                        ) break;
 			Cnt++;
 			I++;
@@ -189,7 +189,7 @@ namespace CADImport
 
             textObj.height = textObj.height+h;
 
-            if ((I < vLengthS) && (S[I] == cnstCommaPoint))
+            if ((I < vLengthS) && (S[I] == ';'))
             {
                 I--;
             } 
@@ -223,14 +223,14 @@ namespace CADImport
 		{//форматирование букв и символов  Tpi
             string s = "", t;
             I += 2;
-            while (I < vLengthS && (S[I] != cnstCommaPoint))
+            while (I < vLengthS && (S[I] != ';'))
             {
                 s = s + S[I];
                 I++;
             }
             int I1 = 0;
             t = "";
-            while (I1 < s.Length && (s[I1] != cnstComma))
+            while (I1 < s.Length && (s[I1] != ','))
             {
                 t = t + s[I1];
                 I1++;
@@ -238,7 +238,7 @@ namespace CADImport
             I1 += 2;
 			textObj.textParse.paramPI = 0.99996316f * StringToFloat(t);
 			t = "";
-			while (I1 < s.Length && (s[I1] != cnstComma))
+			while (I1 < s.Length && (s[I1] != ','))
 			{
 				t = t + s[I1];
 				I1++;
@@ -248,9 +248,9 @@ namespace CADImport
 			t = "";
 			for (; I1 < s.Length; I1++)
 			{
-				if (s[I1] == cnstComma)
+				if (s[I1] == ',')
 					break;
-				if (s[I1] == cnstCommaPoint)
+				if (s[I1] == ';')
 					break;
 				t = t + s[I1];
             }
@@ -260,12 +260,12 @@ namespace CADImport
         {//форматирование букв и символов  PT
             string s = "";
             I += 2;
-            while (I < vLengthS && (S[I] != cnstCommaPoint))
+            while (I < vLengthS && (S[I] != ';'))
             {
                 s = s + S[I];
                 I++;
             }
-            int I1 = s.IndexOf(cnstComma);	//Search for ',' symbol
+            int I1 = s.IndexOf(',');	//Search for ',' symbol
 			if(I1 >-1)
 				s = s.Remove(I1);		//and delete it with what follows
 
@@ -276,12 +276,12 @@ namespace CADImport
 			//необязательно символом ';'
 			string s = "",t ="";
 			I += 2;
-			while ((I < vLengthS) && (S[I] != cnstCommaPoint))
+			while ((I < vLengthS) && (S[I] != ';'))
 			{
 				t = t + S[I];
 				I++;
 			}
-			int I1 = t.IndexOf(cnstComma);
+			int I1 = t.IndexOf(',');
 			if (I1 > -1)
 			{
 				if ((t[I1 + 1] != '0') && (t[I1 + 1] != '1') && (t[I1 + 1] != '2') && (t[I1 + 1] != '3') &&
@@ -293,7 +293,7 @@ namespace CADImport
 					else
 						s = t.Substring(I1 + 3, t.Length - I1 - 3);
 				}
-				int I2 = s.IndexOf(cnstComma);
+				int I2 = s.IndexOf(',');
 				if (I2 > -1)
 				{
 					s = s.Remove(I2);
@@ -392,7 +392,7 @@ namespace CADImport
 				case 'O': return;
 			}
 
-			if ((I > 1) & (S[I-1] == cnstSlash))
+			if ((I > 1) & (S[I-1] == '\\'))
 			{
 				textObj.text = textObj.text + cnstSlash;
 				if ((S[I] == cnstSlash)) I++;
@@ -483,7 +483,10 @@ namespace CADImport
 										ALevelText[ALevelText.Count - 1] = ABlock.Count;
                                  }
 								End(ref Res);
+								aS = S;
 								aI = I;
+								aBlock = ABlock;
+								aLevelText = ALevelText;
 								return Res;
 							}
 							else
@@ -498,7 +501,10 @@ namespace CADImport
                        	if (textObj.text.Length  >0)
 						{
 							End(ref Res);
+							aS = S;
 							aI = I;
+							aBlock = ABlock; 
+							aLevelText = ALevelText;
 							return Res;
                         } 
                         else
@@ -521,7 +527,10 @@ namespace CADImport
                         if (ALevelText.Count > 0) 
 							ALevelText.RemoveAt(ALevelText.Count - 1);
 						End(ref Res);
+						aS = S;
 						aI = I;
+						aBlock = ABlock; 
+						aLevelText = ALevelText;
 						return Res;
 					}
 					case cnstCover:
@@ -537,7 +546,10 @@ namespace CADImport
 							if (I + 1 < vLengthS && S[I + 1] == 'I')
 							{
 								End(ref Res);
+								aS = S;
 								aI = I;
+								aBlock = ABlock;
+								aLevelText = ALevelText;
 								return Res;
 							}
 							else
@@ -562,7 +574,10 @@ namespace CADImport
 				#endregion	
 			}	//while
 			End(ref Res);
+			aS = S;
 			aI = I;
+			aBlock = ABlock;
+			aLevelText = ALevelText;
 			return Res;
 		}
 		private void End(ref int Result)
